@@ -1,0 +1,25 @@
+using Nez;
+using GalnoLio;
+
+namespace QualeLia
+{
+  /// <summary>
+  /// Collecting the big coin removes block area 1.
+  /// </summary>
+  public class Level0101 : LevelController
+  {
+    protected override void OnInit()
+    {
+    }
+
+    protected override void OnAdd()
+    {
+    }
+
+    protected override void OnBigCoinHited()
+    {
+      var blockDisappearArea = BlockDisappearArea.Find(1);
+      blockDisappearArea?.Disappear();
+    }
+  }
+}

@@ -1,0 +1,27 @@
+using Microsoft.Xna.Framework;
+using Nez;
+using GalnoLio;
+
+namespace QualeLia
+{
+  /// <summary>
+  /// Collecting the big coin reveals spawners, items and enemies.
+  /// </summary>
+  public class Level0303 : LevelController
+  {
+    protected override void OnInit()
+    {
+    }
+
+    protected override void OnAdd()
+    {
+    }
+
+    protected override void OnBigCoinHited()
+    {
+      ShowHiddenSpawner();
+      ShowHiddenItems();
+      ShowHiddenEnemies();
+    }
+  }
+}
