@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Sprites;
 using GalnoLio.Seq;
-using GalnoLio.Seq.AComp;
 using GalnoLio.Utils;
 namespace GalnoLio {
     public class AttackEffectInfo {
@@ -13,7 +12,7 @@ namespace GalnoLio {
         public readonly int Height;
         public readonly Vector2 Offset;
 
-        public AttackEffectInfo(string url, int width, int height, Vector2 offset) {
+        public AttackEffectInfo(string url, int width, int height, Vector2 offset = default) {
             Url = url;
             Width = width;
             Height = height;

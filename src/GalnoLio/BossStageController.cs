@@ -47,7 +47,7 @@ namespace GalnoLio {
         /// <summary>
         /// Plays the victory sound now and opens the door after the delay.
         /// </summary>
-        protected void StartEnterLevel(float delay) {
+        protected void StartEnterLevel(float delay = 2.50f) {
             SoundUtils.PlaySfx("boss_victory_01");
             Sequence sequence = Sequence.Create();
             sequence.Add(new WaitAction(delay));

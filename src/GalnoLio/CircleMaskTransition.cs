@@ -13,7 +13,7 @@ namespace GalnoLio
 	/// Closes a screen-sized mask onto a point, loads the next scene, then reopens it centred on
 	/// the player when the new scene is a LevelScene.
 	/// </summary>
-	public class CircleMaskTransition : SceneTransition
+	public class CircleMaskTransition : Nez.SceneTransition
 	{
 		#region Variables
 		float _renderScale;

@@ -175,7 +175,7 @@ namespace GalnoLio {
             physics.ZeroRemainderY();
         }
 
-        protected void ShineRed(float during) {
+        protected void ShineRed(float during = 0.1f) {
             ShiningCompComp.Start(during);
         }
 

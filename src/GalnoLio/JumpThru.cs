@@ -50,7 +50,7 @@ namespace GalnoLio
             remainder += amount;
             // Round leaves remainder unchanged, so the whole pixels applied here stay in remainder
             // and are counted again on the next Move.
-            Vector2 move = remainder.Round();
+            Vector2 move = Vector2.Round(remainder);
             Point moveAmount = move.ToPoint();
             MoveExact(moveAmount);
         }

@@ -17,7 +17,7 @@ public class SceneTransitionInfo
 
     public SceneTransitionType SceneTransitionType = SceneTransitionType.TextureWipe;
         
-    public SceneTransitionInfo(string texturePath, float during, EaseType easeType = EaseType.Linear)
+    public SceneTransitionInfo(string texturePath, float during = 1f, EaseType easeType = EaseType.Linear)
     {
         TexturePath = texturePath;
         During = during;

@@ -48,7 +48,7 @@ namespace GalnoLio
             // Fractional movement builds up in remainder; only the rounded whole pixels move now,
             // e.g. 0.3 per frame moves one pixel on the second frame, at 0.6 rounded.
             remainder += amount;
-            var move = remainder.Round();
+            var move = Vector2.Round(remainder);
             var amountRount = move.ToPoint();
             MoveExact(amountRount);
         }

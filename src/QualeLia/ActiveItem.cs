@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Nez;
-using GalnoLio.Actor;
+using static GalnoLio.Actor;
 
 namespace QualeLia
 {

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework.Graphics;
 using Nez;
 using Nez.Textures;
-using GalnoLio.Actor;
+using static GalnoLio.Actor;
 using GalnoLio.Utils;
 
 

@@ -3,7 +3,7 @@ using Nez;
 using Nez.Sprites;
 using Nez.Textures;
 using GalnoLio;
-using GalnoLio.Actor;
+using static GalnoLio.Actor;
 using GalnoLio.Utils;
 
 namespace QualeLia

@@ -1,12 +1,9 @@
 using Microsoft.Xna.Framework;
 using Nez;
 using Nez.AI.FSM;
-using Nez.AI.GOAP;
 using Nez.Textures;
 using GalnoLio;
-using GalnoLio.Attack;
 using GalnoLio.Effect;
-using GalnoLio.Enemy;
 using GalnoLio.Utils;
 
 namespace QualeLia

@@ -8,6 +8,7 @@ using GalnoLio;
 using GalnoLio.Seq;
 using GalnoLio.Utils;
 using Sprite = Nez.Textures.Sprite;
+using Action = System.Action;
 
 namespace QualeLia
 {

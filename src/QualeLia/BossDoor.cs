@@ -5,7 +5,6 @@ using Nez;
 using Nez.Sprites;
 using Nez.Textures;
 using GalnoLio;
-using GalnoLio.Event;
 using GalnoLio.Utils;
 
 namespace QualeLia {

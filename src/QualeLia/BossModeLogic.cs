@@ -154,7 +154,7 @@ namespace QualeLia
             Container cont = new Container();
             LevelScene scene = Core.Scene as LevelScene;
             scene.Canvas.Stage.AddElement(cont);
-            pauseUi = PauseUI.Create(cont, false);
+            pauseUi = PauseUI.Create(cont, false, true, true, false);
             pauseUi.CouldCancel = false;
             pauseUi.Open();
         }

@@ -69,7 +69,7 @@ public class BossStageBigBeeCtr : BossStageController
         TmxObject bossSpawner = level.FindTmxObject("BossSpawner");
 
         // 此处固定初始生命  
-        BossBigBee boss = bigBeeCtr.CreateNormalBigBee(bossSpawner);
+        BossBigBee boss = bigBeeCtr.CreateNormalBigBee(bossSpawner, false);
         // Twelve hits for the normal phase; OnBossBeHited checks for 9 and 3 remaining, so
         // changing this shifts when the stages fire.
         boss.SetHp(12);
@@ -92,7 +92,7 @@ public class BossStageBigBeeCtr : BossStageController
     private void CreateMadBoss(Vector2 position)
     {
         // 此处固定初始生命  
-        BossBigBee madBigBee = bigBeeCtr.CreateMadBigBee(position);
+        BossBigBee madBigBee = bigBeeCtr.CreateMadBigBee(position, false);
         // SetBoss runs before the hit points and handlers are set, so bigBeeCtr.Boss already
         // points at the mad bee when its death handler reads it.
         bigBeeCtr.SetBoss(madBigBee);
@@ -145,7 +145,7 @@ public class BossStageBigBeeCtr : BossStageController
         if (GameScene.Player is not CatHeroPlayer player) return;
         player.ToggleInput(false);
         SoundUtils.StopSong();
-        SlowDownAndShowBackEffect(2);
+        SlowDownAndShowBackEffect(2, false);
     }
 
     private void OnDeadStart()

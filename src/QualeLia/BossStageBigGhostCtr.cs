@@ -4,6 +4,7 @@ using GalnoLio.Utils;
 using Nez;
 using Nez.Tiled;
 using Microsoft.Xna.Framework;
+using Action = System.Action;
 
 namespace QualeLia
 {
@@ -49,7 +50,7 @@ namespace QualeLia
 
         protected override void CreateBoss()
         {
-            BossBigGhost boss = bigGhostCtr.CreateBigGhost();
+            BossBigGhost boss = bigGhostCtr.CreateBigGhost(false);
             InitBoss(boss);
             bigGhostCtr.SetBoss(boss);
             // Stage 1 starts no waves; OnStage ignores repeats of the current stage.

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Nez;
-using Nez.Persistence;
 using Nez.Systems;
 using Nez.Textures;
 using Nez.Tiled;

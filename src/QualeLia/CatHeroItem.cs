@@ -2,6 +2,7 @@ using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Sprites;
 using GalnoLio;
+using GalnoLio.Utils;
 
 namespace QualeLia
 {

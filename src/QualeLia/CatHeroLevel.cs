@@ -834,7 +834,7 @@ namespace QualeLia
 
 
                     var rotateBarrel =
-                        rotateBarrelEntity.AddComponent<RotateBarrel>(new RotateBarrel());
+                        rotateBarrelEntity.AddComponent<RotateBarrel>(new RotateBarrel(0, false));
 
                     if (tmxObject.Properties != null && tmxObject.Properties.ContainsKey("Degree"))
                     {

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Nez;
 using GalnoLio;
-using GalnoLio.Feedback;
-using GalnoLio.Input;
-using GalnoLio.Kit;
-using GalnoLio.Logger;
 
 namespace QualeLia{
     /// <summary>

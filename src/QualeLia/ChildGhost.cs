@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Sprites;
 using Nez.Textures;
-using GalnoLio.Kit;
 
 namespace QualeLia{
     /// <summary>

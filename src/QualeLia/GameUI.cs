@@ -5,7 +5,6 @@ using Nez.UI;
 using System.Collections.Generic;
 using Nez.BitmapFonts;
 using GalnoLio.Seq;
-using GalnoLio.Tweens;
 using Nez.Systems;
 using GalnoLio;
 

@@ -46,7 +46,7 @@ namespace QualeLia
 		}
 
 		//切换过渡 info
-		public static SceneTransitionInfo HorizontalTransitionInfo = new SceneTransitionInfo("nez/textures/textureWipeTransition/wink",1f,Tweens.EaseType.CubicIn);
+		public static SceneTransitionInfo HorizontalTransitionInfo = new SceneTransitionInfo("nez/textures/textureWipeTransition/wink",1f,Nez.Tweens.EaseType.CubicIn);
         /// <summary>
         /// Horizontal uses the wink texture, with a duration of 1 and cubic-in easing. Wink uses
         /// the same texture with the default settings.

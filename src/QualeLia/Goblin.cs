@@ -4,7 +4,6 @@ using Nez;
 using Nez.Sprites;
 using GalnoLio;
 using GalnoLio.Effect;
-using GalnoLio.Logger;
 
 namespace QualeLia{
     /// <summary>

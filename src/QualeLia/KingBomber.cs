@@ -3,8 +3,6 @@ using Nez;
 using Nez.Sprites;
 using Nez.Textures;
 using GalnoLio.Effect;
-using GalnoLio.Kit;
-using GalnoLio.Logger;
 
 namespace QualeLia{
     /// <summary>

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Sprites;
 using Nez.Textures;
-using GalnoLio.Kit;
+using GalnoLio;
 
 namespace QualeLia{
     /// <summary>

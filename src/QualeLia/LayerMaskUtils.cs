@@ -9,7 +9,7 @@ namespace QualeLia
         /// Returns the enum's underlying value unchanged, so each LayerMask member must already
         /// hold the bit pattern that SetFlag and SetFlagExclusive expect.
         /// </summary>
-        public static int GetLayerMask(LayerMask mask)
+        public static int GetLayerMask(this LayerMask mask)
         {
             return (int)mask;
         }

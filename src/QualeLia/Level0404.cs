@@ -3,6 +3,7 @@ using Nez;
 using Nez.Tiled;
 using GalnoLio;
 using GalnoLio.Utils;
+using Action = System.Action;
 
 namespace QualeLia
 {
@@ -86,11 +87,11 @@ namespace QualeLia
               switch (tmxObject.Type)
               {
                 case "Goblin":
-                  var goblin = catLevel.CreateGoblin<TinyGoblin>(pos: pos, id: 0);
+                  var goblin = catLevel.CreateGoblin<TinyGoblin>(position: pos, id: 0);
                   goblin.OnDeadStartEvent += OnOneEnemyDead;
                   break;
                 case "TinyBomber":
-                  var bomber = catLevel.CreateBomber<TinyBomber>(pos: pos, id: 0);
+                  var bomber = catLevel.CreateBomber<TinyBomber>(position: pos, id: 0);
                   // Bombers here attack without waiting to see the player.
                   bomber.IsEnterSightAttack = false;
                   bomber.OnDeadStartEvent += OnOneEnemyDead;
@@ -113,11 +114,11 @@ namespace QualeLia
               switch (tmxObject.Type)
               {
                 case "Cactus":
-                  var cactus = catLevel.CreateTinyCactus(id: 0, pos: pos, tmxObject: tmxObject);
+                  var cactus = catLevel.CreateTinyCactus(id: 0, position: pos, tmxObject: tmxObject);
                   cactus.OnDeadStartEvent += OnOneEnemyDead;
                   break;
                 case "TinyBomber":
-                  var bomber = catLevel.CreateBomber<TinyBomber>(pos: pos, id: 0);
+                  var bomber = catLevel.CreateBomber<TinyBomber>(position: pos, id: 0);
                   bomber.IsEnterSightAttack = false;
                   bomber.OnDeadStartEvent += OnOneEnemyDead;
                   break;

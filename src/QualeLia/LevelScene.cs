@@ -8,7 +8,6 @@ using Nez.UI;
 using Nez.Sprites;
 using GalnoLio;
 using GalnoLio.Utils;
-using GalnoLio.UI;
 using GalnoLio.Tools;
 using System.Collections.Generic;
 using GalnoLio.Seq;

@@ -1,8 +1,6 @@
 using Nez;
-using Nez.Diagnostics;
 using Nez.Sprites;
 using GalnoLio;
-using GalnoLio.InputCommand;
 using GalnoLio.Seq;
 using GalnoLio.Steam;
 using GalnoLio.Utils;

@@ -6,7 +6,6 @@ using Nez.Textures;
 using GalnoLio;
 using GalnoLio.Effect;
 using GalnoLio.Seq;
-using GalnoLio.Tween;
 using GalnoLio.Utils;
 
 namespace QualeLia

@@ -3,6 +3,7 @@ using Nez;
 using GalnoLio;
 using GalnoLio.Seq;
 using GalnoLio.Utils;
+using Action = System.Action;
 
 namespace QualeLia
 {

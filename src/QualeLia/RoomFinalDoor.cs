@@ -3,7 +3,6 @@ using Nez;
 using Nez.Textures;
 using GalnoLio;
 using GalnoLio.Effect;
-using GalnoLio.Tween;
 using GalnoLio.Utils;
 
 namespace QualeLia

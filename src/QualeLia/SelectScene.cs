@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Nez;
 using Nez.UI;
 using GalnoLio;
-using GalnoLio.UI.Component;
-using GalnoLio.Action;
 using GalnoLio.Seq;
 using GalnoLio.Effect;
 using System.Collections.Generic;

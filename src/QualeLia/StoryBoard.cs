@@ -7,7 +7,6 @@ using Nez.Tiled;
 using System.Collections.Generic;
 using GalnoLio;
 using GalnoLio.Seq;
-using GalnoLio.Tweens;
 using GalnoLio.Utils;
 
 namespace QualeLia

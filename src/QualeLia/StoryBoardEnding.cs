@@ -7,7 +7,6 @@ using Nez.Tiled;
 using System;
 using System.Collections.Generic;
 using GalnoLio;
-using GalnoLio.BIU;
 using GalnoLio.Seq;
 using GalnoLio.Timeline;
 using GalnoLio.Utils;

@@ -6,7 +6,6 @@ using Nez.Tiled;
 using System;
 using System.Collections.Generic;
 using GalnoLio;
-using GalnoLio.BIU;
 using GalnoLio.Seq;
 using GalnoLio.Timeline;
 using GalnoLio.Utils;

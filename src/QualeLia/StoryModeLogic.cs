@@ -1,7 +1,6 @@
 using Nez;
 using Nez.Tiled;
 using GalnoLio;
-using GalnoLio.Tweens;
 
 namespace QualeLia
 {

@@ -1,5 +1,4 @@
 using Nez;
-using GalnoLio.UI;
 using GalnoLio.Seq;
 using GalnoLio;
 using QualeLia;

@@ -1,7 +1,6 @@
 using Nez;
 using Nez.Textures;
 using GalnoLio;
-using GalnoLio.Scenes;
 
 namespace QualeLia
 {

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Nez;
 using Nez.Sprites;
 using Nez.Textures;
-using GalnoLio.Kit;
-using GalnoLio.Logger;
 
 namespace QualeLia{
     /// <summary>

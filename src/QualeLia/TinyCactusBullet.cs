@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Nez;
 using Nez.Textures;
 using GalnoLio;
 using GalnoLio.Effect;

@@ -3,7 +3,6 @@ using Nez;
 using Nez.Sprites;
 using Nez.Textures;
 using GalnoLio;
-using GalnoLio.Tweens;
 using GalnoLio.Utils;
 
 namespace QualeLia

@@ -11,6 +11,7 @@ using GalnoLio;
 using GalnoLio.Seq;
 using GalnoLio.Utils;
 using QualeLia.UI;
+using Action = System.Action;
 
 namespace QualeLia
 {

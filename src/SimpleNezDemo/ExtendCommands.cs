@@ -4,7 +4,6 @@ using Nez.AI.BehaviorTrees;
 using Nez.Console;
 using GalnoLio;
 using GalnoLio.Effect;
-using GalnoLio.UI;
 
 namespace SimpleNezDemo
 {

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Nez;
 using Nez.Sprites;
 using Nez.Textures;
-using GalnoLio.Exts;
 using GalnoLio.Tools;
 using QualeLia;
 
@@ -316,7 +315,7 @@ namespace GalnoLio.Utils
             return new Rectangle(x, y +offset, width, height);
         }
 
-        public static void UpdateOrigin(List<Sprite> sprites, Vector2 origin)
+        public static void UpdateOrigin(this List<Sprite> sprites, Vector2 origin)
         {
             foreach (var sprite in sprites)
             {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
-using GalnoLio.Exts;
 using Nez;
 using QualeLia;
 

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Nez;
 using Nez.UI;
 using GalnoLio;
+using GalnoLio.Utils;
 
 namespace QualeLia.UI
 {
