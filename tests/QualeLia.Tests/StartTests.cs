@@ -1,4 +1,3 @@
-using Nez;
 using Xunit;
 
 namespace QualeLia.Tests
@@ -10,7 +9,7 @@ namespace QualeLia.Tests
         {
             TestGame.Start();
 
-            Assert.True(TestGame.StepUntil(() => Core.Scene is SplashScene, 10));
+            Assert.IsType<SplashScene>(TestGame.FirstScene);
         }
     }
 }

@@ -22,10 +22,13 @@ namespace QualeLia.Tests
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "qualelia-tests-" + Guid.NewGuid().ToString("N"));
         static readonly MethodInfo DoUpdate = typeof(Game).GetMethod("DoUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
         static readonly MethodInfo DoDraw = typeof(Game).GetMethod("DoDraw", BindingFlags.Instance | BindingFlags.NonPublic);
-        static readonly List<Keys> HeldKeys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        static readonly List<Keys> HeldKeys = new List<Keys>();
         static readonly TimeSpan Frame = TimeSpan.FromTicks(166667);
         static TimeSpan total;
         static MyGame game;
+
+        /// <summary>The scene the game started on.</summary>
+        public static Scene FirstScene { get; private set; }
 
         public static MyGame Start()
         {
@@ -35,6 +38,8 @@ namespace QualeLia.Tests
             Environment.SetEnvironmentVariable("STEAM_STANDIN_DIR", Path.Combine(Folder, "steam"));
             game = new MyGame(1280, 720, false, GameConfig.Title);
             game.RunOneFrame();
+            FirstScene = Core.Scene;
+            typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, HeldKeys);
             return game;
         }
 
@@ -59,6 +64,28 @@ namespace QualeLia.Tests
                 Step();
             }
             return condition();
+        }
+
+        /// <summary>Makes scene the current scene, as a scene change does, and steps until it is.</summary>
+        public static T Enter<T>(Func<T> createScene) where T : Scene
+        {
+            Start();
+            var scene = createScene();
+            Core.Scene = scene;
+            StepUntil(() => Core.Scene == scene, 10);
+            return scene;
+        }
+
+        /// <summary>Enters the title hub with a save of this progress.</summary>
+        public static TitleScene EnterTitle(int maxCompleteWorld, int enterGameTimes = 1)
+        {
+            Start();
+            var save = DataCenter.Instance.SaveGameData;
+            save.MaxCompleteWorld = maxCompleteWorld;
+            save.EnterGameTimes = enterGameTimes;
+            var title = Enter(() => new TitleScene(ContentUtils.UrlFromLevel("title_scene.tmx")));
+            Step();
+            return title;
         }
 
         public static void Hold(params Keys[] keys)

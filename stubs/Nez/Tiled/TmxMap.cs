@@ -29,7 +29,7 @@ namespace Nez.Tiled
         public int Height;
         public int TileWidth;
         public int TileHeight;
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
+        public Dictionary<string, string> Properties;
 
         /// <summary>Tile layers and object groups, in the file's order.</summary>
         public readonly TmxList<ITmxLayer> Layers = new TmxList<ITmxLayer>();
@@ -89,7 +89,7 @@ namespace Nez.Tiled
     public class TmxTilesetTile
     {
         public int Id;
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
+        public Dictionary<string, string> Properties;
     }
 
     public class TmxLayer : ITmxLayer
@@ -100,7 +100,7 @@ namespace Nez.Tiled
         public int Height;
         public bool Visible = true;
         public float Opacity = 1f;
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
+        public Dictionary<string, string> Properties;
         /// <summary>Row by row, Width * Height entries; null where there is no tile.</summary>
         public TmxLayerTile[] Tiles;
 
@@ -161,7 +161,7 @@ namespace Nez.Tiled
     public class TmxObjectGroup : ITmxLayer
     {
         public string Name { get; set; }
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
+        public Dictionary<string, string> Properties;
         public readonly TmxList<TmxObject> Objects = new TmxList<TmxObject>();
     }
 
@@ -176,6 +176,6 @@ namespace Nez.Tiled
         public float Y;
         public float Width;
         public float Height;
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
+        public Dictionary<string, string> Properties;
     }
 }

@@ -147,13 +147,16 @@ namespace Nez.Tiled
             return group;
         }
 
-        /// <summary>The element's &lt;properties&gt; as name to value (a multi-line value is the element's text).</summary>
+        /// <summary>
+        /// The element's &lt;properties&gt; as name to value (a multi-line value is the element's
+        /// text), or null when it has none.
+        /// </summary>
         static Dictionary<string, string> ReadProperties(XElement element)
         {
-            var properties = new Dictionary<string, string>();
             var propertiesElement = element.Element("properties");
             if (propertiesElement == null)
-                return properties;
+                return null;
+            var properties = new Dictionary<string, string>();
             foreach (var property in propertiesElement.Elements("property"))
                 properties[(string)property.Attribute("name")] = (string)property.Attribute("value") ?? property.Value;
             return properties;
