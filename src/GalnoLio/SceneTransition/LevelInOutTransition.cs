@@ -13,6 +13,8 @@ namespace GalnoLio.SceneTransition
     {
         private ITransitionAsset outAsset;
         private ITransitionAsset inAsset;
+        // The asset drawn now: the out asset until the in asset has started.
+        private ITransitionAsset currentAsset;
 
         public event Action OnLevelInStartEvent;
         public event Action OnLevelInEndEvent;
@@ -22,9 +24,8 @@ namespace GalnoLio.SceneTransition
         {
             this.outAsset = outAsset;
             this.inAsset = inAsset;
+            currentAsset = outAsset;
         }
-
-        private ITransitionAsset CurrentAsset => IsNewSceneLoaded ? inAsset : outAsset;
 
         public override IEnumerator OnBeginTransition()
         {
@@ -40,6 +41,7 @@ namespace GalnoLio.SceneTransition
             inAsset.sceneTransition = this;
             inAsset.Init();
             inAsset.Start();
+            currentAsset = inAsset;
             OnLevelInStartEvent?.Invoke();
             yield return Core.StartCoroutine(inAsset.Tick(true));
             inAsset.End();
@@ -57,12 +59,12 @@ namespace GalnoLio.SceneTransition
 
         public override void PreRender(Batcher batcher)
         {
-            CurrentAsset.PreRender(batcher);
+            currentAsset.PreRender(batcher);
         }
 
         public override void Render(Batcher batcher)
         {
-            CurrentAsset.Render(batcher);
+            currentAsset.Render(batcher);
         }
     }
 }

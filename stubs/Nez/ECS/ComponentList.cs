@@ -128,12 +128,17 @@ namespace Nez
         internal void OnEntityTransformChanged()
         {
             foreach (var component in _components)
-            {
-                if (component is RenderableComponent renderable)
-                    renderable.MarkBoundsDirty();
-                if (component is Collider collider)
-                    collider.OnEntityMoved();
-            }
+                OnEntityTransformChanged(component);
+            foreach (var component in _toAdd)
+                OnEntityTransformChanged(component);
+        }
+
+        static void OnEntityTransformChanged(Component component)
+        {
+            if (component is RenderableComponent renderable)
+                renderable.MarkBoundsDirty();
+            if (component is Collider collider)
+                collider.OnEntityMoved();
         }
 
         public T GetComponent<T>() where T : class

@@ -37,7 +37,7 @@ namespace Nez
         public Vector2 Scale
         {
             get => _scale;
-            set => _scale = value;
+            set => SetScale(value);
         }
 
         public Transform SetPosition(Vector2 position)
@@ -52,6 +52,7 @@ namespace Nez
         public Transform SetScale(Vector2 scale)
         {
             _scale = scale;
+            Entity.OnTransformChanged();
             return this;
         }
 

@@ -22,6 +22,8 @@ namespace Nez
         public bool IsTrigger;
         public bool ShouldColliderScaleAndRotateWithTransform = true;
         protected Vector2 _localOffset;
+        RectangleF _bounds;
+        protected bool _isBoundsDirty = true;
 
         public bool IsColliderRegistered { get; internal set; }
 
@@ -34,11 +36,28 @@ namespace Nez
         public Collider SetLocalOffset(Vector2 offset)
         {
             _localOffset = offset;
+            _isBoundsDirty = true;
             return this;
         }
 
-        /// <summary>Where the collider is in the world.</summary>
-        public abstract RectangleF Bounds { get; }
+        /// <summary>
+        /// Where the collider is in the world, worked out again after its entity moves; a collider
+        /// whose entity is gone keeps its last bounds.
+        /// </summary>
+        public RectangleF Bounds
+        {
+            get
+            {
+                if (_isBoundsDirty && Entity != null)
+                {
+                    _bounds = CalculateBounds();
+                    _isBoundsDirty = false;
+                }
+                return _bounds;
+            }
+        }
+
+        protected abstract RectangleF CalculateBounds();
 
         public override void OnAddedToEntity()
         {
@@ -56,9 +75,7 @@ namespace Nez
 
         public override void OnDisabled() => Physics.RemoveCollider(this);
 
-        internal void OnEntityMoved()
-        {
-        }
+        internal void OnEntityMoved() => _isBoundsDirty = true;
 
         public bool Overlaps(Collider other) => Bounds.Intersects(other.Bounds);
 
@@ -121,19 +138,20 @@ namespace Nez
         public float Width
         {
             get => _width;
-            set => _width = value;
+            set => SetSize(value, _height);
         }
 
         public float Height
         {
             get => _height;
-            set => _height = value;
+            set => SetSize(_width, value);
         }
 
         public BoxCollider SetSize(float width, float height)
         {
             _width = width;
             _height = height;
+            _isBoundsDirty = true;
             return this;
         }
 
@@ -141,16 +159,13 @@ namespace Nez
 
         public BoxCollider SetHeight(float height) => SetSize(_width, height);
 
-        public override RectangleF Bounds
+        protected override RectangleF CalculateBounds()
         {
-            get
-            {
-                var scale = ShouldColliderScaleAndRotateWithTransform ? Entity.Transform.Scale : Vector2.One;
-                var width = _width * Math.Abs(scale.X);
-                var height = _height * Math.Abs(scale.Y);
-                var center = Entity.Transform.Position + _localOffset * scale;
-                return new RectangleF(center.X - width / 2, center.Y - height / 2, width, height);
-            }
+            var scale = ShouldColliderScaleAndRotateWithTransform ? Entity.Transform.Scale : Vector2.One;
+            var width = _width * Math.Abs(scale.X);
+            var height = _height * Math.Abs(scale.Y);
+            var center = Entity.Transform.Position + _localOffset * scale;
+            return new RectangleF(center.X - width / 2, center.Y - height / 2, width, height);
         }
     }
 }
