@@ -88,6 +88,19 @@ namespace QualeLia.Tests
             return title;
         }
 
+        /// <summary>
+        /// Enters a level map as the title's door does (fade out, circle in) and steps on through
+        /// the two seconds the circle takes to open and the player's entrance.
+        /// </summary>
+        public static LevelScene EnterLevel(string mapPath)
+        {
+            Start();
+            GalnoLio.BaseGameScene.EnterSceneFadeOutCircleIn(new LevelScene(mapPath));
+            StepUntil(() => Core.Scene is LevelScene level && level.MapPath == mapPath, 600);
+            Step(120);
+            return (LevelScene)Core.Scene;
+        }
+
         public static void Hold(params Keys[] keys)
         {
             HeldKeys.Clear();
