@@ -36,7 +36,10 @@ namespace QualeLia.Tests
                 return game;
             Environment.SetEnvironmentVariable("NEZ_STORAGE_ROOT", Path.Combine(Folder, "storage"));
             Environment.SetEnvironmentVariable("STEAM_STANDIN_DIR", Path.Combine(Folder, "steam"));
+            // set up as GameEntry.Start does before it runs the game
             game = new MyGame(1280, 720, false, GameConfig.Title);
+            Core.ExitOnEscapeKeypress = false;
+            Nez.Console.DebugConsole.ConsoleKey = GameConfig.IsRelease ? Keys.None : Keys.Escape;
             game.RunOneFrame();
             FirstScene = Core.Scene;
             typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, HeldKeys);
@@ -66,10 +69,18 @@ namespace QualeLia.Tests
             return condition();
         }
 
+        /// <summary>Steps until no scene transition is running, so the next scene change is not refused.</summary>
+        public static void FinishTransition()
+        {
+            var transition = typeof(Core).GetField("_sceneTransition", BindingFlags.Instance | BindingFlags.NonPublic);
+            StepUntil(() => transition.GetValue(game) == null, 600);
+        }
+
         /// <summary>Makes scene the current scene, as a scene change does, and steps until it is.</summary>
         public static T Enter<T>(Func<T> createScene) where T : Scene
         {
             Start();
+            FinishTransition();
             var scene = createScene();
             Core.Scene = scene;
             StepUntil(() => Core.Scene == scene, 10);
@@ -95,6 +106,7 @@ namespace QualeLia.Tests
         public static LevelScene EnterLevel(string mapPath)
         {
             Start();
+            FinishTransition();
             GalnoLio.BaseGameScene.EnterSceneFadeOutCircleIn(new LevelScene(mapPath));
             StepUntil(() => Core.Scene is LevelScene level && level.MapPath == mapPath, 600);
             Step(120);

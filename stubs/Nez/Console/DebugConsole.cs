@@ -121,11 +121,20 @@ namespace Nez.Console
                     types = e.Types.Where(t => t != null).ToArray();
                 }
                 foreach (var type in types)
-                foreach (var method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    var attribute = method.GetCustomAttribute<CommandAttribute>();
-                    if (attribute != null)
-                        commands[attribute.Name.ToLowerInvariant()] = method;
+                    try
+                    {
+                        foreach (var method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                        {
+                            var attribute = method.GetCustomAttribute<CommandAttribute>();
+                            if (attribute != null)
+                                commands[attribute.Name.ToLowerInvariant()] = method;
+                        }
+                    }
+                    catch (TypeLoadException)
+                    {
+                        // a type whose members cannot be loaded holds no commands we can run
+                    }
                 }
             }
             return commands;

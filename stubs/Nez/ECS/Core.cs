@@ -188,8 +188,7 @@ namespace Nez
                     if (_globalManagers[i].Enabled)
                         _globalManagers[i].Update();
 
-                if (!Console.DebugConsole.Instance.IsOpen)
-                    _scene.Update();
+                _scene.Update();
 
                 if (_nextScene != null)
                 {
