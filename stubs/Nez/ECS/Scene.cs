@@ -72,6 +72,8 @@ namespace Nez
             AddRenderer(new DefaultRenderer(0, claimed.ToArray()));
             Physics.Reset();
             UpdateResolution();
+            // a camera the scene does not move shows the world from (0, 0) at the view's top-left
+            Camera.Position = Camera.Origin;
             _didBegin = true;
             OnStart();
         }
