@@ -440,8 +440,8 @@ namespace QualeLia
             if (IsFirstEnter)
             {
                 // On first launch, A or B fades in the title, waits 2 seconds, then starts the
-                // opening story. isEnteredSelectLevel keeps the sequence from being queued more
-                // than once.
+                // opening story. isEnteredSelectLevel keeps the sequence from being queued, and
+                // the entry from being saved, more than once.
                 if (control.IsBtnAPressed() || control.IsBtnBPressed())
                 {
                     needShowTip = false;
@@ -452,8 +452,8 @@ namespace QualeLia
                         sequence.Add(new WaitAction(2));
                         sequence.Add(new CallbackAction(EnterOpeningStoryScene));
                         sequence.Play();
+                        SaveData();
                     }
-                    SaveData();
                     isEnteredSelectLevel = true;
                 }
             }
