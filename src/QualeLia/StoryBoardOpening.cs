@@ -139,9 +139,8 @@ namespace QualeLia
             {
                 goblinAnimator.Play("Run");
             };
-            // This adds a second end handler to moveSeqPlayer1, not to moveSeqGoblin2, so the fish
-            // is removed when the player stops at 7 s.
-            moveSeqPlayer1.OnEndEvent += () =>
+            // The goblin takes the fish when it reaches it at 8 s.
+            moveSeqGoblin2.OnEndEvent += () =>
             {
                 playerAnimator.Play("Idle");
                 Core.Scene.FindEntity("Fish")?.Destroy();
