@@ -35,8 +35,8 @@ namespace GalnoLio
 
         #region 窗口大小相关
         /// <summary>
-        /// Set for one frame while Alt+Enter is handled, so the pause check in the same frame
-        /// ignores that Enter press.
+        /// Set while Alt+Enter is handled and kept while that Enter still reads as a pause press
+        /// (button presses stay buffered for a moment), so the pause check ignores it.
         /// </summary>
         public bool IsToggleFullScreening { get; set; } = false;
 
@@ -320,7 +320,8 @@ namespace GalnoLio
       #region Display Input
         protected void CheckScaleInput()
         {
-            IsToggleFullScreening = false;
+            var control = Core.GetGlobalManager<ControllerService>().Peek();
+            IsToggleFullScreening = IsToggleFullScreening && control != null && control.IsBtnPausePressed();
             // 切换全屏和小框
             if (!ExtraUtils.IsExtraWideMonitor)
             {

@@ -54,7 +54,7 @@ namespace GalnoLio
         {
             CheckScaleInput();
 
-            // Pause is skipped in the frame Alt+Enter toggles fullscreen, because both use Enter.
+            // Pause is skipped while the Enter of Alt+Enter still reads as a pause press.
             if (CouldPause && !IsToggleFullScreening)
             {
 
