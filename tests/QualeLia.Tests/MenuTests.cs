@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using GalnoLio;
 using GalnoLio.Steam;
-using GalnoLio.Utils;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -40,10 +39,8 @@ namespace QualeLia.Tests
             return File.GetLastWriteTimeUtc(SteamStore) != old;
         }
 
-        [Theory]
-        [InlineData(1)]
-        [InlineData(2)]
-        public void PauseThenRestartReloadsTheLevelAndTheMapItemGoesBackToTheTitle(int downs)
+        [Fact]
+        public void PauseThenRestartReloadsTheLevelAndTheMapItemGoesBackToTheTitle()
         {
             var level = TestGame.EnterLevel(Map);
             var controls = Controllers.ControlCount;
@@ -55,16 +52,18 @@ namespace QualeLia.Tests
             Assert.Equal(controls, Controllers.ControlCount);
 
             Tap(Keys.Enter);
-            for (var i = 0; i < downs; i++)
-                Tap(Keys.S);
+            Tap(Keys.S);
             Tap(Keys.K);
-
             Assert.Equal(1f, Time.TimeScale);
-            if (downs == 1)
-                Assert.True(TestGame.StepUntil(() => Core.Scene is LevelScene next && next != level && next.MapPath == Map, 600));
-            else
-                Assert.True(TestGame.StepUntil(() => Core.Scene is TitleScene, 600));
+            Assert.True(TestGame.StepUntil(() => Core.Scene is LevelScene next && next != level && next.MapPath == Map, 600));
+
             TestGame.Step(120);
+            Tap(Keys.Enter);
+            Tap(Keys.S);
+            Tap(Keys.S);
+            Tap(Keys.K);
+            Assert.True(TestGame.StepUntil(() => Core.Scene is TitleScene, 600));
+            TestGame.Step(60);
         }
 
         [Fact]
