@@ -21,6 +21,7 @@ namespace QualeLia
 
         protected override void OnAdd()
         {
+            CreateBoss();
         }
 
         protected override void OnBigCoinHited()
