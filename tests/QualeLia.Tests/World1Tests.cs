@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using GalnoLio;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Nez;
 using Nez.Sprites;
 using Nez.Tiled;
@@ -235,6 +236,7 @@ namespace QualeLia.Tests
             var boss = MeetTheGhost();
             Assert.Equal(240, boss.Entity.Position.X, 0);  // at BossSpawner
             Assert.Equal(9, boss.HP);
+            Assert.True(TestGame.StepUntil(() => MediaPlayer.Queue.ActiveSong?.Name == "Audio/Bgm/boss01.ogg", 120));
             Blows(boss, 3);                               // stage 2: four slimes; the hidden spawner shows
             Assert.True(TestGame.StepUntil(() => Count<Slime>() == 4, 600));
             TestGame.Step();
@@ -276,6 +278,7 @@ namespace QualeLia.Tests
             if (File.Exists(Path.Combine(AppContext.BaseDirectory, "Content/Level/story02.tmx")))
             {
                 Assert.True(TestGame.StepUntil(() => Core.Scene is StoryScene s && s.StoryBoard is StoryBoardWorld02, 300));
+                TestGame.Step(60);                        // the way in
                 return;
             }
             // World 2's story map is not in this checkout: the transition the door started is
