@@ -45,7 +45,7 @@ namespace QualeLia
         protected override void InitEyeSight()
         {
             eyeSight.Origin = Physics.Collider.Bounds.Center + new Vector2(0, -24);
-            eyeSight.OriginWidth = 196;
+            eyeSight.Width = 196;
             eyeSight.Height = 48;
         }
 
