@@ -112,11 +112,11 @@ namespace QualeLia.Tests
             TestGame.Hold(Keys.Right);
             Assert.True(TestGame.StepUntil(() => Core.Scene is LevelScene l && l.MapPath.EndsWith("04_06.tmx"), 900));
             TestGame.Hold();
-            Assert.Equal(1 << 4, DataCenter.Instance.SaveGameData.World04Status);
+            Assert.Equal(1 << 4, DataCenter.Instance.SaveGameData.World04Status); // level 5's bit
         }
 
         [Fact]
-        public void TheBigGoblinWakesOnTheTriggerDiesAfterTwentyFiveBlowsAndItsDoorEndsTheGame()
+        public void TheBigGoblinWakesOnTheTriggerDiesAfterTwentyFiveBlowsAndItsDoorLeadsToTheEnding()
         {
             Enter("04_boss.tmx", invincible: true);
             Assert.NotNull(Find<BossStageBigGoblinCtr>());
