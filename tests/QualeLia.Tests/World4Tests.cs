@@ -72,6 +72,8 @@ namespace QualeLia.Tests
         {
             TestGame.StepUntil(() =>
             {
+                if (Cat == null)
+                    return true; // gone through a door
                 var dx = x - Cat.Entity.Position.X;
                 TestGame.Hold(dx > 0 ? Keys.Right : Keys.Left);
                 return Math.Abs(dx) < 3;
