@@ -6,6 +6,7 @@ using GalnoLio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Nez;
 using Nez.Sprites;
 using Nez.Tiled;
@@ -53,7 +54,7 @@ namespace QualeLia.Tests
             TestGame.Step();
         }
 
-        /// <summary>Enters 02_boss and walks into trigger 1: block area 1 drops the cat into the arena and the boss appears.</summary>
+        /// <summary>Enters 02_boss and walks into trigger 1: block area 1 drops the cat into the arena, the boss appears to its song.</summary>
         static BossBigCactus EnterTheBossArena()
         {
             TestGame.EnterLevel("Content/Level/02_boss.tmx");
@@ -62,6 +63,7 @@ namespace QualeLia.Tests
             Assert.True(TestGame.StepUntil(() => !Solid(11, 8), 300));
             TestGame.Hold();
             Assert.True(TestGame.StepUntil(() => Anim(boss) == "Fire", 300)); // it attacks on appearing
+            Assert.Contains("boss02", MediaPlayer.Queue.ActiveSong.Name);
             Cat.StartInvince(60);
             return boss;
         }
