@@ -240,13 +240,21 @@ namespace QualeLia.Tests
         }
 
         [Fact]
-        public void ArrowsFlyTheSpawnersWayAndASlashedArrowIsCountedInTheSave()
+        public void ArrowsComeEverySpawnDuringTheSpawnersWayAndASlashedArrowIsCountedInTheSave()
         {
             TestGame.EnterLevel("Content/Level/02_02.tmx");
             var spawner = All<ArrowSpawner>().Single(s => !s.IsHide);
             Place(188);
-            Assert.True(TestGame.StepUntil(() => All<Arrow>().Any(a => a.Entity.Position.Y < 100), 200));
-            var arrow = All<Arrow>().First(a => a.Entity.Position.Y < 100);
+            var arrows = All<Arrow>().ToList(); // only arrows born from here on count
+            var born = new List<int>();
+            for (var i = 0; i < 300 && born.Count < 2; i++, TestGame.Step())
+                foreach (var fresh in All<Arrow>().Except(arrows).ToList())
+                {
+                    arrows.Add(fresh);
+                    born.Add(i);
+                }
+            Assert.InRange(born[1] - born[0], 118, 122); // SpawnDuring 2 s
+            var arrow = arrows.Last();
             Assert.True(TestGame.StepUntil(() => arrow.Entity.Position.Y > 116, 120));
             Assert.Equal(spawner.Entity.Position.X, arrow.Entity.Position.X); // straight down, as Dir says
             var slashed = DataCenter.Instance.SaveGameData.ArrowsSlashed;
