@@ -210,5 +210,87 @@ namespace QualeLia.Tests
             Assert.True(TestGame.StepUntil(() => hidden.All(c => c.Entity.GetComponent<Collider>()?.Enabled != false && !(c is Spawner { IsHide: true })), 120));
             Assert.Equal(opensBlockAreaOne, pillar && !Solid(104, 12));
         }
+    
+
+        [Fact]
+        public void BeesDropBeforeTheCatAndDashAlongTheirFacingATinyBeeDiesOnTheWallABombBeeSwattedLeavesABomb()
+        {
+            Level("03_01.tmx");
+            var bee = One<TinyBee>();
+            ((CatHeroPlayer)GameScene.Player).StartInvince(10);
+            Hero.Position = new Vector2(190, 144);
+            Assert.True(TestGame.StepUntil(() => bee.Animator.CurrentAnimationName == "Falling", 60));
+            Assert.True(TestGame.StepUntil(() => bee.Animator.CurrentAnimationName == "Attack", 300));
+            Assert.Equal(152, bee.Transform.Position.Y);
+            var x = bee.Transform.Position.X;
+            TestGame.Step(5);
+            Assert.True(bee.Transform.Position.X < x);
+            Assert.True(TestGame.StepUntil(() => bee.Entity == null, 300));
+
+            Level("03_02.tmx");
+            var bombBee = One<BombBee>();
+            WalkTo(181);
+            Assert.True(TestGame.StepUntil(() => bombBee.Animator.CurrentAnimationName == "Attack", 300));
+            Attack(Keys.Right);
+            Assert.True(TestGame.StepUntil(() => bombBee.Entity == null, 60));
+            Assert.NotNull(One<NormalBomb>());
+        }
+
+        [Fact]
+        public void TheBarrelTurnsInEighthsFromItsDegreeHoldsTheCatAndFiresItThroughBreakableTiles()
+        {
+            Level("03_03.tmx");
+            EnterRoomPast(320);
+            EnterRoomPast(640);
+            var barrel = One<RotateBarrel>();
+            var angles = new System.Collections.Generic.HashSet<float>();
+            TestGame.StepUntil(() => !angles.Add(barrel.Angle) && angles.Count == 8, 200);
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => 90f + 45 * i), angles.OrderBy(a => a));
+
+            WalkTo(708);
+            TestGame.Press(Keys.K);
+            TestGame.Step(20);
+            var held = Hero.Position;
+            TestGame.Step(20);
+            Assert.Equal(held, Hero.Position);
+            Assert.False(Hero.GetComponent<Nez.Sprites.SpriteAnimator>().Enabled);
+            Assert.True(TestGame.StepUntil(() => barrel.Angle == 90, 200));
+            TestGame.Press(Keys.K);
+            Assert.True(TestGame.StepUntil(() => Hero.Position.X > 750 && Hero.Position.Y == 144, 120));
+            Assert.False(Solid(91, 16) || Solid(92, 16));
+            Assert.True(Solid(91, 10) && Solid(92, 19));
+        }
+
+        [Fact]
+        public void ABreakingPlatformGivesWayUnderTheCatAndComesBackThreeSecondsAfter()
+        {
+            Level("03_02.tmx");
+            EnterRoomPast(320);
+            var platform = Core.Scene.FindComponentsOfType<JumpThru>().Single(j => j.Entity.Position == new Vector2(408, 132));
+            Hero.Position = new Vector2(408, 112);
+            TestGame.Step(10);
+            Assert.Equal(112, Hero.Position.Y);
+            Assert.True(TestGame.StepUntil(() => !platform.Enabled, 120));
+            Assert.True(TestGame.StepUntil(() => Hero.Position.Y == 144, 60));
+            var frames = 0;
+            Assert.True(TestGame.StepUntil(() => platform.Enabled || ++frames > 300, 400) && frames > 60);
+        }
+
+        [Fact]
+        public void TheBigBeeCyclesAttackTwoTinyBeesAndABombRun()
+        {
+            Level("03_boss.tmx");
+            var bee = One<BossBigBee>();
+            ((CatHeroPlayer)GameScene.Player).StartInvince(60);
+            WalkTo(100);
+            WalkTo(40);
+            Assert.True(TestGame.StepUntil(() => bee.Animator.CurrentAnimationName == "Attack" && Core.Scene.FindEntity("AttackBox") != null, 600));
+            var called = new System.Collections.Generic.HashSet<TinyBee>();
+            Assert.True(TestGame.StepUntil(() => { called.UnionWith(Core.Scene.FindComponentsOfType<TinyBee>()); return called.Count == 2; }, 900));
+            Assert.True(TestGame.StepUntil(() => One<NormalBomb>() != null && bee.Transform.Position.Y <= 48, 900));
+            Assert.True(TestGame.StepUntil(() => bee.Animator.CurrentAnimationName == "AttackPre", 1500));
+            Assert.Equal(2, called.Count);
+            Assert.Equal(12, bee.HP);
+        }
     }
 }
