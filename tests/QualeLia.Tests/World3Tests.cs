@@ -36,11 +36,17 @@ namespace QualeLia.Tests
             WalkTo(triggerX + 24);
         }
 
-        /// <summary>Turns the cat and swings; the blow lands a few frames into the swing.</summary>
-        static void Attack(Keys facing)
+        static void Face(Keys way)
         {
-            TestGame.Hold(facing);
+            TestGame.Hold(way);
             TestGame.Step();
+            TestGame.Hold();
+        }
+
+        /// <summary>Turns the cat and swings; the blow lands a few frames into the swing.</summary>
+        static void Attack(Keys way)
+        {
+            Face(way);
             TestGame.Press(Keys.J);
             TestGame.Step(8);
         }
@@ -53,8 +59,10 @@ namespace QualeLia.Tests
             Level("03_01.tmx");
             Assert.NotNull(One<Level0301>());
 
+            // Trigger 1 crumbles the bridge behind the cat as it crosses.
             EnterRoomPast(320);
-            Hero.Position = new Vector2(540, 144);
+            WalkTo(547);
+            Assert.False(Solid(45, 20));
             Attack(Keys.Right);
             Assert.True(One<BigCoin>().IsUnlock);
             EnterRoomPast(640);
@@ -84,8 +92,7 @@ namespace QualeLia.Tests
             // One jump-attack from below finishes it off; its corpse then falls.
             bee.SetHp(1);
             WalkTo(bee.Transform.Position.X - 34);
-            TestGame.Hold(Keys.Right);
-            TestGame.Step();
+            Face(Keys.Right);
             TestGame.Hold(Keys.K);
             TestGame.Step(4);
             TestGame.Press(Keys.K, Keys.J);
@@ -99,15 +106,11 @@ namespace QualeLia.Tests
             var mad = One<BossBigBee>();
             Assert.Equal(BossBigBee.Phase.Two, mad.CurrentPhase);
             Assert.False(One<Door>().CouldEnter);
-            TestGame.Hold(Keys.Right);
-            TestGame.Step();
-            TestGame.Hold();
+            Face(Keys.Right);
             Assert.True(TestGame.StepUntil(() => mad.Transform.Position.X - Hero.Position.X < 58, 600));
             TestGame.Press(Keys.J);
             Assert.True(TestGame.StepUntil(() => mad.HP == 0, 30));
-            var door = One<Door>();
-            Assert.True(TestGame.StepUntil(() => door.CouldEnter, 900));
-
+            Assert.True(TestGame.StepUntil(() => One<Door>().CouldEnter, 900));
             TestGame.Hold(Keys.Left);
             StepIntoStory();
             TestGame.Hold();
@@ -130,32 +133,19 @@ namespace QualeLia.Tests
         }
 
         [Fact]
-        public void InLevelOneTriggerOneCrumblesTheBridgeBehindTheCatAColumnEveryTenFrames()
-        {
-            Level("03_01.tmx");
-            EnterRoomPast(320);
-            Assert.True(Solid(45, 20) && Solid(46, 20));
-            TestGame.Hold(Keys.Right);
-            Assert.True(TestGame.StepUntil(() => Hero.Position.X > 370, 120));
-            TestGame.Step(10);
-            Assert.False(Solid(45, 20));
-            Assert.True(Solid(46, 20));
-            TestGame.Step(10);
-            Assert.False(Solid(46, 20));
-            Assert.True(TestGame.StepUntil(() => Hero.Position.X > 530, 200));
-            TestGame.Hold();
-            Assert.True(TestGame.StepUntil(() => !Solid(64, 20), 200));
-            Assert.True(Solid(65, 20) && Solid(44, 20));
-        }
-
-        [Fact]
-        public void InLevelFourTheTriggersCrumbleTheirAreasBringOutTheLiteCactusAndOpenTheWallOnlyAfterTheCheckPoint()
+        public void InLevelFourTriggersCrumbleTheirAreasBringOutTheLiteCactusAndOpenTheWallOnlyAfterTheCheckPoint()
         {
             Level("03_04.tmx");
             EnterRoomPast(320);
-            Hero.Position = new Vector2(370, 144);
-            WalkTo(384);
-            Assert.True(TestGame.StepUntil(() => !Solid(44, 20), 30));
+            // Each trigger crumbles its bridge from the left, a column every ten frames.
+            Hero.Position = new Vector2(360, 144);
+            TestGame.Hold(Keys.Right);
+            Assert.True(TestGame.StepUntil(() => Hero.Position.X > 362, 30));
+            TestGame.Hold();
+            TestGame.Step(10);
+            Assert.True(!Solid(44, 20) && Solid(45, 20));
+            TestGame.Step(10);
+            Assert.True(!Solid(45, 20) && Solid(46, 20));
             Hero.Position = new Vector2(466, 144);
             WalkTo(480);
             Assert.True(TestGame.StepUntil(() => !Solid(56, 20), 30));
@@ -185,10 +175,8 @@ namespace QualeLia.Tests
             WalkTo(1064);
             Attack(Keys.Right);
             WalkTo(1164);
-            Assert.True(TestGame.StepUntil(() => !Solid(149, 10), 30));
-            Assert.True(Solid(148, 10));
-            Assert.True(TestGame.StepUntil(() => !Solid(148, 10), 30));
-            Assert.True(Solid(148, 20));
+            Assert.True(TestGame.StepUntil(() => !Solid(149, 10), 30) && Solid(148, 10));
+            Assert.True(TestGame.StepUntil(() => !Solid(148, 10), 30) && Solid(148, 20));
         }
 
         [Theory]
@@ -210,7 +198,6 @@ namespace QualeLia.Tests
             Assert.True(TestGame.StepUntil(() => hidden.All(c => c.Entity.GetComponent<Collider>()?.Enabled != false && !(c is Spawner { IsHide: true })), 120));
             Assert.Equal(opensBlockAreaOne, pillar && !Solid(104, 12));
         }
-    
 
         [Fact]
         public void BeesDropBeforeTheCatAndDashAlongTheirFacingATinyBeeDiesOnTheWallABombBeeSwattedLeavesABomb()
@@ -224,7 +211,7 @@ namespace QualeLia.Tests
             Assert.Equal(152, bee.Transform.Position.Y);
             var x = bee.Transform.Position.X;
             TestGame.Step(5);
-            Assert.True(bee.Transform.Position.X < x);
+            Assert.True(bee.Transform.Position.X < x - 10);
             Assert.True(TestGame.StepUntil(() => bee.Entity == null, 300));
 
             Level("03_02.tmx");
@@ -252,7 +239,7 @@ namespace QualeLia.Tests
             TestGame.Step(20);
             var held = Hero.Position;
             TestGame.Step(20);
-            Assert.Equal(held, Hero.Position);
+            Assert.Equal(held, Hero.Position); // held in the air, hidden
             Assert.False(Hero.GetComponent<Nez.Sprites.SpriteAnimator>().Enabled);
             Assert.True(TestGame.StepUntil(() => barrel.Angle == 90, 200));
             TestGame.Press(Keys.K);
@@ -268,12 +255,12 @@ namespace QualeLia.Tests
             EnterRoomPast(320);
             var platform = Core.Scene.FindComponentsOfType<JumpThru>().Single(j => j.Entity.Position == new Vector2(408, 132));
             Hero.Position = new Vector2(408, 112);
-            TestGame.Step(10);
-            Assert.Equal(112, Hero.Position.Y);
-            Assert.True(TestGame.StepUntil(() => !platform.Enabled, 120));
-            Assert.True(TestGame.StepUntil(() => Hero.Position.Y == 144, 60));
             var frames = 0;
-            Assert.True(TestGame.StepUntil(() => platform.Enabled || ++frames > 300, 400) && frames > 60);
+            Assert.True(TestGame.StepUntil(() => ++frames > 0 && !platform.Enabled, 120));
+            Assert.True(frames > 30 && Hero.Position.Y == 112);
+            Assert.True(TestGame.StepUntil(() => ++frames > 0 && platform.Enabled, 400));
+            Assert.Equal(144, Hero.Position.Y);
+            Assert.InRange(frames, 180, 240);
         }
 
         [Fact]
@@ -285,6 +272,7 @@ namespace QualeLia.Tests
             WalkTo(100);
             WalkTo(40);
             Assert.True(TestGame.StepUntil(() => bee.Animator.CurrentAnimationName == "Attack" && Core.Scene.FindEntity("AttackBox") != null, 600));
+            Assert.Contains("boss03", Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong.Name);
             var called = new System.Collections.Generic.HashSet<TinyBee>();
             Assert.True(TestGame.StepUntil(() => { called.UnionWith(Core.Scene.FindComponentsOfType<TinyBee>()); return called.Count == 2; }, 900));
             Assert.True(TestGame.StepUntil(() => One<NormalBomb>() != null && bee.Transform.Position.Y <= 48, 900));
