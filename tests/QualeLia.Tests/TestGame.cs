@@ -113,6 +113,51 @@ namespace QualeLia.Tests
             return (LevelScene)Core.Scene;
         }
 
+        /// <summary>Walks the cat with the arrow keys to about x (or until it goes through a door); false if it never gets there.</summary>
+        public static bool WalkTo(float x)
+        {
+            var reached = StepUntil(() =>
+            {
+                if (GalnoLio.GameScene.Player == null)
+                    return true;
+                var dx = x - GalnoLio.GameScene.Player.Entity.Position.X;
+                Hold(dx > 0 ? Keys.Right : Keys.Left);
+                return Math.Abs(dx) < 3;
+            }, 900);
+            Hold();
+            Step();
+            return reached;
+        }
+
+        /// <summary>A blow as the cat's sword deals it: an attack box of the player's on the target.</summary>
+        public static void Strike(Entity target)
+        {
+            var box = Core.Scene.CreateEntity("attackBox", target.GetComponent<Collider>().Bounds.Center);
+            var collider = box.AddComponent(new BoxCollider(8, 8));
+            collider.IsTrigger = true;
+            Flags.SetFlagExclusive(ref collider.PhysicsLayer, LayerMaskUtils.GetLayerMask(GalnoLio.LayerMask.HeroAtkBox));
+            Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(GalnoLio.LayerMask.AtkTrigger));
+            box.AddComponent(new GalnoLio.AttackBox(GalnoLio.GameScene.Player.Entity, 1) { During = 0.1f });
+            Step(8);
+        }
+
+        /// <summary>Strikes the target each time it can be hit, until done; false if it never is.</summary>
+        public static bool StrikeUntil(Func<Entity> target, Func<bool> done, int maxBlows = 40)
+        {
+            for (var i = 0; i < maxBlows && !done(); i++)
+            {
+                if (target() is Entity t && t.GetComponent<Collider>().Enabled)
+                {
+                    Strike(t);
+                    if (!done())
+                        Step(32); // past the enemies' 0.6 s hit cooldown
+                }
+                else
+                    Step(10);
+            }
+            return done();
+        }
+
         public static void Hold(params Keys[] keys)
         {
             HeldKeys.Clear();

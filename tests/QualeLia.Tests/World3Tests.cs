@@ -20,14 +20,7 @@ namespace QualeLia.Tests
         static bool Solid(int x, int y) => ((LevelScene)Core.Scene).Level.Map.GetLayer<TmxLayer>("Collision").GetTile(x, y) != null;
         static MechanicalTrigger Trigger(int id) => GalnoLio.Trigger.FindAll<MechanicalTrigger>(id);
 
-        /// <summary>Walks the cat with the arrow keys to about x; it then faces the way it went.</summary>
-        static void WalkTo(float x)
-        {
-            TestGame.Hold(x > Hero.Position.X ? Keys.Right : Keys.Left);
-            Assert.True(TestGame.StepUntil(() => Math.Abs(Hero.Position.X - x) <= 1.5f, 900));
-            TestGame.Hold();
-            TestGame.Step();
-        }
+        static void WalkTo(float x) => Assert.True(TestGame.WalkTo(x));
 
         /// <summary>Puts the cat just before a room trigger and walks it through into the next room.</summary>
         static void EnterRoomPast(float triggerX, float y = 144)

@@ -28,58 +28,12 @@ namespace QualeLia.Tests
             GameConfig.IsInvincible = invincible;
             try
             {
-                var path = "Content/Level/" + map;
-                // A transition still running (a level just left) turns a new one away: try again after it.
-                for (var i = 0; i < 3 && !(TestGame.EnterLevel(path) is LevelScene l && l.MapPath == path); i++)
-                    TestGame.Step(120);
-                return (LevelScene)Core.Scene;
+                return TestGame.EnterLevel("Content/Level/" + map);
             }
             finally
             {
                 GameConfig.IsInvincible = false;
             }
-        }
-
-        /// <summary>A blow as the cat's sword deals it: an attack box of the player's on the target.</summary>
-        static void Strike(Entity target)
-        {
-            var box = Core.Scene.CreateEntity("attackBox", target.GetComponent<Collider>().Bounds.Center);
-            var collider = box.AddComponent(new BoxCollider(8, 8));
-            collider.IsTrigger = true;
-            Flags.SetFlagExclusive(ref collider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.HeroAtkBox));
-            Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.AtkTrigger));
-            box.AddComponent(new AttackBox(Cat.Entity, 1) { During = 0.1f });
-            TestGame.Step(8);
-        }
-
-        static void StrikeUntil(Func<Entity> target, Func<bool> done, int maxBlows = 40)
-        {
-            for (var i = 0; i < maxBlows && !done(); i++)
-            {
-                if (target() is Entity t && t.GetComponent<Collider>().Enabled)
-                {
-                    Strike(t);
-                    if (!done())
-                        TestGame.Step(32); // past the enemies' 0.6 s hit cooldown
-                }
-                else
-                    TestGame.Step(10);
-            }
-            Assert.True(done());
-        }
-
-        static void WalkTo(float x)
-        {
-            TestGame.StepUntil(() =>
-            {
-                if (Cat == null)
-                    return true; // gone through a door
-                var dx = x - Cat.Entity.Position.X;
-                TestGame.Hold(dx > 0 ? Keys.Right : Keys.Left);
-                return Math.Abs(dx) < 3;
-            }, 900);
-            TestGame.Hold();
-            TestGame.Step();
         }
 
         static void Face(Keys direction)
@@ -101,14 +55,14 @@ namespace QualeLia.Tests
             var bee = Enemy("BossBigBee");
             Assert.Equal("Empty", Anim(cactus));
 
-            WalkTo(90); // the mechanical trigger makes both appear
+            TestGame.WalkTo(90); // the mechanical trigger makes both appear
             Assert.True(TestGame.StepUntil(() => Anim(cactus) != "Empty" && Anim(bee) == "Idle", 600));
             var door = Find<Door>();
-            StrikeUntil(() => cactus.Entity, () => cactus.HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => cactus.Entity, () => cactus.HP <= 0));
             TestGame.Step(300);
             Assert.False(door.CouldEnter);
 
-            StrikeUntil(() => bee.Entity, () => bee.HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => bee.Entity, () => bee.HP <= 0));
             Assert.True(TestGame.StepUntil(() => door.CouldEnter, 900));
 
             TestGame.Hold(Keys.Right);
@@ -126,10 +80,10 @@ namespace QualeLia.Tests
             TestGame.Step(60);
             Assert.Equal("IntroIdle", Anim(boss));
 
-            WalkTo(90);
+            TestGame.WalkTo(90);
             Assert.Equal("IntroTakeSword", Anim(boss));
             Assert.True(TestGame.StepUntil(() => Anim(boss) != "IntroTakeSword", 600));
-            StrikeUntil(() => boss.Entity, () => boss.HP <= 0, 60);
+            Assert.True(TestGame.StrikeUntil(() => boss.Entity, () => boss.HP <= 0, 60));
             Assert.Equal("DeadIntro", Anim(boss));
             Assert.NotNull(Named("sword"));
             var door = Find<Door>();
@@ -140,7 +94,7 @@ namespace QualeLia.Tests
             // The ending's map comes with the stories issue; without it the scene could not load.
             if (!File.Exists(Path.Combine(AppContext.BaseDirectory, "Content/Level/story_ending.tmx")))
                 return;
-            WalkTo(door.Entity.Position.X);
+            TestGame.WalkTo(door.Entity.Position.X);
             Assert.True(TestGame.StepUntil(() => Core.Scene is StoryScene, 900));
             Assert.IsType<StoryBoardEnding>(((StoryScene)Core.Scene).StoryBoard);
             Assert.True(Core.GetGlobalManager<SDKService>().AchievementController.IsAchievementUnlock(AchievementEnum.WorldFour));
@@ -151,7 +105,7 @@ namespace QualeLia.Tests
         {
             Enter("04_04.tmx", invincible: true);
             Assert.NotNull(Find<Level0404>());
-            WalkTo(90);
+            TestGame.WalkTo(90);
             Assert.True(TestGame.StepUntil(() => Enemy("BossBigGhost") != null, 900));
             var ghost = (CatHeroBoss)Enemy("BossBigGhost");
             var hidings = 0;
@@ -160,16 +114,16 @@ namespace QualeLia.Tests
             foreach (var wave in new[] { new[] { "Goblin", "TinyBomber" }, new[] { "Cactus", "TinyBomber" } })
             {
                 var before = hidings;
-                StrikeUntil(() => ghost.Entity, () => hidings > before);
+                Assert.True(TestGame.StrikeUntil(() => ghost.Entity, () => hidings > before));
                 Assert.Equal(9 - 3 * hidings, ghost.HP);
                 Assert.True(TestGame.StepUntil(() => wave.All(n => Alive(n) != null), 600));
                 Assert.False(((Bomber)Alive("TinyBomber")).IsEnterSightAttack);
                 foreach (var name in wave)
-                    StrikeUntil(() => Alive(name)?.Entity, () => Alive(name) == null);
+                    Assert.True(TestGame.StrikeUntil(() => Alive(name)?.Entity, () => Alive(name) == null));
                 Assert.True(TestGame.StepUntil(() => Anim(ghost) == "Idle", 900)); // back for the next round
             }
 
-            StrikeUntil(() => ghost.Entity, () => ghost.HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => ghost.Entity, () => ghost.HP <= 0));
             Assert.True(TestGame.StepUntil(() => Find<Door>().CouldEnter, 900));
         }
 
@@ -178,7 +132,7 @@ namespace QualeLia.Tests
         {
             Enter("04_02.tmx", invincible: true);
             var bombGoblin = Enemy("BombGoblin");
-            StrikeUntil(() => bombGoblin.Entity, () => bombGoblin.HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => bombGoblin.Entity, () => bombGoblin.HP <= 0));
             Assert.True(TestGame.StepUntil(() => Core.Scene.FindComponentsOfType<NormalBomb>().Any(b => b.MoveSpeedY == -120), 300));
             var tiny = (Bomber)Enemy("TinyBomber");
             Assert.True(tiny.IsEnterSightAttack);
@@ -186,7 +140,7 @@ namespace QualeLia.Tests
             TestGame.Step(150); // idle longer than IdleTime, but the cat is out of sight
             Assert.Equal("Idle", Anim(tiny));
             Assert.DoesNotContain(Core.Scene.FindComponentsOfType<Bomb>(), b => b.Entity.Position.X > 250);
-            WalkTo(200);
+            TestGame.WalkTo(200);
             Assert.True(TestGame.StepUntil(() => Core.Scene.FindComponentsOfType<NormalBomb>().Any(b => b.Entity.Position.X > 250), 120));
             Assert.True(TestGame.StepUntil(() => Named("explosion") != null, 180));
 
@@ -194,14 +148,14 @@ namespace QualeLia.Tests
             var king = (Bomber)Enemy("KingBomber");
             Assert.True(king.IsEnterSightAttack); // the map's property wins over the king's own default
             Assert.Equal(2.5f, king.IdleDuring);
-            WalkTo(300);
+            TestGame.WalkTo(300);
             Assert.True(TestGame.StepUntil(() => Named("walking_explosion") != null, 300));
             var walker = Named("walking_explosion");
             var x = walker.Position.X;
             TestGame.Step(10);
             Assert.True(walker.IsDestroyed || walker.Position.X < x);
 
-            StrikeUntil(() => king.Entity, () => king.HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => king.Entity, () => king.HP <= 0));
             Assert.True(TestGame.StepUntil(() => Core.Scene.FindComponentsOfType<NormalBomb>().Any(b => b.MoveSpeedY == -120), 300));
         }
 
@@ -211,7 +165,7 @@ namespace QualeLia.Tests
             Enter("04_03.tmx", invincible: true);
             var guard = Enemy("SpikeGuard");
             var guardCollider = guard.Entity.GetComponent<Collider>();
-            WalkTo(250); // the guard faces away from the cat coming from the left: it stays open
+            TestGame.WalkTo(250); // the guard faces away from the cat coming from the left: it stays open
             Assert.True(Cat.Entity.Position.X > 240);
 
             Face(Keys.Left);
@@ -221,17 +175,17 @@ namespace QualeLia.Tests
             Assert.True(TestGame.StepUntil(() => Anim(guard) == "Open", 60));
             Assert.Equal(1 << LayerMaskUtils.GetLayerMask(LayerMask.UnInteractItem), guardCollider.PhysicsLayer);
 
-            StrikeUntil(() => Enemy("KingBomber")?.Entity, () => Enemy("KingBomber") == null || Enemy("KingBomber").HP <= 0);
+            Assert.True(TestGame.StrikeUntil(() => Enemy("KingBomber")?.Entity, () => Enemy("KingBomber") == null || Enemy("KingBomber").HP <= 0));
             TestGame.Hold(Keys.Right);
             TestGame.Step(400);
             TestGame.Hold();
             var door = Named("StrangeDoor");
             Assert.True(Cat.Physics.Collider.Bounds.Right <= door.GetComponent<Collider>().Bounds.Left);
 
-            Strike(Named("LevelTurner"));
+            TestGame.Strike(Named("LevelTurner"));
             Assert.Equal("Open", Anim(door.GetComponent<StrangeDoor>()));
             Assert.False(door.GetComponent<Solid>().Enabled);
-            WalkTo(660);
+            TestGame.WalkTo(660);
             Assert.True(Cat.Entity.Position.X > 650);
         }
 
@@ -240,11 +194,11 @@ namespace QualeLia.Tests
         {
             Enter("04_01.tmx", invincible: true);
             var shadow = Enemy("ShadowGoblin");
-            Strike(shadow.Entity);
+            TestGame.Strike(shadow.Entity);
             Assert.Equal(99, shadow.HP);
             Assert.True(shadow.Entity.Position.Y < Cat.Entity.Position.Y - 16);
             Assert.Contains(Anim(shadow), new[] { "AirAppear", "AirAttack" });
-            StrikeUntil(() => shadow.Entity, () => shadow.Entity == null || Anim(shadow) == "Knock" || Anim(shadow) == "Dead");
+            Assert.True(TestGame.StrikeUntil(() => shadow.Entity, () => shadow.Entity == null || Anim(shadow) == "Knock" || Anim(shadow) == "Dead"));
             Assert.True(TestGame.StepUntil(() => Named("ShadowGoblin") == null, 300));
         }
     }
