@@ -43,8 +43,7 @@ namespace Nez
 
     public enum CoreEvents
     {
-        GraphicsDeviceReset,
-        SceneChanged
+        GraphicsDeviceReset
     }
 
     public class Core : Game
@@ -133,12 +132,6 @@ namespace Nez
             manager.Enabled = true;
         }
 
-        public static void UnregisterGlobalManager(GlobalManager manager)
-        {
-            _instance._globalManagers.Remove(manager);
-            manager.Enabled = false;
-        }
-
         public static T GetGlobalManager<T>() where T : GlobalManager
         {
             foreach (var manager in _instance._globalManagers)
@@ -197,7 +190,6 @@ namespace Nez
                     _nextScene = null;
                     Time.SceneChanged();
                     _scene.Begin();
-                    Emitter.Emit(CoreEvents.SceneChanged);
                 }
             }
             base.Update(gameTime);

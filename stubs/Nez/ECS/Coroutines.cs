@@ -113,8 +113,6 @@ namespace Nez
     {
         object Context { get; }
         void Stop();
-        void Reset();
-        T GetContext<T>();
     }
 
     public class TimerManager : GlobalManager
@@ -129,10 +127,6 @@ namespace Nez
             public bool IsDone;
 
             public void Stop() => IsDone = true;
-
-            public void Reset() => Elapsed = 0f;
-
-            public T GetContext<T>() => (T)Context;
         }
 
         readonly List<Timer> _timers = new List<Timer>();

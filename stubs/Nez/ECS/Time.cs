@@ -6,22 +6,19 @@ namespace Nez
         /// <summary>Seconds of the last frame, times TimeScale.</summary>
         public static float DeltaTime;
         public static float UnscaledDeltaTime;
-        /// <summary>Seconds of the last frame, times AltTimeScale: goes on while TimeScale is 0.</summary>
+        /// <summary>Seconds of the last frame, whatever TimeScale is: goes on while it is 0.</summary>
         public static float AltDeltaTime;
         public static float TimeScale = 1f;
-        public static float AltTimeScale = 1f;
         public static float TotalTime;
         public static float TimeSinceSceneLoad;
-        public static uint FrameCount;
 
         internal static void Update(float deltaTime)
         {
             UnscaledDeltaTime = deltaTime;
             DeltaTime = deltaTime * TimeScale;
-            AltDeltaTime = deltaTime * AltTimeScale;
+            AltDeltaTime = deltaTime;
             TotalTime += DeltaTime;
             TimeSinceSceneLoad += DeltaTime;
-            FrameCount++;
         }
 
         internal static void SceneChanged() => TimeSinceSceneLoad = 0f;

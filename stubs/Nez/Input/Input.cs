@@ -7,7 +7,7 @@ namespace Nez
 {
     public static class Input
     {
-        public const int MaxSupportedGamePads = 4;
+        const int MaxSupportedGamePads = 4;
         static KeyboardState _previousKeyboardState, _currentKeyboardState;
         internal static readonly List<VirtualInput> VirtualInputs = new List<VirtualInput>();
 
@@ -20,8 +20,6 @@ namespace Nez
                 pads[i] = new GamePadData((PlayerIndex)i);
             return pads;
         }
-
-        public static KeyboardState CurrentKeyboardState => _currentKeyboardState;
 
         internal static void Update()
         {
@@ -63,8 +61,6 @@ namespace Nez
             _previousState = _currentState;
             _currentState = GamePad.GetState(_playerIndex);
         }
-
-        public bool IsConnected => _currentState.IsConnected;
 
         public bool IsButtonDown(Buttons button) => _currentState.IsButtonDown(button);
 

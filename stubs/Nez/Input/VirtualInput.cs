@@ -82,8 +82,6 @@ namespace Nez
             }
         }
 
-        public void ConsumeBuffer() => _bufferCounter = 0f;
-
         public abstract class Node : VirtualInputNode
         {
             public abstract bool IsDown { get; }

@@ -7,13 +7,10 @@ namespace Nez
     public static class Mathf
     {
         public const float Epsilon = 0.00001f;
-        public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
 
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Abs(float f) => MathF.Abs(f);
         public static float Lerp(float from, float to, float t) => from + (to - from) * Clamp01(t);
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
@@ -49,9 +46,6 @@ namespace Nez
     {
         /// <summary>True when any bit of flag (already shifted) is set in self.</summary>
         public static bool IsFlagSet(this int self, int flag) => (self & flag) != 0;
-
-        /// <summary>True when bit number flag is set in self.</summary>
-        public static bool IsUnshiftedFlagSet(this int self, int flag) => (self & (1 << flag)) != 0;
 
         /// <summary>Sets bit number flag, leaving the others.</summary>
         public static void SetFlag(ref this int self, int flag) => self |= 1 << flag;

@@ -60,14 +60,6 @@ namespace Nez
 
         public void Offset(Vector2 amount) => Offset(amount.X, amount.Y);
 
-        public void Inflate(float horizontal, float vertical)
-        {
-            X -= horizontal;
-            Y -= vertical;
-            Width += horizontal * 2;
-            Height += vertical * 2;
-        }
-
         /// <summary>The overlapping area of two rectangles, or an empty rectangle.</summary>
         public static RectangleF Intersect(RectangleF a, RectangleF b)
         {
@@ -90,13 +82,6 @@ namespace Nez
 
         /// <summary>Like Intersect, named as the callers use it.</summary>
         public static RectangleF Overlap(RectangleF a, RectangleF b) => Intersect(a, b);
-
-        public static RectangleF Union(RectangleF a, RectangleF b)
-        {
-            var left = Math.Min(a.Left, b.Left);
-            var top = Math.Min(a.Top, b.Top);
-            return new RectangleF(left, top, Math.Max(a.Right, b.Right) - left, Math.Max(a.Bottom, b.Bottom) - top);
-        }
 
         public static implicit operator RectangleF(Rectangle r) => new RectangleF(r.X, r.Y, r.Width, r.Height);
 

@@ -33,7 +33,6 @@ namespace Nez.Sprites
         {
             None,
             Running,
-            Paused,
             Completed
         }
 
@@ -82,10 +81,6 @@ namespace Nez.Sprites
         }
 
         public bool IsAnimationActive(string name) => CurrentAnimation != null && CurrentAnimationName == name;
-
-        public void Pause() => AnimationState = State.Paused;
-
-        public void UnPause() => AnimationState = State.Running;
 
         public void Stop()
         {

@@ -22,9 +22,6 @@ namespace Nez
         public static void Log(string format, params object[] args) => System.Console.WriteLine(args.Length == 0 ? format : string.Format(format, args));
 
         [Conditional("DEBUG")]
-        public static void Warn(string format, params object[] args) => Log("Warning: " + format, args);
-
-        [Conditional("DEBUG")]
         public static void ErrorIf(bool condition, string format, params object[] args)
         {
             if (condition)
