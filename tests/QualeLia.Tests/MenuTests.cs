@@ -34,9 +34,10 @@ namespace QualeLia.Tests
         static bool Stores(Action action)
         {
             var old = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            File.SetLastWriteTimeUtc(SteamStore, old);
+            if (File.Exists(SteamStore))
+                File.SetLastWriteTimeUtc(SteamStore, old);
             action();
-            return File.GetLastWriteTimeUtc(SteamStore) != old;
+            return File.Exists(SteamStore) && File.GetLastWriteTimeUtc(SteamStore) != old;
         }
 
         [Fact]
