@@ -78,7 +78,6 @@ namespace Nez
             Screen.Initialize(_graphicsManager);
             Window.Title = windowTitle;
             Window.AllowUserResizing = false;
-            Window.ClientSizeChanged += (sender, args) => _scene?.UpdateResolution();
             Window.TextInput += (sender, args) => Console.DebugConsole.Instance.HandleTextInput(args.Character);
             base.Content.RootDirectory = contentDirectory;
             Content = new NezContentManager(Services, contentDirectory);

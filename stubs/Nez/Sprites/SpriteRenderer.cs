@@ -61,12 +61,6 @@ namespace Nez.Sprites
             }
         }
 
-        public override bool IsVisibleFromCamera(Camera camera)
-        {
-            _areBoundsDirty = true;
-            return base.IsVisibleFromCamera(camera);
-        }
-
         protected SpriteEffects Effects =>
             (FlipX ? SpriteEffects.FlipHorizontally : SpriteEffects.None) | (FlipY ? SpriteEffects.FlipVertically : SpriteEffects.None);
 
