@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using GalnoLio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -275,19 +273,8 @@ namespace QualeLia.Tests
             TestGame.Hold();
             DataCenter.Instance.Load();
             Assert.Equal(2, DataCenter.Instance.SaveGameData.MaxCompleteWorld);
-            if (File.Exists(Path.Combine(AppContext.BaseDirectory, "Content/Level/story02.tmx")))
-            {
-                Assert.True(TestGame.StepUntil(() => Core.Scene is StoryScene s && s.StoryBoard is StoryBoardWorld02, 300));
-                TestGame.Step(60);                        // the way in
-                return;
-            }
-            // World 2's story map is not in this checkout: the transition the door started is
-            // checked, then let end on this scene.
-            var transition = typeof(Core).GetField("_sceneTransition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TestGame.Start());
-            var load = typeof(SceneTransition).GetField("SceneLoadAction", BindingFlags.Instance | BindingFlags.NonPublic);
-            Assert.IsType<StoryBoardWorld02>((((Func<Scene>)load.GetValue(transition))() as StoryScene)?.StoryBoard);
-            load.SetValue(transition, null);
-            TestGame.Step(120);
+            Assert.True(TestGame.StepUntil(() => Core.Scene is StoryScene s && s.StoryBoard is StoryBoardWorld02, 300));
+            TestGame.Step(60);                            // the way in
         }
     }
 }

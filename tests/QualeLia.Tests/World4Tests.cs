@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GalnoLio;
 using Microsoft.Xna.Framework.Input;
@@ -91,9 +90,6 @@ namespace QualeLia.Tests
             Assert.False(door.CouldEnter);
             Assert.True(TestGame.StepUntil(() => door.CouldEnter, 300));
 
-            // The ending's map comes with the stories issue; without it the scene could not load.
-            if (!File.Exists(Path.Combine(AppContext.BaseDirectory, "Content/Level/story_ending.tmx")))
-                return;
             TestGame.WalkTo(door.Entity.Position.X);
             Assert.True(TestGame.StepUntil(() => Core.Scene is StoryScene, 900));
             Assert.IsType<StoryBoardEnding>(((StoryScene)Core.Scene).StoryBoard);
