@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using GalnoLio;
 using Microsoft.Xna.Framework.Input;
