@@ -187,5 +187,13 @@ namespace QualeLia.Tests
             Assert.False(called);
             Assert.False(missing.UploadScore(1000));
         }
+
+        [Fact]
+        public void ADebugBoardDownloadsWithoutACallback()
+        {
+            var board = new SteamLeaderBoard();
+            board.SetDebugMode(true);
+            Assert.True(board.DownloadScores(null));
+        }
     }
 }

@@ -146,7 +146,7 @@ namespace GalnoLio.Steam
         /// </summary>
         public override bool DownloadScores(System.Action callback) {
             if (debugMode) {
-                callback();
+                callback?.Invoke();
                 return true;
             }
 
