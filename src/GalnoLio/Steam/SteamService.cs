@@ -6,6 +6,7 @@ namespace GalnoLio.Steam
     public class SteamService : SDKService
     {
         private int counter = 0;
+        private int retries = 0;
 
         public SteamAchieveController SteamAchieveController {
             get => achievementController as SteamAchieveController;
@@ -34,9 +35,9 @@ namespace GalnoLio.Steam
                 SteamAPI.RunCallbacks();
             }
             else {
-                // The counter stops at 10, so counter % 600 is never 0 and the retry init is never
-                // reached.
-                if (counter >= 10) {
+                // Init is tried again every 600 frames, at most 10 times; the controller and the
+                // board, which skipped their init without the SDK, are set up once it succeeds.
+                if (retries >= 10) {
                     return;
                 }
 
@@ -45,6 +46,11 @@ namespace GalnoLio.Steam
                 if (counter % 600 == 0) {
                     isInited = SteamAPI.Init();
                     counter = 0;
+                    retries++;
+                    if (isInited) {
+                        achievementController.Init();
+                        leaderBoard.Init();
+                    }
                 }
             }
         }
