@@ -84,6 +84,10 @@ namespace GalnoLio.Steam
         /// Expects a SteamLeaderBoardData. Other data types give null for steamData here.
         /// </summary>
         public override bool IsPlayer(LeaderBoardData data) {
+            if (!SDKService.Initialized) {
+                return false;
+            }
+
             var steamData = data as SteamLeaderBoardData;
 
             var userId = GetUserSteamId();
@@ -193,6 +197,7 @@ namespace GalnoLio.Steam
             if (debugMode) return 23;
 
             int result = 101;
+            if (!SDKService.Initialized) return result;
 
             CSteamID steamID = SteamUser.GetSteamID();
 
@@ -208,6 +213,7 @@ namespace GalnoLio.Steam
             if (debugMode) return 300000;
 
             int result = 0;
+            if (!SDKService.Initialized) return result;
 
             CSteamID steamID = SteamUser.GetSteamID();
             LeaderboardEntry_t userEntry = GetUserEntry(steamID);
@@ -237,6 +243,10 @@ namespace GalnoLio.Steam
         }
 
         public bool IsExistUserEntry() {
+            if (!SDKService.Initialized) {
+                return false;
+            }
+
             if (GetUserEntry(GetUserSteamId()).m_steamIDUser.m_SteamID != 0) {
                 return true;
             }
