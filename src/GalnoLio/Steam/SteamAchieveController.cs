@@ -54,6 +54,10 @@ namespace GalnoLio.Steam
         /// store call.
         /// </summary>
         public override void ClearAchievements() {
+            if (!SDKService.Initialized) {
+                return;
+            }
+
             var dict = AchievementConfig.GetDictOfAchievement();
 
             foreach (var keyValue in dict) {
