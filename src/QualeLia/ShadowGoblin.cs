@@ -283,13 +283,13 @@ namespace QualeLia
             // 32 px above the player's top; facing -1 puts it right of the player.
             float dirOffx = Facing == -1 ? playerRect.Right + 8 : playerRect.Left - 8;
             airAttackPos = new Vector2(dirOffx, playerRect.Top) + new Vector2(0, -32);
+            // The goblin reappears above the player once its vanish effect has played.
             var entity = EntityUtils.CreateEffect(_ => {
+                StartAirAppear();
             }, ContentUtils.LoadRoleTexture("shadow_goblin_disappear"), 
                 32, 32, Transform.Position, 10);
             // 初始朝向即玩家，反转取消
             entity.FlipX = !(Facing == 1);
-
-            StartAirAppear();
         }
     }
 }

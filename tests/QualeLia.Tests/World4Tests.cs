@@ -191,6 +191,8 @@ namespace QualeLia.Tests
             var shadow = Enemy("ShadowGoblin");
             TestGame.Strike(shadow.Entity);
             Assert.Equal(99, shadow.HP);
+            Assert.False(shadow.Animator.Enabled || shadow.Physics.Enabled); // gone while its vanish effect plays
+            Assert.True(TestGame.StepUntil(() => shadow.Animator.Enabled, 60));
             Assert.True(shadow.Entity.Position.Y < Cat.Entity.Position.Y - 16);
             Assert.Contains(Anim(shadow), new[] { "AirAppear", "AirAttack" });
             Assert.True(TestGame.StrikeUntil(() => shadow.Entity, () => shadow.Entity == null || Anim(shadow) == "Knock" || Anim(shadow) == "Dead"));
