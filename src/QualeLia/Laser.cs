@@ -109,12 +109,12 @@ namespace QualeLia
         }
 
         /// <summary>
-        /// Probes 1 px steps downward up to the entity's Y; if nothing solid is found, the full
-        /// level height is used.
+        /// Probes 1 px steps downward to the bottom of the level; if nothing solid is found, the
+        /// full level height is used.
         /// </summary>
         private int FindTargetLength()
         {
-            var limit = (int)Transform.Position.Y;
+            var limit = GameScene.LevelHeight - (int)Transform.Position.Y;
             var factor = 1;
             for (int i = 1; i < limit; i++)
             {

@@ -293,6 +293,11 @@ namespace QualeLia.Tests
                 Assert.Equal(hit < 6 ? hit : 15, coins.Count);
             }
             Assert.False(block.Physics.Enabled);
+
+            Core.Scene.CreateEntity("LaserSpawner", new Vector2(184, 16)).AddComponent(new LaserSpawner());
+            TestGame.Step();
+            var high = All<Laser>().Single(l => l.Entity.Position.Y == 16); // far more floor below than sky above
+            Assert.Equal(161, high.Physics.Collider.Bounds.Bottom, 0.5);
         }
     }
 }
