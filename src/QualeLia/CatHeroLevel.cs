@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -606,7 +607,7 @@ namespace QualeLia
 
                         var roomTrigger = new RoomTrigger(roomIsOnce, roomTriggerId);
                         if (tmxObject.Properties.ContainsKey("LerpTime"))
-                            roomTrigger.LerpTime = float.Parse(tmxObject.Properties["LerpTime"]);
+                            roomTrigger.LerpTime = float.Parse(tmxObject.Properties["LerpTime"], CultureInfo.InvariantCulture);
                         if (tmxObject.Properties.ContainsKey("IsOneWay"))
                             roomTrigger.IsOneWayTrigger = bool.Parse(tmxObject.Properties["IsOneWay"]);
                         if (tmxObject.Properties.ContainsKey("OneWayTriggerDir"))
@@ -1337,12 +1338,12 @@ namespace QualeLia
             var dict = tmxObject.Properties;
             if (dict.ContainsKey("During"))
             {
-                tallCactus.During = float.Parse(dict["During"]);
+                tallCactus.During = float.Parse(dict["During"], CultureInfo.InvariantCulture);
             }
 
             if (dict.ContainsKey("Delay"))
             {
-                tallCactus.Delay = float.Parse(dict["Delay"]);
+                tallCactus.Delay = float.Parse(dict["Delay"], CultureInfo.InvariantCulture);
             }
         }
 
@@ -1404,7 +1405,7 @@ namespace QualeLia
             {
                 float time;
 
-                bool result = float.TryParse(dict["IdleTime"], out time);
+                bool result = float.TryParse(dict["IdleTime"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out time);
                 if (result)
                     bomber.IdleDuring = time;
             }
@@ -1441,7 +1442,7 @@ namespace QualeLia
             {
                 float during;
 
-                bool result = float.TryParse(dict["SpawnDuring"], out during);
+                bool result = float.TryParse(dict["SpawnDuring"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out during);
                 if (result)
                     spawner.SpawnDuring = during;
             }
@@ -1451,7 +1452,7 @@ namespace QualeLia
                 string str = dict["Delay"];
 
                 float delay;
-                bool result = float.TryParse(str, out delay);
+                bool result = float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out delay);
                 if (result)
                     spawner.Delay = delay;
             }
@@ -1480,7 +1481,7 @@ namespace QualeLia
             if (dict.ContainsKey("LifeSpan"))
             {
                 float lifeSpan;
-                bool result = float.TryParse(dict["LifeSpan"], out lifeSpan);
+                bool result = float.TryParse(dict["LifeSpan"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lifeSpan);
                 if (result)
                     spawn.ParticleLifeSpan = lifeSpan;
             }

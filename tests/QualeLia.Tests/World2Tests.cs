@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using GalnoLio;
@@ -298,6 +299,52 @@ namespace QualeLia.Tests
             TestGame.Step();
             var high = All<Laser>().Single(l => l.Entity.Position.Y == 16); // far more floor below than sky above
             Assert.Equal(161, high.Physics.Collider.Bounds.Bottom, 0.5);
+        }
+
+        /// <summary>
+        /// Enters the map built where the culture writes 2,5 for 2.5, after the edit has given its
+        /// objects fractional values (in the scene's own copy of the map).
+        /// </summary>
+        static void EnterUnderGermanCulture(string map, Action<List<TmxObject>> edit)
+        {
+            TestGame.Start();
+            var scene = new LevelScene($"Content/Level/{map}.tmx");
+            edit(scene.Content.LoadTiledMap(scene.MapPath).GetObjectGroup("Objects").Objects);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                TestGame.Enter(() => scene);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void FractionalMapTimesReadTheSameWhereTheCultureWritesACommaForThePoint()
+        {
+            EnterUnderGermanCulture("02_04", objects =>
+            {
+                foreach (var trigger in objects.Where(o => o.Name == "RoomTrigger"))
+                    trigger.Properties["LerpTime"] = "0.5";
+                var cactus = objects.Single(o => o.Name == "TallCactus").Properties;
+                cactus["During"] = "2.5";
+                cactus["Delay"] = "9.5";
+            });
+            Assert.All(All<RoomTrigger>(), t => Assert.Equal(0.5f, t.LerpTime));
+            Assert.Equal((2.5f, 9.5f), (One<TallCactus>().During, One<TallCactus>().Delay));
+
+            EnterUnderGermanCulture("02_02", objects =>
+            {
+                var arrows = objects.First(o => o.Name == "ArrowSpawner").Properties;
+                arrows["SpawnDuring"] = "1.5";
+                arrows["Delay"] = "2.5";
+            });
+            var spawner = All<ArrowSpawner>().Single(s => !s.IsHide);
+            Assert.Equal(2.5f, spawner.Delay);
+            Assert.True(TestGame.StepUntil(() => spawner.Delay == 0, 300)); // its first arrow, after 1.5 + 2.5 s
         }
     }
 }
