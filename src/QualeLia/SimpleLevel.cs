@@ -28,7 +28,7 @@ namespace QualeLia
         {
         }
 
-        private bool isFirstAppear = false;
+        private bool isFirstAppear = true;
         protected override void CreateBoss()
         {
             boss = bigGhostCtr.CreateBigGhost(false);

@@ -219,6 +219,7 @@ namespace QualeLia.Tests
             Enter("01_06");
             var ghost = One<BossBigGhost>();
             Assert.InRange(ghost.Entity.Position.X, 500, 528); // out of BossSpawner, drifting to the cat
+            Assert.Equal("Audio/Bgm/boss01.ogg", MediaPlayer.Queue.ActiveSong?.Name); // its first appearance ended
             var enemies = Count<CatHeroEnemy>();
             Blows(ghost, 3);
             Assert.True(TestGame.StepUntil(() => !ghost.Animator.Enabled, 600));
