@@ -113,6 +113,8 @@ namespace QualeLia
                     OnPreAttackEnd();
                     break;
                 case "Reborn":
+                    // The reborn bee skips the fly-down that ends the intro, so its attacks start here.
+                    CurrentStage = Stage.Attacking;
                     stateMachine.ChangeState<AttackState>();
                     break;
                 // The end of either death intro raises the dead-start event and destroys this
