@@ -784,7 +784,7 @@ namespace QualeLia {
 
         protected override void OnCollideX(Actor.CollideData data) {
 
-            if (stateMachine.CurrentState is AttackState) {
+            if (data != null && stateMachine.CurrentState is AttackState) {
                 if (behaviorMachine.CurrentBehavior is DashForwardBehavior) {
                     // During a dash any wall or solid hit ends the attack in Dizz; return so the
                     // generic handling below does not also run.
@@ -830,6 +830,7 @@ namespace QualeLia {
                 SpeedY = 0;
                 physics.ZeroRemainderX();
                 physics.ZeroRemainderY();
+                return;
             }
 
             if (data.Entity != null) {
