@@ -133,7 +133,7 @@ namespace QualeLia
                     int xLeft = 32;
                     int yFloor = 32;
                     List<Sprite> sprites = Sprite.SpritesFromAtlas(
-                        ContentUtils.LoadRoleTexture("big_ghost_cry"),
+                        ContentUtils.LoadRoleTexture(isBand ? "big_ghost_band_cry" : "big_ghost_cry"),
                         64,
                         64);
 

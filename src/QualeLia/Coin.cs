@@ -27,8 +27,7 @@ public class Coin : CatHeroItem, IPickable, IUpdatable {
         var idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("coin_static_idle"), size, size);
 
         var fps = 10;
-        // A coin whose delay is zero never plays Idle here, because Update only plays it when a
-        // positive delay runs out.
+        // A coin whose delay is zero plays Idle on its first Update.
         this.delayTime = 0.5f * count;
         animator.AddAnimation("Idle", idleSprites.ToArray(), fps);
     }
@@ -50,7 +49,7 @@ public class Coin : CatHeroItem, IPickable, IUpdatable {
     }
 
     public void Update() {
-        if(delayTime > 0) {
+        if(delayTime >= 0) {
             delayTime -= Time.DeltaTime;
             if(delayTime < 0) animator.Play("Idle");
         }

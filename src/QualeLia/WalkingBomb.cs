@@ -62,6 +62,7 @@ namespace QualeLia
             if (!onFloor)
             {
                 Entity.Destroy();
+                return;
             }
 
             // This is always true, because the counter resets to 0 on reaching the duration, so
