@@ -168,8 +168,8 @@ namespace QualeLia
             // Rank 101 is treated as off the board and opens the first page.
             if (rank == 101)
                 return 0;
-            // Page is rank / 10, so rank 10 lands on page 1, not page 0.
-            var currentPage = rank / 10;
+            // Ranks 1 to 10 are page 0, 11 to 20 page 1, and so on.
+            var currentPage = (rank - 1) / 10;
             return currentPage;
         }
 

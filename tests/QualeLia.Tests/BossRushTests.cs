@@ -141,6 +141,29 @@ namespace QualeLia.Tests
         }
 
         [Fact]
+        public void APlayerRankedTenthSeesTheFirstPageWithTheirOwnEntry()
+        {
+            using var stores = new FreshStores();
+            for (var i = 1; i <= 9; i++)
+            {
+                stores.Use("Rival" + i, (2000 + i).ToString());
+                Upload(i * 1000);
+            }
+            stores.Use(null, null);
+            Upload(99000);
+
+            var title = TestGame.EnterTitle(maxCompleteWorld: 1);
+            Assert.True(TestGame.WalkTo(Core.Scene.FindComponentOfType<RankCheckPoint>().Entity.Position.X - 24));
+            TestGame.Press(Keys.J);
+            var popup = (RankPopup)typeof(TitleScene).GetField("rankPopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(title);
+            var rows = (List<Nez.UI.Table>)typeof(RankPopup).GetField("rankList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+
+            Assert.True(TestGame.StepUntil(() => rows.Count == 10, 30));
+            Assert.Equal(10, Board.GetUserRank());
+            TestGame.Press(Keys.K);
+        }
+
+        [Fact]
         public void DyingInABossRoomBringsTheCatBackThereWithTheRunsTimeKeptAndANewRunStartsAtNought()
         {
             BossModeLogic.StartBossRush();
