@@ -61,8 +61,9 @@ namespace QualeLia
                 }
                 else
                 {
-                    // The next world is unlocked and saved before its story scene is built.
-                    DataCenter.Instance.SaveGameData.MaxCompleteWorld = CurrentWorld + 1;
+                    // The next world is unlocked and saved before its story scene is built; a
+                    // replayed earlier world keeps the later worlds unlocked.
+                    DataCenter.Instance.SaveGameData.MaxCompleteWorld = System.Math.Max(DataCenter.Instance.SaveGameData.MaxCompleteWorld, CurrentWorld + 1);
                     DataCenter.Instance.Save();
                     var storyScene = new StoryScene(GetStoryBoard(CurrentWorld + 1));
                     BaseGameScene.EnterSceneFade(storyScene);

@@ -119,6 +119,20 @@ namespace QualeLia.Tests
         }
 
         [Fact]
+        public void ReplayingAnEarlierWorldsBossKeepsTheLaterWorldsUnlocked()
+        {
+            var level = AtBossStageOf(1);
+            DataCenter.Instance.SaveGameData.MaxCompleteWorld = 3;
+
+            level.OnEnterDoor();
+
+            DataCenter.Instance.Load();
+            Assert.Equal(3, DataCenter.Instance.SaveGameData.MaxCompleteWorld);
+            Assert.True(TestGame.StepUntil(InStory<StoryBoardWorld02>, 300));
+            TestGame.Step(60);
+        }
+
+        [Fact]
         public void AWorldStoryCanBeSkippedOnceItHasFadedInButTheEndingAndTheOpeningCannot()
         {
             TestGame.Start();
