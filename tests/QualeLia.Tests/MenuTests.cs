@@ -68,6 +68,23 @@ namespace QualeLia.Tests
         }
 
         [Fact]
+        public void ThePausePressThatOpensTheMenuDoesNotCloseItButTheNextOneDoes()
+        {
+            var level = TestGame.EnterLevel(Map);
+            var menu = (QualeLia.UI.PauseUI)typeof(LevelScene).GetField("pauseUi", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(level);
+            var closes = 0;
+            menu.OnCloseEvent += () => closes++;
+
+            Tap(Keys.Enter);
+            Assert.True(menu.IsOpening);
+            Assert.Equal(0, closes);
+            Tap(Keys.Enter);
+            Assert.False(menu.IsOpening);
+            Assert.Equal(1, closes);
+            Assert.Equal(1f, Time.TimeScale);
+        }
+
+        [Fact]
         public void TheTitlePausesButNotWhileLevelSelectOrTheRankPopupIsOpen()
         {
             TestGame.EnterTitle(maxCompleteWorld: 1);

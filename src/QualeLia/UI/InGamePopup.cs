@@ -47,7 +47,7 @@ namespace QualeLia.UI
         protected abstract void OnOpen();
         protected abstract void OnClose();
 
-        private bool isPausingPressInOpen = false;
+        protected bool isPausingPressInOpen = false;
 
         protected virtual void InitControl()
         {

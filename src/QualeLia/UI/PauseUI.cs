@@ -131,9 +131,11 @@ namespace QualeLia.UI
             if (!isOpening) return;
 
             //点击后退出
-            if (control.IsBtnPausePressed())
+            // The press that opened the menu closes nothing until it is released.
+            if (control.IsBtnPausePressed() && !isPausingPressInOpen)
             {
                 Close();
+                return;
             }
 
             //执行菜单控制
@@ -175,7 +177,7 @@ namespace QualeLia.UI
             if (CouldCancel)
             {
                 var btnBack = control.IsBtnAPressed();
-                if (btnBack) Close();
+                if (btnBack && isOpening) Close();
             }
 
             // The control's input state is updated after all checks for this frame have run.
