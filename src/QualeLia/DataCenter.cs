@@ -120,8 +120,8 @@ namespace QualeLia
                     gameData = QualeLia.SaveGameData.Deserialize(str);
                 }
                 stream.Close();
-                container.Dispose();
             }
+            container.Dispose();
         }
     }
 }
