@@ -41,6 +41,12 @@ namespace QualeLia
         public override void OnAddedToEntity()
         {
         }
+
+        public override void OnRemovedFromEntity()
+        {
+            videoPlayer.Stop();
+            videoPlayer.Dispose();
+        }
         
         public override void Render(Batcher batcher, Camera camera)
         {
