@@ -200,8 +200,8 @@ namespace QualeLia
             seqMove6.OnEndEvent += OnStoryEnd;
             track.AddSequence(seqMove6);
 
-            // The block-out begins at 16, the same moment OnStoryEnd fires from the ghost's move,
-            // so the level can load before it has played.
+            // The block-out begins at 16, the same moment OnStoryEnd fires from the ghost's move;
+            // OnStoryEnd waits 2 seconds before loading the level, so the block-out plays first.
             var seqEmpty2 = new EmptySequence(16, 17);
             seqEmpty2.OnStartEvent += () =>
             {
