@@ -207,7 +207,7 @@ namespace QualeLia
             isAttackLanded = true;
 
             var rect = Physics.Collider.Bounds;
-            Vector2 centerBottom = new Vector2(rect.Center.X, rect.Center.Y);
+            Vector2 centerBottom = new Vector2(rect.Center.X, rect.Bottom);
             EntityUtils.CreateEffect(ContentUtils.LoadEffectTexture("enemy_land_dust"),
                 48, 16, centerBottom, 16);
 
