@@ -55,9 +55,8 @@ namespace GalnoLio {
 
         public void OnAttackTarget(Entity target) {
             OnAttackEvent?.Invoke(target);
-            // followEntity is read without a null check, so an attack box made with no owner fails
-            // here on its first hit.
-            if (followEntity.HasComponent<Player>()) {
+            // An attack box made with no owner has no player to tell.
+            if (followEntity != null && followEntity.HasComponent<Player>()) {
                 Player player = followEntity.GetComponent<Player>();
                 player.OnAttackTarget(this);
             }

@@ -63,12 +63,12 @@ namespace GalnoLio
             {
                 Rectangle roomBound = RoomManager.Instance.CurrentBound;
 
-                if (!isInEdge && collBounds.Left <= roomBound.Left)
+                if (!isInEdge && offSetX < 0 && collBounds.Left <= roomBound.Left)
                 {
                     isInEdge = true;
                 }
 
-                if (!isInEdge && collBounds.Right >= roomBound.Right)
+                if (!isInEdge && offSetX > 0 && collBounds.Right >= roomBound.Right)
                 {
                     isInEdge = true;
                 }
@@ -84,7 +84,7 @@ namespace GalnoLio
                 baseIterator *= -1;
 
             enemy.MoveDirX = baseIterator;
-            enemy.Facing = offSetX;
+            enemy.Facing = baseIterator;
         }
 
         public override void OnExit()

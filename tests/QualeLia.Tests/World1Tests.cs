@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GalnoLio;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Nez;
@@ -76,6 +79,28 @@ namespace QualeLia.Tests
             }
             TestGame.Hold();
             TestGame.Step();
+        }
+
+        [Fact]
+        public void PatrolsTurnOnlyAtTheRoomEdgeTheyFaceAndAnOwnerlessAttackBoxStillKnocksBack()
+        {
+            Enter("01_01");
+            var slime = One<Slime>();
+            slime.Entity.Position = new Vector2(317, 153); // past the room's right bound (320), facing left
+            slime.Facing = -1;
+            TestGame.Step(60);
+            Assert.True(slime.Entity.Position.X < 310);
+            var simple = new SimplePatrol(slime);
+            slime.Entity.Position = new Vector2(317, 153);
+            slime.Facing = 1;
+            simple.Update();
+            Assert.Equal(-1, slime.MoveDirX);
+            Assert.Equal(-1, slime.Facing);
+
+            var box = Core.Scene.CreateEntity("box", slime.Entity.Position);
+            box.AddComponent(new AttackBox(null, 1));
+            slime.OnHit(box);
+            Assert.Equal("Knock", slime.Animator.CurrentAnimationName);
         }
 
         /// <summary>Walks into mechanical trigger 1 of 01_boss and waits out the ghost's entrance.</summary>
