@@ -48,9 +48,9 @@ namespace GalnoLio
             // Sub-pixel movement builds up in remainder and only whole pixels move the entity.
             // Example: 0.3 per frame gives moves of 0, 1, 0 for running totals 0.3, 0.6, 0.9.
             remainder += amount;
-            // Round leaves remainder unchanged, so the whole pixels applied here stay in remainder
-            // and are counted again on the next Move.
+            // The whole pixels applied here leave remainder, so only the fraction carries over.
             Vector2 move = Vector2.Round(remainder);
+            remainder -= move;
             Point moveAmount = move.ToPoint();
             MoveExact(moveAmount);
         }

@@ -32,6 +32,7 @@ namespace GalnoLio
         private bool needChangeDir = false;
         public override void OnEnter()
         {
+            Reset();
             originDir = Dir; // 把原来方向保存下来，不改变原来的方向
 
             // Time up plus time down. For Height 96 and gravity -100: 2*sqrt(1.92) ≈ 2.77 s.
@@ -50,11 +51,10 @@ namespace GalnoLio
             enemy.SpeedX = Dir * Width / during;
             enemy.SpeedY += gravity * Time.DeltaTime;
 
-            // Fires OnMoveEndEvent on every frame after `during`, because the state is never set
-            // to Finished.
+            // Finished once `during` has passed; OnMoveEndEvent fires when the behavior exits.
             if (elaspedTime >= during)
             {
-                OnExit();
+                currentState = State.Finished;
                 
             }
         }

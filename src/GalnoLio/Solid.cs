@@ -86,9 +86,8 @@ namespace GalnoLio
                         {
                             foreach (var actor in moveableActors)
                             {
-                                // Moving right, overlap is tested with the move offset; the other
-                                // directions test plain overlap after the move.
-                                if (Collider.CollidesWith(actor.Collider, moverMove, out _))
+                                // Every direction tests plain overlap after the move.
+                                if (Collider.Overlaps(actor.Collider))
                                 {
                                     // Pushed actors are moved exactly clear of the solid's edge
                                     // and get Squish as the callback if blocked; actors that are

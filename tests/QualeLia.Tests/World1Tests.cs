@@ -103,6 +103,40 @@ namespace QualeLia.Tests
             Assert.Equal("Knock", slime.Animator.CurrentAnimationName);
         }
 
+        [Fact]
+        public void PlatformsMoveByWhatTheyAreToldAndAChaseJumpFinishesOnce()
+        {
+            Enter("01_01");
+            var platform = Core.Scene.CreateEntity("platform", new Vector2(100, 100));
+            platform.AddComponent(new BoxCollider(32, 8));
+            var jumpThru = platform.AddComponent(new JumpThru());
+            var wall = Core.Scene.CreateEntity("wall", new Vector2(Cat.Physics.Collider.Bounds.Left - 10, Cat.Physics.Collider.Bounds.Center.Y));
+            wall.AddComponent(new BoxCollider(8, 8));
+            var solid = wall.AddComponent(new Solid());
+            TestGame.Step();
+            for (var i = 0; i < 20; i++)
+                jumpThru.Move(new Vector2(0.5f, 0));
+            Assert.Equal(110, platform.Position.X);
+            var cat = Cat.Entity.Position;
+            solid.Move(new Vector2(4, 0));           // still 2 px short of the cat
+            Assert.Equal(cat, Cat.Entity.Position);
+
+            var slime = One<Slime>();
+            var jump = new ParabolaChasing(slime);
+            var ends = 0;
+            jump.OnMoveEndEvent += () => ends++;
+            var machine = new BehaviorMachine(slime.Entity, jump);
+            machine.AddBehavior(new IdleBehavior(slime));
+            for (var i = 0; i < 180; i++)            // the jump takes about 2.8 s
+            {
+                TestGame.Step();
+                machine.Update(Time.DeltaTime);
+            }
+            Assert.True(jump.IsFinished);
+            machine.ChangeBehavior<IdleBehavior>();
+            Assert.Equal(1, ends);
+        }
+
         /// <summary>Walks into mechanical trigger 1 of 01_boss and waits out the ghost's entrance.</summary>
         static BossBigGhost MeetTheGhost()
         {
