@@ -94,11 +94,13 @@ namespace GalnoLio
 			}
 
 			elapsed = 0f;
+			// Opens from the scale it holds now: 3 in a level, MinScale elsewhere.
+			var startScale = _renderScale;
 			while (elapsed < Duration)
 			{
 				elapsed += Time.DeltaTime;
 				// Uses the opposite ease type so the opening mirrors the closing curve.
-				_renderScale = Lerps.Ease(EaseHelper.OppositeEaseType(ScaleEaseType), MinScale, MaxScale, elapsed, Duration); // 反过来
+				_renderScale = Lerps.Ease(EaseHelper.OppositeEaseType(ScaleEaseType), startScale, MaxScale, elapsed, Duration); // 反过来
 				yield return null;
 			}
 			TransitionComplete();

@@ -81,6 +81,39 @@ namespace QualeLia.Tests
             TestGame.Step();
         }
 
+        /// <summary>The scale of the circle the running scene transition draws; null with none.</summary>
+        static float? CircleScale()
+        {
+            const BindingFlags Field = BindingFlags.Instance | BindingFlags.NonPublic;
+            var transition = typeof(Core).GetField("_sceneTransition", Field).GetValue(TestGame.Start());
+            var mask = transition?.GetType().GetField("currentAsset", Field)?.GetValue(transition) ?? transition;
+            return mask?.GetType().GetField("_renderScale", Field)?.GetValue(mask) as float?;
+        }
+
+        [Fact]
+        public void ALevelOpensFromTheSmallCircleItHoldsWithoutShrinkingItFirst()
+        {
+            const string map = "Content/Level/01_01.tmx";
+            TestGame.Start();
+            foreach (var (start, held) in new (Action<Scene>, float)[] {
+                (scene => BaseGameScene.EnterSceneFadeOutCircleIn(scene), 0.8f),
+                (scene => Core.StartSceneTransition(new CircleMaskTransition(() => scene, Vector2.Zero, Core.Content.Load<Texture2D>("Effect/circle_mask"))), 3f) })
+            {
+                TestGame.Hold();
+                TestGame.FinishTransition();
+                var level = new LevelScene(map);
+                start(level);
+                Assert.True(TestGame.StepUntil(() => Core.Scene == level && CircleScale() >= held, 300));
+                var smallest = held;
+                while (CircleScale() is float scale)
+                {
+                    smallest = Math.Min(smallest, scale);
+                    TestGame.Step();
+                }
+                Assert.Equal(held, smallest);
+            }
+        }
+
         [Fact]
         public void PatrolsTurnOnlyAtTheRoomEdgeTheyFaceAndAnOwnerlessAttackBoxStillKnocksBack()
         {

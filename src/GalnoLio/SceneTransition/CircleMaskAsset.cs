@@ -129,14 +129,15 @@ namespace GalnoLio.SceneTransition
         yield return Coroutine.WaitForSeconds(0.1f);
       }
       float elapsed = 0f;
+      var startScale = _renderScale;
       while (elapsed < Duration)
       {
         elapsed += Time.DeltaTime;
         if (isReverse)
         {
-          // Reverse grows the circle from MinScale out to maxScale to reveal the scene; forward
-          // shrinks it from maxScale to MinScale.
-          _renderScale = Lerps.Ease(ScaleEaseType, MinScale, maxScale, elapsed, Duration);
+          // Reverse grows the circle from the small one it held out to maxScale to reveal the
+          // scene; forward shrinks it from maxScale to MinScale.
+          _renderScale = Lerps.Ease(ScaleEaseType, startScale, maxScale, elapsed, Duration);
         }
         else
           _renderScale = Lerps.Ease(ScaleEaseType, maxScale, MinScale, elapsed, Duration);
