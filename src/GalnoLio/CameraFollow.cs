@@ -81,6 +81,7 @@ namespace GalnoLio
         public void SetTarget(Entity targetEntity)
         {
             this._targetEntity = targetEntity;
+            _targetCollider = null;
         }
 
 
@@ -282,11 +283,11 @@ namespace GalnoLio
             if (MapLockEnabled)
             {
                 totalPosition = ClampToMapSize(totalPosition);
-                Camera.Position = Vector2Ext.Round(totalPosition);
+                camPos = Vector2Ext.Round(totalPosition);
             }
             else
             {
-                Camera.Position = Vector2Ext.Round(totalPosition);
+                camPos = Vector2Ext.Round(totalPosition);
             }
 
             ApplyCameraPosition();
@@ -352,6 +353,7 @@ namespace GalnoLio
             var z = Camera.Zoom; // Keep
             Camera.Zoom = 0f; // To bypass Camera's zoom change side-effect
             this._targetEntity = targetEntity;
+            _targetCollider = null;
             Camera.Zoom = z;
         }
 

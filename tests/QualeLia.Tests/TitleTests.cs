@@ -1,5 +1,6 @@
 using System.Linq;
 using GalnoLio;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Nez;
 using Xunit;
@@ -36,6 +37,27 @@ namespace QualeLia.Tests
             TestGame.Hold();
             TestGame.Press(Keys.W);
             Assert.Equal(before + 1, controllers.ControlCount);
+        }
+
+        [Fact]
+        public void TheCameraSnapsToTheCatAndInLevelSelectHoldsOnTheDoorsStars()
+        {
+            TestGame.EnterTitle(maxCompleteWorld: 1);
+            var follow = Core.Scene.Camera.Entity.GetComponent<CameraFollow>();
+            var camera = Core.Scene.Camera.Position;
+            follow.MapLockEnabled = false;           // the hub's room is one screen wide
+            GameScene.Player.Entity.Position += new Vector2(80, 0);
+            follow.SnapToTarget();
+            Assert.True(Core.Scene.Camera.Position.X > camera.X + 40);
+            GameScene.Player.Entity.Position -= new Vector2(80, 0);
+            follow.MapLockEnabled = true;
+
+            TestGame.Hold(Keys.Left);
+            Assert.True(TestGame.StepUntil(() => Door(1).PlayerSteped, 900));
+            TestGame.Hold();
+            TestGame.Press(Keys.W);
+            TestGame.Step(60);
+            Assert.Equal(Door(1).StarBg.Entity.Position, Core.Scene.Camera.Position);
         }
 
         [Fact]
