@@ -73,6 +73,11 @@ namespace GalnoLio
         /// </summary>
         public void Resume()
         {
+            // Like Pause, ends a timed pause still running and fires its callback.
+            if (isPauseRunning)
+            {
+                OnPauseStop();
+            }
             Time.TimeScale = 1;
         }
 
@@ -95,9 +100,7 @@ namespace GalnoLio
 
             if (elapsedTime >= targetTime)
             {
-                // Rounds the scale, so a timed pause whose scale rounds to 1, such as 0.8, never
-                // stops or fires its callback.
-                if(Mathf.RoundToInt(Time.TimeScale) != 1)
+                if(Time.TimeScale != 1)
                 {
                     Time.TimeScale = 1;
                     OnPauseStop();

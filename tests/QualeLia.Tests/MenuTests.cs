@@ -189,6 +189,23 @@ namespace QualeLia.Tests
         }
 
         [Fact]
+        public void ATimedPauseEndsWithItsCallbackAtASlightSlowdownAndWhenResumedEarly()
+        {
+            TestGame.EnterLevel(Map);
+            var time = Core.GetGlobalManager<TimeService>();
+            var ends = 0;
+            time.PauseTime(0.1f, 0.8f, () => ends++);
+            TestGame.Step(12);
+            Assert.Equal(1, ends);
+            Assert.Equal(1f, Time.TimeScale);
+
+            time.PauseTime(1f, 0.2f, () => ends++);
+            time.Resume();
+            TestGame.Step(70);
+            Assert.Equal(2, ends);
+        }
+
+        [Fact]
         public void TheCrashHandlerWritesTheExceptionToTheLog()
         {
             TestGame.Start();
