@@ -58,7 +58,7 @@ namespace GalnoLio
             var gscene = Core.Scene as LevelScene;
             // Records only when the current scene is a LevelScene running BossModeLogic; any other
             // mode records nothing.
-            var bLogic = gscene.LevelModeLogic as BossModeLogic;
+            var bLogic = gscene?.LevelModeLogic as BossModeLogic;
             if (bLogic != null)
             {
                 RecordSpawnPosition();
