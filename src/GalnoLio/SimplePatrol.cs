@@ -62,13 +62,15 @@ namespace GalnoLio
             if (!isTouchActor)
             {
                 Rectangle roomBound = RoomManager.Instance.CurrentBound;
+                // A room edge turns an enemy that faces it; one wholly past it, in another room, is
+                // held there.
 
-                if (!isInEdge && offSetX < 0 && collBounds.Left <= roomBound.Left)
+                if (!isInEdge && collBounds.Left <= roomBound.Left && (offSetX < 0 || collBounds.Right <= roomBound.Left))
                 {
                     isInEdge = true;
                 }
 
-                if (!isInEdge && offSetX > 0 && collBounds.Right >= roomBound.Right)
+                if (!isInEdge && collBounds.Right >= roomBound.Right && (offSetX > 0 || collBounds.Left >= roomBound.Right))
                 {
                     isInEdge = true;
                 }
