@@ -398,7 +398,7 @@ namespace GalnoLio {
                     bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, (float)sign));
                     bool solid = hitBox.CheckSolid(new Vector2(0.0f, (float)sign));
                     bool actor = hitBox.CheckActor(new Vector2(0.0f, (float)sign));
-                    if (tileMapUpDown || solid || actor) {
+                    if (Enabled && (tileMapUpDown || solid || actor)) {
                         if (solid) {
                             var add = new Vector2(0.0f, (float)sign);
                             var list2 = hitBox.FindSolid(add);
@@ -424,8 +424,8 @@ namespace GalnoLio {
                             var add = new Vector2(0.0f, (float)sign);
                             var real = Collider.Bounds;
                             real.Offset(add);
-                            var list2 = tiledMapMover.GetCollisionRectList(real, Edge.Top);
-                            var rectangle = tiledMapMover.CheckCollision(real, Edge.Top);
+                            var list2 = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
+                            var rectangle = tiledMapMover.CheckCollision(real, sign < 0 ? Edge.Top : Edge.Bottom);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Tile
                             };

@@ -128,9 +128,9 @@ namespace GalnoLio
         #region 窗口大小控制
         protected void UpdateScale(int scale)
         {
-            // Skips the resize when the scale is unchanged; use ForceUpdateScale to reapply the
-            // same scale, such as after leaving fullscreen.
-            if (currentWindowScale == scale) return;
+            // Skips the resize when the window already has this scale's size; use ForceUpdateScale
+            // to reapply the same scale, such as after leaving fullscreen.
+            if (currentWindowScale == scale && Screen.Width == Width * scale && Screen.Height == Height * scale) return;
             ForceUpdateScale(scale);
         }
 

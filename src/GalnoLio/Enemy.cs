@@ -159,10 +159,7 @@ namespace GalnoLio {
                 if (data.Entity != null) {
                     var player = data.Entity.GetComponent<Player>();
                     
-                    if (!HurtEnable)
-                        return;
-                    
-                    if (player != null && player.CouldBeHited) {
+                    if (HurtEnable && player != null && player.CouldBeHited) {
                         player.HitedByEnemy(this);
                         return;
                     }

@@ -110,7 +110,7 @@ namespace GalnoLio
                 if (Time.TimeScale > 0)
                 {
                     float speed = Time.TimeScale - 0.1f;
-                    speed = Mathf.Clamp01(speed);
+                    speed = Mathf.Clamp(speed, 0, float.MaxValue);
                     Time.TimeScale = speed;
                     Debug.Log("Current TimeScale: " + speed.ToString());
                 }

@@ -33,9 +33,9 @@ namespace GalnoLio.Tools
             const string dnPath = "./";
             var path = dnPath + today + ".png";
 
-            // OpenWrite does not truncate, so a smaller image over an existing file of that name
-            // leaves old trailing bytes.
-            var fileStream = File.OpenWrite(path);
+            // Create truncates, so a smaller image over an existing file of that name leaves no
+            // old trailing bytes.
+            var fileStream = File.Create(path);
             texture2D.SaveAsPng(fileStream, texture2D.Width, texture2D.Height);
             fileStream.Close();
         }
