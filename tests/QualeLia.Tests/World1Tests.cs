@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GalnoLio;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Nez;
@@ -76,6 +79,95 @@ namespace QualeLia.Tests
             }
             TestGame.Hold();
             TestGame.Step();
+        }
+
+        /// <summary>The scale of the circle the running scene transition draws; null with none.</summary>
+        static float? CircleScale()
+        {
+            const BindingFlags Field = BindingFlags.Instance | BindingFlags.NonPublic;
+            var transition = typeof(Core).GetField("_sceneTransition", Field).GetValue(TestGame.Start());
+            var mask = transition?.GetType().GetField("currentAsset", Field)?.GetValue(transition) ?? transition;
+            return mask?.GetType().GetField("_renderScale", Field)?.GetValue(mask) as float?;
+        }
+
+        [Fact]
+        public void ALevelOpensFromTheSmallCircleItHoldsWithoutShrinkingItFirst()
+        {
+            const string map = "Content/Level/01_01.tmx";
+            TestGame.Start();
+            foreach (var (start, held) in new (Action<Scene>, float)[] {
+                (scene => BaseGameScene.EnterSceneFadeOutCircleIn(scene), 0.8f),
+                (scene => Core.StartSceneTransition(new CircleMaskTransition(() => scene, Vector2.Zero, Core.Content.Load<Texture2D>("Effect/circle_mask"))), 3f) })
+            {
+                TestGame.Hold();
+                TestGame.FinishTransition();
+                var level = new LevelScene(map);
+                start(level);
+                Assert.True(TestGame.StepUntil(() => Core.Scene == level && CircleScale() >= held, 300));
+                var smallest = held;
+                while (CircleScale() is float scale)
+                {
+                    smallest = Math.Min(smallest, scale);
+                    TestGame.Step();
+                }
+                Assert.Equal(held, smallest);
+            }
+        }
+
+        [Fact]
+        public void PatrolsTurnOnlyAtTheRoomEdgeTheyFaceAndAnOwnerlessAttackBoxStillKnocksBack()
+        {
+            Enter("01_01");
+            var slime = One<Slime>();
+            slime.Entity.Position = new Vector2(317, 153); // past the room's right bound (320), facing left
+            slime.Facing = -1;
+            TestGame.Step(60);
+            Assert.True(slime.Entity.Position.X < 310);
+            var simple = new SimplePatrol(slime);
+            slime.Entity.Position = new Vector2(317, 153);
+            slime.Facing = 1;
+            simple.Update();
+            Assert.Equal(-1, slime.MoveDirX);
+            Assert.Equal(-1, slime.Facing);
+
+            var box = Core.Scene.CreateEntity("box", slime.Entity.Position);
+            box.AddComponent(new AttackBox(null, 1));
+            slime.OnHit(box);
+            Assert.Equal("Knock", slime.Animator.CurrentAnimationName);
+        }
+
+        [Fact]
+        public void PlatformsMoveByWhatTheyAreToldAndAChaseJumpFinishesOnce()
+        {
+            Enter("01_01");
+            var platform = Core.Scene.CreateEntity("platform", new Vector2(100, 100));
+            platform.AddComponent(new BoxCollider(32, 8));
+            var jumpThru = platform.AddComponent(new JumpThru());
+            var wall = Core.Scene.CreateEntity("wall", new Vector2(Cat.Physics.Collider.Bounds.Left - 10, Cat.Physics.Collider.Bounds.Center.Y));
+            wall.AddComponent(new BoxCollider(8, 8));
+            var solid = wall.AddComponent(new Solid());
+            TestGame.Step();
+            for (var i = 0; i < 20; i++)
+                jumpThru.Move(new Vector2(0.5f, 0));
+            Assert.Equal(110, platform.Position.X);
+            var cat = Cat.Entity.Position;
+            solid.Move(new Vector2(4, 0));           // still 2 px short of the cat
+            Assert.Equal(cat, Cat.Entity.Position);
+
+            var slime = One<Slime>();
+            var jump = new ParabolaChasing(slime);
+            var ends = 0;
+            jump.OnMoveEndEvent += () => ends++;
+            var machine = new BehaviorMachine(slime.Entity, jump);
+            machine.AddBehavior(new IdleBehavior(slime));
+            for (var i = 0; i < 180; i++)            // the jump takes about 2.8 s
+            {
+                TestGame.Step();
+                machine.Update(Time.DeltaTime);
+            }
+            Assert.True(jump.IsFinished);
+            machine.ChangeBehavior<IdleBehavior>();
+            Assert.Equal(1, ends);
         }
 
         /// <summary>Walks into mechanical trigger 1 of 01_boss and waits out the ghost's entrance.</summary>
