@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -156,6 +157,21 @@ namespace QualeLia.Tests
                     Step(10);
             }
             return done();
+        }
+
+        /// <summary>Runs the action where the culture writes 2,5 for 2.5, then puts the culture back.</summary>
+        public static void UnderCommaDecimalCulture(Action action)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         public static void Hold(params Keys[] keys)

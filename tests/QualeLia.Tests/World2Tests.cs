@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using GalnoLio;
@@ -310,16 +309,7 @@ namespace QualeLia.Tests
             TestGame.Start();
             var scene = new LevelScene($"Content/Level/{map}.tmx");
             edit(scene.Content.LoadTiledMap(scene.MapPath).GetObjectGroup("Objects").Objects);
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                TestGame.Enter(() => scene);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            TestGame.UnderCommaDecimalCulture(() => TestGame.Enter(() => scene));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using GalnoLio;
 using Microsoft.Xna.Framework.Input;
@@ -140,16 +139,8 @@ namespace QualeLia.Tests
             Assert.True(TestGame.StepUntil(() => Core.Scene.FindComponentsOfType<NormalBomb>().Any(b => b.Entity.Position.X > 250), 120));
             Assert.True(TestGame.StepUntil(() => Named("explosion") != null, 180));
 
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // the map's 2.5 s reads the same where a comma is the decimal point
-            try
-            {
-                Enter("04_03.tmx", invincible: true);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+            // the map's 2.5 s reads the same where a comma is the decimal point
+            TestGame.UnderCommaDecimalCulture(() => Enter("04_03.tmx", invincible: true));
             var king = (Bomber)Enemy("KingBomber");
             Assert.True(king.IsEnterSightAttack); // the map's property wins over the king's own default
             Assert.Equal(2.5f, king.IdleDuring);
