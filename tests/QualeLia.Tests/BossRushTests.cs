@@ -39,11 +39,12 @@ namespace QualeLia.Tests
         /// <summary>Runs a save and a Steam store of their own, in a fresh folder, for the test's length.</summary>
         sealed class FreshStores : IDisposable
         {
-            readonly string steam = Environment.GetEnvironmentVariable("STEAM_STANDIN_DIR");
+            readonly string steam;
 
             public FreshStores(string user = null, string id = null)
             {
                 TestGame.Start();
+                steam = Environment.GetEnvironmentVariable("STEAM_STANDIN_DIR");
                 Environment.SetEnvironmentVariable("STEAM_STANDIN_DIR", Path.Combine(TestGame.Folder, "steam-" + Guid.NewGuid().ToString("N")));
                 Use(user, id);
             }
