@@ -1405,7 +1405,7 @@ namespace QualeLia
             {
                 float time;
 
-                bool result = float.TryParse(dict["IdleTime"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out time);
+                bool result = float.TryParse(dict["IdleTime"], CultureInfo.InvariantCulture, out time);
                 if (result)
                     bomber.IdleDuring = time;
             }
@@ -1442,7 +1442,7 @@ namespace QualeLia
             {
                 float during;
 
-                bool result = float.TryParse(dict["SpawnDuring"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out during);
+                bool result = float.TryParse(dict["SpawnDuring"], CultureInfo.InvariantCulture, out during);
                 if (result)
                     spawner.SpawnDuring = during;
             }
@@ -1452,7 +1452,7 @@ namespace QualeLia
                 string str = dict["Delay"];
 
                 float delay;
-                bool result = float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out delay);
+                bool result = float.TryParse(str, CultureInfo.InvariantCulture, out delay);
                 if (result)
                     spawner.Delay = delay;
             }
@@ -1481,7 +1481,7 @@ namespace QualeLia
             if (dict.ContainsKey("LifeSpan"))
             {
                 float lifeSpan;
-                bool result = float.TryParse(dict["LifeSpan"], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out lifeSpan);
+                bool result = float.TryParse(dict["LifeSpan"], CultureInfo.InvariantCulture, out lifeSpan);
                 if (result)
                     spawn.ParticleLifeSpan = lifeSpan;
             }
