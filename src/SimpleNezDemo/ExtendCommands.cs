@@ -58,14 +58,14 @@ namespace SimpleNezDemo
         [Command("shock", "Show Shock Wave")]
         private static void ApplyShockWave()
         {
-            var playerPost = GameScene.Player.Transform.Position;
+            var playerPosition = GameScene.Player.Transform.Position;
 
             // The cast gives null when the current scene is not a LevelScene.
             var scene = Core.Scene as QualeLia.LevelScene;
             var shockWave = scene.GetPostProcessor<ShockWavePostProcessor>();
             // The wave is placed in screen space, so the player's world position goes through the
             // scene camera first.
-            var screenPosition = scene.Camera.WorldToScreenPoint(playerPost);
+            var screenPosition = scene.Camera.WorldToScreenPoint(playerPosition);
             shockWave.ApplyWave(screenPosition, 0.5f);
         }
 
@@ -155,8 +155,7 @@ namespace SimpleNezDemo
         {
             var sdk = Core.GetGlobalManager<SDKService>();
             // Integer division: 9600000 / 4 = 2400000.
-            var num = 9600000 / 4;
-            sdk.LeaderBoard.UploadScore(num);
+            sdk.LeaderBoard.UploadScore(9600000 / 4);
         }
 
         [Command("download_score", "Download Score")]
