@@ -40,12 +40,12 @@ namespace QualeLia
         /// </summary>
         public static AnimObject Find(int id)
         {
-            var aimTrapList = Core.Scene.FindComponentsOfType<AnimObject>();
+            var animObjects = Core.Scene.FindComponentsOfType<AnimObject>();
 
-            foreach (var aimTrap in aimTrapList)
+            foreach (var animObject in animObjects)
             {
-                if (aimTrap.ID == id)
-                    return aimTrap;
+                if (animObject.ID == id)
+                    return animObject;
             }
 
             return null;
