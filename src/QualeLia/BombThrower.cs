@@ -52,10 +52,10 @@ namespace QualeLia
         public Bomb CreateWalkingBomb(Vector2 position, int facing, int moveSpeedX, int moveSpeedY)
         {
             var entity = CreateBombEntity(position);
-            var normalBomb = entity.AddComponent(new WalkingBomb(facing));
-            normalBomb.MoveSpeedX = moveSpeedX;
-            normalBomb.MoveSpeedY = moveSpeedY;
-            return normalBomb;
+            var walkingBomb = entity.AddComponent(new WalkingBomb(facing));
+            walkingBomb.MoveSpeedX = moveSpeedX;
+            walkingBomb.MoveSpeedY = moveSpeedY;
+            return walkingBomb;
         }
 
         /// <summary>
