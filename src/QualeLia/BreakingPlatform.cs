@@ -26,12 +26,12 @@ public class BreakingPlatform : Component, IUpdatable, IReborn {
         var appearSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("breaking_platform_appear"), size, size);
         var idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("breaking_platform_idle"), size, size);
         var disappearPreSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("breaking_platform_breaking"), size, size);
-        var disapperSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("breaking_platform_disappear"), size, size);
+        var disappearSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("breaking_platform_disappear"), size, size);
 
         animator.AddAnimation("Appear", appearSprites.ToArray(), 10f);
         animator.AddAnimation("Idle", idleSprites.ToArray(), 10f);
         animator.AddAnimation("DisappearPre", disappearPreSprites.ToArray(), 4f);
-        animator.AddAnimation("Disappear", disapperSprites.ToArray(), 10f);
+        animator.AddAnimation("Disappear", disappearSprites.ToArray(), 10f);
 
         animator.RenderLayer = -20;
 
