@@ -45,10 +45,10 @@ namespace QualeLia
             }
 
             var hero_level = scene.Level as CatHeroLevel;
-            var rows = layer.GetTilesIntersectingBounds(bounds);
-            foreach (var items in rows)
+            var tiles = layer.GetTilesIntersectingBounds(bounds);
+            foreach (var tile in tiles)
             {
-                hero_level.DestroyTileBlockWithExplosion(items);
+                hero_level.DestroyTileBlockWithExplosion(tile);
             }
             SoundUtils.PlaySfx("block_explode");
         }
