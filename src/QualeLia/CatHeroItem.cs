@@ -102,9 +102,9 @@ namespace QualeLia
         public void Appear()
         {
             SoundUtils.PlaySfx("enemy_fire_bullet", true);
-            Vector2 muzziePos = Physics != null ? Physics.Collider.Bounds.Center : this.Transform.Position;
+            Vector2 appearPos = Physics != null ? Physics.Collider.Bounds.Center : this.Transform.Position;
             // The item becomes active again only when the appear effect's callback runs.
-            EntityUtils.CreateAppearEntity(muzziePos, () =>
+            EntityUtils.CreateAppearEntity(appearPos, () =>
             {
                 IsHiding = false;
 
