@@ -49,7 +49,7 @@ namespace QualeLia
 
         }
 
-        protected virtual void OnAnimEnd(string obj)
+        protected virtual void OnAnimEnd(string animName)
         { }
 
         protected virtual void ApplyMovement()
