@@ -40,15 +40,15 @@ namespace QualeLia
 
             bool inSight = eyeSight.CheckIsInEyeSight(target);
             //背对着玩家就不算
-            bool notFaceToTarget = false;
-            // "notFaceToTarget" is true when the player is strictly ahead in the facing direction;
+            bool facingTarget = false;
+            // "facingTarget" is true when the player is strictly ahead in the facing direction;
             // only then does a sighting count.
             if (this.Facing == 1 && Physics.Collider.Bounds.Right <= targetBounds.Left)
-                notFaceToTarget = true;
+                facingTarget = true;
             if (this.Facing == -1 && Physics.Collider.Bounds.Left >= targetBounds.Right)
-                notFaceToTarget = true;
+                facingTarget = true;
 
-            if(notFaceToTarget)
+            if(facingTarget)
             {
                 if (inSight)
                     return true;
