@@ -68,13 +68,13 @@ namespace QualeLia
         { 
             RectangleF bounds = physics.Collider.Bounds;
             Vector2 start = new Vector2(bounds.Center.X, bounds.Bottom);
-            RaycastHit[] stuff  = new RaycastHit[10];
+            RaycastHit[] hits  = new RaycastHit[10];
             // This casts 128 units downward from the bottom centre and returns the floored
             // distance to the first tilemap hit, or 0 when nothing is found.
-            int count = Nez.Physics.LinecastAll(start, start + new Vector2(0, 128), stuff);
+            int count = Nez.Physics.LinecastAll(start, start + new Vector2(0, 128), hits);
             if(count > 0)
             {
-                foreach (var hit in stuff)
+                foreach (var hit in hits)
                 {
                     // Unused slots in the 10-entry buffer have a null Collider and are skipped.
                     if(hit.Collider != null)
