@@ -26,7 +26,7 @@ namespace QualeLia
         /// Static, so it is shared by every controller; starting a second fly-in before the first
         /// ends resets the count for both.
         /// </summary>
-        private static int maxFlyCount;
+        private static int remainingFlyCount;
         
         public void SetBoss(BossBigGhost bigGhost)
         {
@@ -116,15 +116,15 @@ namespace QualeLia
         {
             // Extra arrivals after the count hits zero are ignored, so the final callback runs
             // once.
-            if (maxFlyCount <= 0) return;
+            if (remainingFlyCount <= 0) return;
             
-            maxFlyCount--;
+            remainingFlyCount--;
             // Frame index grows with each arrival: after the first of five it is 1, after the last
             // it is 5, so the atlas needs at least six 64x64 frames.
-            var appearingIndex = childGhostCount - maxFlyCount;
+            var appearingIndex = childGhostCount - remainingFlyCount;
             UpdateAppearingSprite(appearingIndex);
             
-            if (maxFlyCount <= 0)
+            if (remainingFlyCount <= 0)
             {
                 // 最后一个子幽灵结束飞行后，Boss出现
                 SoundUtils.PlaySfx("boss_appear");
@@ -176,7 +176,7 @@ namespace QualeLia
         private void CreateFlyingChild(Vector2 generatePos, int count, float delayPerChild, Action oneChildFlyEndCallback)
         {
             // Resets the shared arrival count; it must equal the number of children made below.
-            maxFlyCount = count;
+            remainingFlyCount = count;
             var centerPos = generatePos;
             const int radius = 64;
             for (var i = 0; i < count; i++)
