@@ -187,10 +187,10 @@ namespace QualeLia
                 ghostCreationSeq.Add(new WaitAction(delta));
                 // Spawn points are evenly spread on a circle of radius 64: five children sit 72
                 // degrees apart, the first straight to the right of the centre.
-                var angle = (float)(2 * MathHelper.Pi / count);
-                var deltaAngle = angle * i;
-                var x = centerPos.X + radius * Mathf.Cos(deltaAngle);
-                var y = centerPos.Y + radius * Mathf.Sin(deltaAngle);
+                var angleStep = (float)(2 * MathHelper.Pi / count);
+                var childAngle = angleStep * i;
+                var x = centerPos.X + radius * Mathf.Cos(childAngle);
+                var y = centerPos.Y + radius * Mathf.Sin(childAngle);
                 var finalPos = new Vector2(x, y);
                 ghostCreationSeq.Add(new CallbackAction(() =>
                 {
