@@ -187,7 +187,7 @@ namespace QualeLia
                 ghostCreationSeq.Add(new WaitAction(delta));
                 // Spawn points are evenly spread on a circle of radius 64: five children sit 72
                 // degrees apart, the first straight to the right of the centre.
-                var angleStep = (float)(2 * MathHelper.Pi / count);
+                var angleStep = 2 * MathHelper.Pi / count;
                 var childAngle = angleStep * i;
                 var x = centerPos.X + radius * Mathf.Cos(childAngle);
                 var y = centerPos.Y + radius * Mathf.Sin(childAngle);
