@@ -92,10 +92,10 @@ namespace QualeLia
         private void OnDeadIntroStart()
         {
             CommonDeadStartLogic();
-            List<SmallGhost> sprites = Core.Scene.FindComponentsOfType<SmallGhost>();
-            if (sprites.Count > 0)
+            List<SmallGhost> ghosts = Core.Scene.FindComponentsOfType<SmallGhost>();
+            if (ghosts.Count > 0)
             {
-                foreach (var ghost in sprites)
+                foreach (var ghost in ghosts)
                 {
                     // 强制杀死  
                     ghost.ForceDie();
