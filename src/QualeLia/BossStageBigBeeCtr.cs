@@ -16,7 +16,7 @@ public class BossStageBigBeeCtr : BossStageController
 {
     private BigBeeCtr bigBeeCtr;
     private MechanicalTrigger triggerReborn;
-    private ActiveItem fadeBoss;
+    private ActiveItem fakeDeadBoss;
     protected override void OnInit()
     {
         bigBeeCtr = new BigBeeCtr();
@@ -42,10 +42,10 @@ public class BossStageBigBeeCtr : BossStageController
         triggerReborn.OnTriggerEvent += () =>
         {
             // boss 复活   boss位置  
-            CreateMadBoss(fadeBoss.Transform.Position + new Vector2(0, -16)); 
-            // fadeBoss must be set by OnDeadStart before this runs, which the disabled trigger
+            CreateMadBoss(fakeDeadBoss.Transform.Position + new Vector2(0, -16)); 
+            // fakeDeadBoss must be set by OnDeadStart before this runs, which the disabled trigger
             // ensures.
-            fadeBoss.Entity.Destroy();
+            fakeDeadBoss.Entity.Destroy();
 
             CatHeroLevel.CloseDoor();
         };
@@ -162,7 +162,7 @@ public class BossStageBigBeeCtr : BossStageController
             yFloor
         );
         // Kept so the reborn trigger can read its position and destroy it.
-        fadeBoss = boss;
+        fakeDeadBoss = boss;
         boss.OnTouchFloorEvent += () =>
         {
             triggerReborn.Enabled = true;
@@ -193,7 +193,7 @@ public class BossStageBigBeeCtr : BossStageController
             yFloor
         );
         // Overwrites the first corpse reference, which was destroyed at rebirth.
-        fadeBoss = boss;
+        fakeDeadBoss = boss;
         boss.OnTouchFloorEvent += () =>
         {
             // 爆炸
