@@ -130,8 +130,8 @@ namespace QualeLia
                     // 无法删除 需要做动画  
                     Animator.Enabled = false;
                     Physics.Enabled = false;
-                    int xLeft = 32;
-                    int yFloor = 32;
+                    int colWidth = 32;
+                    int colHeight = 32;
                     List<Sprite> sprites = Sprite.SpritesFromAtlas(
                         ContentUtils.LoadRoleTexture(isBand ? "big_ghost_band_cry" : "big_ghost_cry"),
                         64,
@@ -139,8 +139,8 @@ namespace QualeLia
 
                     var activeItem = GenerateFakeDeadBoss(
                         sprites,
-                        xLeft,
-                        yFloor
+                        colWidth,
+                        colHeight
                     );
                     // The dead-end event fires on floor contact, so the stage controller finishes
                     // only after the corpse lands.

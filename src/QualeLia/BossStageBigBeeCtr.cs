@@ -150,16 +150,16 @@ public class BossStageBigBeeCtr : BossStageController
 
     private void OnDeadStart()
     {
-        int xLeft = 32;
-        int yFloor = 48;
+        int colWidth = 32;
+        int colHeight = 48;
         List<Sprite> sprites = Sprite.SpritesFromAtlas(
             ContentUtils.LoadRoleTexture("big_bee_dead_on_floor"),
             96,
             96);
         var boss = bigBeeCtr.Boss.GenerateFakeDeadBoss(
             sprites,
-            xLeft,
-            yFloor
+            colWidth,
+            colHeight
         );
         // Kept so the reborn trigger can read its position and destroy it.
         fakeDeadBoss = boss;
@@ -180,8 +180,8 @@ public class BossStageBigBeeCtr : BossStageController
 
     private void OnMadBossDeadStart()
     {
-        int xLeft = 32;
-        int yFloor = 48;
+        int colWidth = 32;
+        int colHeight = 48;
 
         List<Sprite> sprites = Sprite.SpritesFromAtlas(
         ContentUtils.LoadRoleTexture("big_bee_dead_on_floor"),
@@ -189,8 +189,8 @@ public class BossStageBigBeeCtr : BossStageController
             96);
         var boss = bigBeeCtr.Boss.GenerateFakeDeadBoss(
             sprites,
-            xLeft,
-            yFloor
+            colWidth,
+            colHeight
         );
         // Overwrites the first corpse reference, which was destroyed at rebirth.
         fakeDeadBoss = boss;
