@@ -126,13 +126,13 @@ namespace QualeLia
 
             // On a horizontal hit the arrow flies on through the player after hitting them;
             // anything else stops it.
-            var bl = true;
+            var shouldExplode = true;
             if (data.Entity != null && data.Entity.HasComponent<Player>())
             {
-                bl = false;
+                shouldExplode = false;
             }
 
-            if (bl)
+            if (shouldExplode)
             {
                 Explode();
             }
