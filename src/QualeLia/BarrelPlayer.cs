@@ -40,9 +40,9 @@ namespace QualeLia
             get
             {
                 // An angle of 0 fires straight up: for 90 the result is (1, 0), to the right.
-                float x = Mathf.Cos(angleInDegree / 180 * MathHelper.Pi) * -1;
-                float y = Mathf.Sin(angleInDegree / 180 * MathHelper.Pi);
-                return new Vector2(y, x);
+                float y = Mathf.Cos(angleInDegree / 180 * MathHelper.Pi) * -1;
+                float x = Mathf.Sin(angleInDegree / 180 * MathHelper.Pi);
+                return new Vector2(x, y);
             }
         }
 
