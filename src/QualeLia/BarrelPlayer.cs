@@ -168,8 +168,8 @@ namespace QualeLia
                         {
                             // A property value that is not "true" or "false" makes bool.Parse
                             // throw.
-                            var v = bool.Parse(tile.TilesetTile.Properties["break_platform"]);
-                            if (v)
+                            var isBreakPlatform = bool.Parse(tile.TilesetTile.Properties["break_platform"]);
+                            if (isBreakPlatform)
                             {
                                 breakTileCount++;
                                 level.DestroyTileBlockWithExplosion(tile);
