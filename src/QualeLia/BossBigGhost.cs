@@ -34,24 +34,24 @@ namespace QualeLia
         {
             HurtEnable = true;
             int width = 64;
-            string inkIdle = isBand ? "big_ghost_band_appear" : "big_ghost_appear";
+            string appearAnimKey = isBand ? "big_ghost_band_appear" : "big_ghost_appear";
             string idleAnimKey = isBand ? "big_ghost_band_idle" : "big_ghost_idle";
-            string runAnimKey = isBand ? "big_ghost_band_knock" : "big_ghost_knock";
-            string deadHit = isBand ? "big_ghost_band_dead_hit" : "big_ghost_dead_hit";
-            string deadInkDep = isBand ? "big_ghost_band_cry" : "big_ghost_cry";
+            string knockAnimKey = isBand ? "big_ghost_band_knock" : "big_ghost_knock";
+            string deadHitAnimKey = isBand ? "big_ghost_band_dead_hit" : "big_ghost_dead_hit";
+            string cryAnimKey = isBand ? "big_ghost_band_cry" : "big_ghost_cry";
 
             List<Sprite> sprites_appear =
-                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(inkIdle), width, width);
+                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(appearAnimKey), width, width);
             List<Sprite> sprites_disappear =
                 Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("big_ghost_disappear"), 80, 80);
             List<Sprite> sprites_knock =
-                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(runAnimKey), width, width);
+                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(knockAnimKey), width, width);
             List<Sprite> sprites_idle =
                 Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(idleAnimKey), width, width);
             List<Sprite> sprites_dead =
-                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(deadHit), width, width);
-            List<Sprite> sprites_dead_ink_dep =
-                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(deadInkDep), width, width);
+                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(deadHitAnimKey), width, width);
+            List<Sprite> sprites_cry =
+                Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture(cryAnimKey), width, width);
 
 
             animator.AddAnimation("Appear", sprites_appear.ToArray(), 10);
@@ -59,7 +59,7 @@ namespace QualeLia
             animator.AddAnimation("Knock", sprites_knock.ToArray(), 10);
             animator.AddAnimation("DisAppear", sprites_disappear.ToArray(), 10);
             animator.AddAnimation("DeadHit", sprites_dead.ToArray(), 4);
-            animator.AddAnimation("Dead", sprites_dead_ink_dep.ToArray(), 4);
+            animator.AddAnimation("Dead", sprites_cry.ToArray(), 4);
 
             Facing = -1;
             // Nine hits; OnKnockStateEnd vanishes at 6 and 3, giving three phases of three hits.
