@@ -101,7 +101,7 @@ namespace QualeLia
         {
             // Only the move-to behaviour finishing starts the vanish animation; chasing ending
             // does nothing here.
-            if (behavior is MoveToBehavior appearingBehavior)
+            if (behavior is MoveToBehavior disappearingBehavior)
             {
                 // Collisions stay off until the Appear animation ends and turns them back on.
                 Physics.Enabled = false;
@@ -201,9 +201,9 @@ namespace QualeLia
         protected override void OnDisAppearStateStart()
         {
             TriggerDisappearStartEvent();
-            MoveToBehavior dis = behaviorMachine.ChangeBehavior<MoveToBehavior>() as MoveToBehavior;
+            MoveToBehavior disappearingBehavior = behaviorMachine.ChangeBehavior<MoveToBehavior>() as MoveToBehavior;
             // Rises 64 pixels straight up from where it was hit before vanishing.
-            dis.TargetPos = Transform.Position + new Vector2(0, -64);
+            disappearingBehavior.TargetPos = Transform.Position + new Vector2(0, -64);
         }
 
         protected override void OnDisappearStateUpdate(float deltaTime)
