@@ -333,14 +333,14 @@ namespace QualeLia
                 pos = new Vector2(left + Facing * selfWidth / 2, bottom - selfHeight / 2) + offsetPos;
             }
             
-            var bullet = Core.Scene.CreateEntity("AttackBox", pos);
+            var attackBoxEntity = Core.Scene.CreateEntity("AttackBox", pos);
 
-            var box = bullet.AddComponent(new BoxCollider(selfWidth, selfHeight));
+            var box = attackBoxEntity.AddComponent(new BoxCollider(selfWidth, selfHeight));
             box.IsTrigger = true;
             Flags.SetFlagExclusive(ref box.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.EnemyAtkBox));
             Flags.SetFlagExclusive(ref box.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
 
-            var attackBox = bullet.AddComponent(new AttackBox(Entity, Facing));
+            var attackBox = attackBoxEntity.AddComponent(new AttackBox(Entity, Facing));
             var frag = 96;
             attackBox.AttackEffectInfo = new AttackEffectInfo("Effect/hit_sparkle", frag, frag);
             attackBox.During = during;
