@@ -341,8 +341,8 @@ namespace QualeLia
             Flags.SetFlagExclusive(ref box.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
 
             var attackBox = attackBoxEntity.AddComponent(new AttackBox(Entity, Facing));
-            var frag = 96;
-            attackBox.AttackEffectInfo = new AttackEffectInfo("Effect/hit_sparkle", frag, frag);
+            var effectSize = 96;
+            attackBox.AttackEffectInfo = new AttackEffectInfo("Effect/hit_sparkle", effectSize, effectSize);
             attackBox.During = during;
             // Clear the reference when the box goes away on its own so RemoveAttackBox never
             // destroys it twice.
