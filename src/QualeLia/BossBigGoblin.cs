@@ -417,11 +417,11 @@ namespace QualeLia {
                             Vector2 bulletPos=new Vector2(edgeX, bulletBounds.Center.Y);
                             if (eyeSight.CheckIsInEyeSight(bulletPos)) {
                                     
-                                if (bullet is BossFireBullet boosFireBullet) {
+                                if (bullet is BossFireBullet bossFireBullet) {
                                     // The boss bats the fireball back while its return count is at
                                     // most 10; after that it stops returning it and ends the
                                     // fireball behavior.
-                                    if (boosFireBullet.ReturnCount <= 10) {
+                                    if (bossFireBullet.ReturnCount <= 10) {
                                         StartAttackBack(bullet);
                                     }
                                     else {
