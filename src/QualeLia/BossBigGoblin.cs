@@ -630,10 +630,10 @@ namespace QualeLia {
             }
 
             Entity       attackBoxEntity = Core.Scene.CreateEntity("AttackBox", position);
-            BoxCollider  attackBox       = attackBoxEntity.AddComponent(new BoxCollider(boxSize, boxSize ));
-            attackBox.IsTrigger = true;
-            Flags.SetFlagExclusive(ref attackBox.PhysicsLayer,  LayerMaskUtils.GetLayerMask(LayerMask.EnemyAtkBox));
-            Flags.SetFlagExclusive(ref attackBox.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
+            BoxCollider  attackBoxCollider = attackBoxEntity.AddComponent(new BoxCollider(boxSize, boxSize ));
+            attackBoxCollider.IsTrigger = true;
+            Flags.SetFlagExclusive(ref attackBoxCollider.PhysicsLayer,  LayerMaskUtils.GetLayerMask(LayerMask.EnemyAtkBox));
+            Flags.SetFlagExclusive(ref attackBoxCollider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
             AttackBox attackBoxComponent = attackBoxEntity.AddComponent(new AttackBox(Entity, Facing));
             int    dimension         = 96;
             attackBoxComponent.AttackEffectInfo = new AttackEffectInfo("Effect/hit_sparkle",dimension,dimension, Vector2.Zero);
