@@ -239,9 +239,9 @@ namespace QualeLia
             Rectangle currRect = GalnoLio.RoomManager.Instance.CurrentBound;
             // The enemy is destroyed only when it is more than half a room width beyond the room's
             // edge, e.g. a room spanning 0 to 320 has limits at -160 and 480.
-            float leftEdg = currRect.Left - currRect.Width / 2;
-            float rightEdg = currRect.Right + currRect.Width / 2;
-            if (Transform.Position.X <= leftEdg || Transform.Position.X >= rightEdg)
+            float leftEdge = currRect.Left - currRect.Width / 2;
+            float rightEdge = currRect.Right + currRect.Width / 2;
+            if (Transform.Position.X <= leftEdge || Transform.Position.X >= rightEdge)
             {
                 outRoom = true;
             }
