@@ -450,9 +450,9 @@ namespace QualeLia{
             if (isAttackDown) {
                 if (onGround) {
                     Vector2 dir = new Vector2(0, actor.Physics.GravityDir);
-                    var b1 = actor.Physics.CheckTileMapBottom(dir);
-                    var b2 = actor.Physics.CheckOutside(dir);
-                    if (b1 || b2) {
+                    var onTileMap = actor.Physics.CheckTileMapBottom(dir);
+                    var onJumpThru = actor.Physics.CheckOutside(dir);
+                    if (onTileMap || onJumpThru) {
                         isAttackDown = false;
                         player.OnAttackDownEnd();
                         StartAttackDownLanding();
