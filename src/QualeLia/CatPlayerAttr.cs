@@ -330,10 +330,10 @@ namespace QualeLia{
             //无碰撞，检测是否在角色物体上面
             if (!onGround) {
                 Vector2 dir = new Vector2(0, actor.Physics.GravityDir);
-                var onlyActor = actor.Physics.FindOneActor(dir);
-                if (onlyActor != null) {
+                var actorBelow = actor.Physics.FindOneActor(dir);
+                if (actorBelow != null) {
                     var hurtableList  = new List<IHurtable>();
-                    onlyActor.Entity.GetComponents(hurtableList);
+                    actorBelow.Entity.GetComponents(hurtableList);
 
                     if (hurtableList.Count > 0) {
                         var hurtable = hurtableList[0];
@@ -343,7 +343,7 @@ namespace QualeLia{
                     }
 
                     var stepOnList = new List<IStepOn>();
-                    onlyActor.Entity.GetComponents(stepOnList);
+                    actorBelow.Entity.GetComponents(stepOnList);
                     if (stepOnList.Count > 0) {
                         onGround = true;
                     }
@@ -353,8 +353,8 @@ namespace QualeLia{
             //无敌状态下如果检测到脚下有物体，当做在地面上
             if (isInvincing && !onGround) {
                 Vector2 dir = new Vector2(0, actor.Physics.GravityDir);
-                Actor onlyActor = actor.Physics.FindOneActor(dir);
-                if (onlyActor != null) {
+                Actor actorBelow = actor.Physics.FindOneActor(dir);
+                if (actorBelow != null) {
                     onGround = true;
                 }
             }
