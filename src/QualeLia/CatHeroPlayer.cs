@@ -27,7 +27,7 @@ namespace QualeLia
         private int previousFrame = -1;
         private string animation = null;
 
-        private bool lastWalAbove = false;
+        private bool lastWallAbove = false;
 
         private GBAControl gbaControl;
 
@@ -1205,7 +1205,7 @@ namespace QualeLia
         {
             SetSlideCollider();
 
-            lastWalAbove = false;
+            lastWallAbove = false;
         }
 
         protected void CheckSlide()
@@ -1231,7 +1231,7 @@ namespace QualeLia
                     // the underside of a low ceiling (wall above last frame, none now). When the
                     // timer has run out, the slide is held until no wall is above, so the tall
                     // collider is never restored inside a ceiling.
-                    if (lastWalAbove && !isWallAbove)
+                    if (lastWallAbove && !isWallAbove)
                     {
                         shouldStopSlide = true;
                     }
@@ -1248,7 +1248,7 @@ namespace QualeLia
                     }
                 }
 
-                lastWalAbove = isWallAbove;
+                lastWallAbove = isWallAbove;
 
             }
         }
