@@ -35,7 +35,7 @@ namespace QualeLia
         private SuperTimer tWallJumpGrace;
         private SuperTimer tLandingJumpGrace;
         const float wallJumpCoyoteTime = 0.2f;
-        const float landingJumpcoyoteTime = 0.1f;
+        const float landingJumpCoyoteTime = 0.1f;
         const float coyoteTime = 0.1f;
 
         private SuperTimer tVarJump;
@@ -611,7 +611,7 @@ namespace QualeLia
                 // tLandingJumpGrace to jump on the frame of touchdown.
                 if (!isStartJumped && !isPressJumping)
                 {
-                    tLandingJumpGrace.Value = landingJumpcoyoteTime;
+                    tLandingJumpGrace.Value = landingJumpCoyoteTime;
                 }
             }
             else
