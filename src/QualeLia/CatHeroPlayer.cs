@@ -483,11 +483,11 @@ namespace QualeLia
             // body-height past the camera bounds on the side gravity pulls toward, so touching the
             // edge does not trigger it. Example: Height 14 and camera bottom 240 means Bottom must
             // exceed 254.
-            bool flag = Physics.GravityDir == 1 ? bounds.Bottom > cameraBound.Bottom + bounds.Height : bounds.Top < cameraBound.Top - bounds.Height;
+            bool isOutOfLevel = Physics.GravityDir == 1 ? bounds.Bottom > cameraBound.Bottom + bounds.Height : bounds.Top < cameraBound.Top - bounds.Height;
             // The out-of-level check runs only while not already hit, so one fall removes at most
             // one hp.
             if (isHited) return;
-            if (!flag) return;
+            if (!isOutOfLevel) return;
             hp--;
             // Here hp reaching 0 still takes the non-dead branch (isHited, OnPlayerOutOfLevel);
             // only a negative hp marks death and calls OnPlayerDead.
