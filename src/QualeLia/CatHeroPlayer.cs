@@ -696,9 +696,9 @@ namespace QualeLia
                 }
                 else
                 {
-                    float spd = runAccel;
+                    float accel = runAccel;
                     if (!isOnGround)
-                        spd *= runAccelAirMult;
+                        accel *= runAccelAirMult;
                     if (moveDir.X < 0)
                     {
                         if (isOnGround && Speed.Y > 0)
@@ -716,7 +716,7 @@ namespace QualeLia
                             SpeedX = -1 * clipFacing * wallJumpSpeed;
                         }
                         else
-                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, spd * Time.DeltaTime);
+                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, accel * Time.DeltaTime);
                     }
                     else if (moveDir.X > 0)
                     {
@@ -731,7 +731,7 @@ namespace QualeLia
                         if (playerAttr.IsWallJumping)
                             SpeedX = -1 * clipFacing * wallJumpSpeed;
                         else
-                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, spd * Time.DeltaTime);
+                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, accel * Time.DeltaTime);
                     }
                     else
                     {
