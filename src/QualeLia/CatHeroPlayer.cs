@@ -100,7 +100,7 @@ namespace QualeLia
             List<Sprite> slide = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "slide"), 64, size);
             List<Sprite> dash_back = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "dash_back"), size, size);
             List<Sprite> atk = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk"), 64, size);
-            List<Sprite> thow = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "throw"), 64, size);
+            List<Sprite> throwing = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "throw"), 64, size);
             List<Sprite> wall_atk = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "wall_atk"), 56, size);
             List<Sprite> atk_down = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk_down"), 80, size);
             List<Sprite> atk_down_landing = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk_down_landing"), 80, size);
@@ -121,7 +121,7 @@ namespace QualeLia
             animator.AddAnimation("Slide", slide.ToArray(), 10);
             animator.AddAnimation("DashBack", dash_back.ToArray(), 10);
             animator.AddAnimation("Attack", atk.ToArray(), 16);
-            animator.AddAnimation("Throw", thow.ToArray(), 12);
+            animator.AddAnimation("Throw", throwing.ToArray(), 12);
             animator.AddAnimation("ClipAttack", wall_atk.ToArray(), 16);
             animator.AddAnimation("AttackDown", atk_down.ToArray(), 10);
             animator.AddAnimation("AttackDownLanding", atk_down_landing.ToArray(), 10);
