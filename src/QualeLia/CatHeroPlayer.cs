@@ -1701,18 +1701,18 @@ namespace QualeLia
         void OnBarrelFireStart()
         {
             barrel.StartFire();
-            Entity hitableEntity = Core.Scene.CreateEntity("barrel_player", barrel.Entity.Position + new Vector2(0, 0));
+            Entity barrelPlayerEntity = Core.Scene.CreateEntity("barrel_player", barrel.Entity.Position + new Vector2(0, 0));
             int colWidth = 16;
             int colHeight = 16;
-            var boxCollider = hitableEntity.AddComponent(new BoxCollider(-colWidth / 2, -colHeight / 2, colWidth, colHeight));
+            var boxCollider = barrelPlayerEntity.AddComponent(new BoxCollider(-colWidth / 2, -colHeight / 2, colWidth, colHeight));
             Flags.SetFlagExclusive(ref boxCollider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
             Flags.SetFlagExclusive(ref boxCollider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.InteractItem));
             boxCollider.ShouldColliderScaleAndRotateWithTransform = false;
 
-            var actor = hitableEntity.AddComponent(new Actor());
-            var tiledMapMover = hitableEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
+            var actor = barrelPlayerEntity.AddComponent(new Actor());
+            var tiledMapMover = barrelPlayerEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
 
-            barrelPlayer = hitableEntity.AddComponent(new BarrelPlayer(this, barrel, barrel.Angle));
+            barrelPlayer = barrelPlayerEntity.AddComponent(new BarrelPlayer(this, barrel, barrel.Angle));
             barrelPlayer.OnUpdateEvent += () =>
             {
                 // While flying, the hero follows the separate barrel_player entity, whose own
