@@ -524,10 +524,10 @@ namespace QualeLia
             entity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f,
                 tmxObject.Y + tmxObject.Height / 2f);
             //未使用pool，没必要
-            T levelController = Activator.CreateInstance<T>();
-            entity.AddComponent<T>(levelController);
+            T roomController = Activator.CreateInstance<T>();
+            entity.AddComponent<T>(roomController);
 
-            return levelController;
+            return roomController;
         }
 
 
