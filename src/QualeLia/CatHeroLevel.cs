@@ -572,8 +572,8 @@ namespace QualeLia
                     // A Room needs an integer ID property. A missing key or a non-numeric value
                     // throws here.
                     int roomID = int.Parse(tmxObject.Properties["ID"]);
-                    RoomManager rommManager = RoomManager.Instance;
-                    rommManager.Add(new Room(roomID, rect));
+                    RoomManager roomManager = RoomManager.Instance;
+                    roomManager.Add(new Room(roomID, rect));
 
                     return true;
 
