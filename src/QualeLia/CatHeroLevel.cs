@@ -851,11 +851,11 @@ namespace QualeLia
                     hiddenAreaEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f,
                         tmxObject.Y + tmxObject.Height / 2f);
 
-                    float hiddenAreaWidth2 = tmxObject.Width;
-                    float hiddenAreaHeight2 = tmxObject.Height;
+                    float hiddenAreaWidth = tmxObject.Width;
+                    float hiddenAreaHeight = tmxObject.Height;
 
                     var hiddenAreaCollider =
-                        hiddenAreaEntity.AddComponent<BoxCollider>(new BoxCollider(hiddenAreaWidth2, hiddenAreaHeight2));
+                        hiddenAreaEntity.AddComponent<BoxCollider>(new BoxCollider(hiddenAreaWidth, hiddenAreaHeight));
                     hiddenAreaCollider.IsTrigger = true;
                     Flags.SetFlagExclusive(ref hiddenAreaCollider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.AtkTrigger));
 
