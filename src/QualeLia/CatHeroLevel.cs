@@ -881,18 +881,18 @@ namespace QualeLia
                     var levelTurner = levelTurnerEntity.AddComponent<LevelTurner>(new LevelTurner());
                     return true;
                 case "StrangeDoor":
-                    var strageDoorEntity = CreateEntity("StrangeDoor");
+                    var strangeDoorEntity = CreateEntity("StrangeDoor");
                 
-                    strageDoorEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f, tmxObject.Y + tmxObject.Height / 2f);
+                    strangeDoorEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f, tmxObject.Y + tmxObject.Height / 2f);
 
-                    float strangDoorWidth = tmxObject.Width;
-                    float strangDoorHeight = tmxObject.Height;
+                    float strangeDoorWidth = tmxObject.Width;
+                    float strangeDoorHeight = tmxObject.Height;
                     // This collider is not a trigger, and the Solid component makes the door block
                     // movement.
-                    var strangDoorCollider = strageDoorEntity.AddComponent<BoxCollider>(new BoxCollider(strangDoorWidth, strangDoorHeight));
+                    var strangeDoorCollider = strangeDoorEntity.AddComponent<BoxCollider>(new BoxCollider(strangeDoorWidth, strangeDoorHeight));
                     
-                    strageDoorEntity.AddComponent<Solid>(new Solid());
-                    strageDoorEntity.AddComponent<StrangeDoor>(new StrangeDoor());
+                    strangeDoorEntity.AddComponent<Solid>(new Solid());
+                    strangeDoorEntity.AddComponent<StrangeDoor>(new StrangeDoor());
 
                 
 
