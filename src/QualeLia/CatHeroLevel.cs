@@ -756,7 +756,7 @@ namespace QualeLia
                     var particleSpawner =
                         particleSpawnerEntity.AddComponent<ParticleSpawner>(new ParticleSpawner());
                     InitBaseSpawnerProperty(particleSpawner, tmxObject);
-                    InitParticeProperty(particleSpawner, tmxObject);
+                    InitParticleProperty(particleSpawner, tmxObject);
 
                     return true;
 
@@ -1474,7 +1474,7 @@ namespace QualeLia
             }
         }
 
-        public static void InitParticeProperty(ParticleSpawner spawn, TmxObject tmxObject)
+        public static void InitParticleProperty(ParticleSpawner spawn, TmxObject tmxObject)
         {
             if (tmxObject.Properties == null) return;
             var dict = tmxObject.Properties;
