@@ -1633,10 +1633,10 @@ namespace QualeLia
         /// </summary>
         public static bool CheckGetBigCoin(int status, int level)
         {
-            int b = status >> (level - 1);
-            b &= 1;
+            int bit = status >> (level - 1);
+            bit &= 1;
 
-            if (b == 1) return true;
+            if (bit == 1) return true;
             else return false;
         }
 
