@@ -1412,11 +1412,11 @@ namespace QualeLia
 
             if (dict.ContainsKey("IsEnterSightAttack"))
             {
-                bool res;
+                bool isEnterSightAttack;
 
-                bool result = bool.TryParse(dict["IsEnterSightAttack"], out res);
+                bool result = bool.TryParse(dict["IsEnterSightAttack"], out isEnterSightAttack);
                 if (result)
-                    bomber.IsEnterSightAttack = res;
+                    bomber.IsEnterSightAttack = isEnterSightAttack;
             }
         }
 
@@ -1459,10 +1459,10 @@ namespace QualeLia
 
             if (dict.ContainsKey("Dir"))
             {
-                Direction dire;
-                bool result = Enum.TryParse<Direction>(dict["Dir"], true, out dire);
+                Direction direction;
+                bool result = Enum.TryParse<Direction>(dict["Dir"], true, out direction);
                 if (result)
-                    spawner.Direction = dire;
+                    spawner.Direction = direction;
             }
 
             if (dict.ContainsKey("IsHide"))
