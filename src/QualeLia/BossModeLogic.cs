@@ -127,9 +127,9 @@ namespace QualeLia
                 CatHeroLevel.CheckAndUnlockAchievement(AchievementEnum.BossComplete);
                 // Seconds are converted to whole milliseconds and floored before upload, e.g.
                 // 83.4567 s becomes 83456.
-                int copyTime = Mathf.FloorToInt(TimeCounter * 1000);
+                int milliseconds = Mathf.FloorToInt(TimeCounter * 1000);
                 SDKService SDKService = Core.GetGlobalManager<SDKService>();
-                SDKService.LeaderBoard.UploadScore(copyTime, OnUploadScoreEnd);
+                SDKService.LeaderBoard.UploadScore(milliseconds, OnUploadScoreEnd);
                 // The timer stops after the upload is requested, so the frames spent waiting on
                 // the callback are not counted.
                 StopTimeCount();
