@@ -31,9 +31,7 @@ namespace QualeLia
             bossEntity.AddComponent(new BoxCollider(collidersRect));
             bossEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
             bossEntity.AddComponent(new Actor());
-            var bigBee = bossEntity.AddComponent(new BossBigBee(0, isBand));
-            
-            return bigBee;
+            return bossEntity.AddComponent(new BossBigBee(0, isBand));
         }
 
         public  BossBigBee CreateMadBigBee(Vector2 position, bool isBand)
@@ -48,9 +46,7 @@ namespace QualeLia
             bossEntity.AddComponent(new BoxCollider(collidersRect));
             bossEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
             bossEntity.AddComponent(new Actor());
-            var bigBee = bossEntity.AddComponent(new BossBigBee(0, isBand));
-            
-            return bigBee;
+            return bossEntity.AddComponent(new BossBigBee(0, isBand));
         }
     }
 }

@@ -38,8 +38,7 @@ namespace QualeLia
             var collidersRect = EntityUtils.GetBottomSmallRectFromWholeRect(tmxObject.GetBounds(), 64, (int)tmxObject.Height, 0);
             bossEntity.AddComponent(new BoxCollider(collidersRect));
             bossEntity.AddComponent(new Actor());
-            var bigCactus = bossEntity.AddComponent(new BossBigCactus(0, isBand));
-            return bigCactus;
+            return bossEntity.AddComponent(new BossBigCactus(0, isBand));
         }
     }
 }

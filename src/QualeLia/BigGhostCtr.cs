@@ -43,8 +43,7 @@ namespace QualeLia
             var bossSpawner = level.FindTmxObject("BossSpawner");
             var bossPos = new Vector2(bossSpawner.X + bossSpawner.Width / 2,
                 bossSpawner.Y + bossSpawner.Height / 2);
-            var bigGhost = CreateBigGhost(bossPos, isBand);
-            return bigGhost;
+            return CreateBigGhost(bossPos, isBand);
         }
 
         public BossBigGhost CreateBigGhost(Vector2 position, bool isBand)
@@ -54,8 +53,7 @@ namespace QualeLia
             const int height = 48;
             bossEntity.AddComponent(new BoxCollider(-width / 2, -height / 2, width, height));
             bossEntity.AddComponent(new Actor());
-            var bigGhost = bossEntity.AddComponent(new BossBigGhost(0, isBand));
-            return bigGhost;
+            return bossEntity.AddComponent(new BossBigGhost(0, isBand));
         }
 
         public void IntroBossAppear(Action allFlyEndCallback)
@@ -149,16 +147,14 @@ namespace QualeLia
         private ChildGhost CreateChildGhost(Vector2 generatePos, Vector2 flyToPos)
         {
             var childEntity = Core.Scene.CreateEntity("child_ghost", generatePos);
-            var childGhost = childEntity.AddComponent(new ChildGhost(generatePos, flyToPos));
-            return childGhost;
+            return childEntity.AddComponent(new ChildGhost(generatePos, flyToPos));
         }
         
         // 创建幽灵分身，有确定的飞行方向
         private ChildGhost CreateChildGhost(Vector2 generatePos, float angle)
         {
             var childEntity = Core.Scene.CreateEntity("child_ghost", generatePos);
-            var childGhost = childEntity.AddComponent(new ChildGhost(generatePos, angle));
-            return childGhost;
+            return childEntity.AddComponent(new ChildGhost(generatePos, angle));
         }
 
         /// <summary>

@@ -29,8 +29,7 @@ namespace QualeLia
             goblinEntity.AddComponent(new BoxCollider(collidersRect));
             goblinEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
             goblinEntity.AddComponent(new Actor());
-            var bigGoblin = goblinEntity.AddComponent(new BossBigGoblin(0));
-            return bigGoblin;
+            return goblinEntity.AddComponent(new BossBigGoblin(0));
         }
     }
 }

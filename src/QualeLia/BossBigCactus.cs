@@ -485,8 +485,7 @@ namespace QualeLia
             entity.AddComponent(new BoxCollider(16, 16));
             entity.AddComponent(new Actor());
             entity.AddComponent(CatHeroLevel.GetTiledMapMover());
-            var stone = entity.AddComponent(new FlyingStone(Facing));
-            return stone;
+            return entity.AddComponent(new FlyingStone(Facing));
         }
     }
 }

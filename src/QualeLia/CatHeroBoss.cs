@@ -84,8 +84,7 @@ namespace QualeLia
             animator.FlipX = Facing == -1;
 
             // The item's direction is opposite the boss's facing: facing 1 gives (-1, 0).
-            var activeItem = bossEntity.AddComponent(new ActiveItem(new Vector2(Facing * -1, 0)));
-            return activeItem;
+            return bossEntity.AddComponent(new ActiveItem(new Vector2(Facing * -1, 0)));
         }
 
         /// <summary>

@@ -113,8 +113,7 @@ namespace QualeLia
             entity.AddComponent<Actor>(new Actor());
             entity.AddComponent<TiledMapMover>(GetTiledMapMover());
 
-            var slime = entity.AddComponent<Slime>(new Slime(id));
-            return slime;
+            return entity.AddComponent<Slime>(new Slime(id));
         }
 
         //发光金币
