@@ -174,7 +174,7 @@ namespace QualeLia
                 SoundUtils.PlaySfx("block_explode");
             }
 
-            EntityUtils.CreateSmallExplosion(Transform.Position, -40);
+            EntityUtils.CreateSmallExplosion(Transform.Position, (int)RenderLayer.Effect);
             Entity.Destroy();
         }
 

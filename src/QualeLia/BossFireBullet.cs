@@ -91,7 +91,7 @@ public class BossFireBullet : ReturnBullet {
     }
 
     protected override void GenerateExplosionEffect() {
-        EntityUtils.CreateBigExplosion(Transform.Position, -40);
+        EntityUtils.CreateBigExplosion(Transform.Position, (int)RenderLayer.Effect);
     }
 }
 }

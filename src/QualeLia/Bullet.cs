@@ -121,7 +121,7 @@ public abstract class Bullet : CatHeroItem, IUpdatable, IHurtable, IHitabled {
     }
 
     protected virtual void GenerateExplosionEffect() {
-        EntityUtils.CreateSmallExplosion(Transform.Position, -40);
+        EntityUtils.CreateSmallExplosion(Transform.Position, (int)RenderLayer.Effect);
     }
 
     public bool HurtEnable { get; set; }

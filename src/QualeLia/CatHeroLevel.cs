@@ -1821,7 +1821,7 @@ namespace QualeLia
             collisionLayer.RemoveTile(tile.X, tile.Y);
 
 
-            EntityUtils.CreateSmallExplosion(new Vector2(x, y), -40);
+            EntityUtils.CreateSmallExplosion(new Vector2(x, y), (int)RenderLayer.Effect);
         }
 
         /// <summary>
