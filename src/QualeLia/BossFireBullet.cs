@@ -30,7 +30,7 @@ public class BossFireBullet : ReturnBullet {
 
         animator.AddAnimation("Idle", runSprites.ToArray(), 10f);
 
-        animator.RenderLayer = -30;
+        animator.RenderLayer = (int)RenderLayer.Bullet;
     }
 
     protected override void InitData() {
