@@ -36,7 +36,7 @@ namespace QualeLia
         /// </summary>
         protected override void OverrideRenderLayer()
         {
-            animator.RenderLayer = -40;
+            animator.RenderLayer = (int)RenderLayer.Effect;
         }
 
         protected override void OnAdd()
