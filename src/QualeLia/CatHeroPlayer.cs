@@ -928,7 +928,7 @@ namespace QualeLia
                     // attacks.
                     if (!(animator.CurrentFrame == previousFrame))
                     {
-                        if (animator.CurrentFrame == 1)
+                        if (animator.CurrentFrame == (int)AttackFrame.Do)
                         {
                             CreateNormalAtkBox(0.2f);
                         }
@@ -942,7 +942,7 @@ namespace QualeLia
                 {
                     if (!(animator.CurrentFrame == previousFrame))
                     {
-                        if (animator.CurrentFrame == 1)
+                        if (animator.CurrentFrame == (int)AttackFrame.Do)
                         {
                             CreateNormalAtkBox(0.4f);
                         }
