@@ -20,9 +20,9 @@ namespace QualeLia
         protected override void OnInit()
         {
             var width = 24;
-            var hitTextures = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("big_coin_idle"), width, width);
+            var idleTextures = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("big_coin_idle"), width, width);
             var openTextures = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("big_coin_open"), width, width);
-            animator.AddAnimation("Idle", hitTextures.ToArray(), 10);
+            animator.AddAnimation("Idle", idleTextures.ToArray(), 10);
             animator.AddAnimation("Open", openTextures.ToArray(), 10);
         }
 
