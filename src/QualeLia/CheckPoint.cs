@@ -64,10 +64,10 @@ public class DoorCheckPoint : BaseCheckPoint {
         // Uses the first Door in the scene; with no door, OnTriggerEvent is never raised.
         var door = Core.Scene.FindComponentOfType<Door>();
         if(door != null) {
-            var obj = EntityUtils.CreateFlyingBall(ContentUtils.LoadItemTexture("checkpoint_ball"), Transform.Position, door.Transform.Position);
-            obj.During = 0.5f;
+            var flyingBall = EntityUtils.CreateFlyingBall(ContentUtils.LoadItemTexture("checkpoint_ball"), Transform.Position, door.Transform.Position);
+            flyingBall.During = 0.5f;
             // Listeners are told only when the ball reaches the door, 0.5 s after the unlock.
-            obj.OnFlyEndEvent += TriggerEvent;
+            flyingBall.OnFlyEndEvent += TriggerEvent;
         }
     }
 }
