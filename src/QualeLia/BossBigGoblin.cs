@@ -251,10 +251,10 @@ namespace QualeLia {
 
             SoundUtils.PlaySfx("enemy_fire_bullet", false);
             
-            Vector2 stonePos = new Vector2(bounds.Left  - 16, bounds.Center.Y);
-            Vector2 stonePos2 = new Vector2(bounds.Right + 16 , bounds.Center.Y);
-            EntityUtils.CreateFallingStone(stonePos);
-            EntityUtils.CreateFallingStone(stonePos2);
+            Vector2 leftStonePos = new Vector2(bounds.Left  - 16, bounds.Center.Y);
+            Vector2 rightStonePos = new Vector2(bounds.Right + 16 , bounds.Center.Y);
+            EntityUtils.CreateFallingStone(leftStonePos);
+            EntityUtils.CreateFallingStone(rightStonePos);
         }
 
         void OnBossOnBounceDown() {
