@@ -26,7 +26,7 @@ namespace QualeLia
         /// Static, so it is shared by every controller; starting a second fly-in before the first
         /// ends resets the count for both.
         /// </summary>
-        private static int maxFlyCount;
+        private static int remainingFlyCount;
         
         public void SetBoss(BossBigGhost bigGhost)
         {
@@ -43,8 +43,7 @@ namespace QualeLia
             var bossSpawner = level.FindTmxObject("BossSpawner");
             var bossPos = new Vector2(bossSpawner.X + bossSpawner.Width / 2,
                 bossSpawner.Y + bossSpawner.Height / 2);
-            var bigGhost = CreateBigGhost(bossPos, isBand);
-            return bigGhost;
+            return CreateBigGhost(bossPos, isBand);
         }
 
         public BossBigGhost CreateBigGhost(Vector2 position, bool isBand)
@@ -54,8 +53,7 @@ namespace QualeLia
             const int height = 48;
             bossEntity.AddComponent(new BoxCollider(-width / 2, -height / 2, width, height));
             bossEntity.AddComponent(new Actor());
-            var bigGhost = bossEntity.AddComponent(new BossBigGhost(0, isBand));
-            return bigGhost;
+            return bossEntity.AddComponent(new BossBigGhost(0, isBand));
         }
 
         public void IntroBossAppear(Action allFlyEndCallback)
@@ -116,15 +114,15 @@ namespace QualeLia
         {
             // Extra arrivals after the count hits zero are ignored, so the final callback runs
             // once.
-            if (maxFlyCount <= 0) return;
+            if (remainingFlyCount <= 0) return;
             
-            maxFlyCount--;
+            remainingFlyCount--;
             // Frame index grows with each arrival: after the first of five it is 1, after the last
             // it is 5, so the atlas needs at least six 64x64 frames.
-            var appearingIndex = childGhostCount - maxFlyCount;
+            var appearingIndex = childGhostCount - remainingFlyCount;
             UpdateAppearingSprite(appearingIndex);
             
-            if (maxFlyCount <= 0)
+            if (remainingFlyCount <= 0)
             {
                 // 最后一个子幽灵结束飞行后，Boss出现
                 SoundUtils.PlaySfx("boss_appear");
@@ -149,16 +147,14 @@ namespace QualeLia
         private ChildGhost CreateChildGhost(Vector2 generatePos, Vector2 flyToPos)
         {
             var childEntity = Core.Scene.CreateEntity("child_ghost", generatePos);
-            var childGhost = childEntity.AddComponent(new ChildGhost(generatePos, flyToPos));
-            return childGhost;
+            return childEntity.AddComponent(new ChildGhost(generatePos, flyToPos));
         }
         
         // 创建幽灵分身，有确定的飞行方向
         private ChildGhost CreateChildGhost(Vector2 generatePos, float angle)
         {
             var childEntity = Core.Scene.CreateEntity("child_ghost", generatePos);
-            var childGhost = childEntity.AddComponent(new ChildGhost(generatePos, angle));
-            return childGhost;
+            return childEntity.AddComponent(new ChildGhost(generatePos, angle));
         }
 
         /// <summary>
@@ -176,7 +172,7 @@ namespace QualeLia
         private void CreateFlyingChild(Vector2 generatePos, int count, float delayPerChild, Action oneChildFlyEndCallback)
         {
             // Resets the shared arrival count; it must equal the number of children made below.
-            maxFlyCount = count;
+            remainingFlyCount = count;
             var centerPos = generatePos;
             const int radius = 64;
             for (var i = 0; i < count; i++)
@@ -187,10 +183,10 @@ namespace QualeLia
                 ghostCreationSeq.Add(new WaitAction(delta));
                 // Spawn points are evenly spread on a circle of radius 64: five children sit 72
                 // degrees apart, the first straight to the right of the centre.
-                var angle = (float)(2 * MathHelper.Pi / count);
-                var deltaAngle = angle * i;
-                var x = centerPos.X + radius * Mathf.Cos(deltaAngle);
-                var y = centerPos.Y + radius * Mathf.Sin(deltaAngle);
+                var angleStep = 2 * MathHelper.Pi / count;
+                var childAngle = angleStep * i;
+                var x = centerPos.X + radius * Mathf.Cos(childAngle);
+                var y = centerPos.Y + radius * Mathf.Sin(childAngle);
                 var finalPos = new Vector2(x, y);
                 ghostCreationSeq.Add(new CallbackAction(() =>
                 {

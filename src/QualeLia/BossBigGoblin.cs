@@ -251,10 +251,10 @@ namespace QualeLia {
 
             SoundUtils.PlaySfx("enemy_fire_bullet", false);
             
-            Vector2 stonePos = new Vector2(bounds.Left  - 16, bounds.Center.Y);
-            Vector2 stonePos2 = new Vector2(bounds.Right + 16 , bounds.Center.Y);
-            EntityUtils.CreateFallingStone(stonePos);
-            EntityUtils.CreateFallingStone(stonePos2);
+            Vector2 leftStonePos = new Vector2(bounds.Left  - 16, bounds.Center.Y);
+            Vector2 rightStonePos = new Vector2(bounds.Right + 16 , bounds.Center.Y);
+            EntityUtils.CreateFallingStone(leftStonePos);
+            EntityUtils.CreateFallingStone(rightStonePos);
         }
 
         void OnBossOnBounceDown() {
@@ -417,11 +417,11 @@ namespace QualeLia {
                             Vector2 bulletPos=new Vector2(edgeX, bulletBounds.Center.Y);
                             if (eyeSight.CheckIsInEyeSight(bulletPos)) {
                                     
-                                if (bullet is BossFireBullet boosFireBullet) {
+                                if (bullet is BossFireBullet bossFireBullet) {
                                     // The boss bats the fireball back while its return count is at
                                     // most 10; after that it stops returning it and ends the
                                     // fireball behavior.
-                                    if (boosFireBullet.ReturnCount <= 10) {
+                                    if (bossFireBullet.ReturnCount <= 10) {
                                         StartAttackBack(bullet);
                                     }
                                     else {
@@ -630,10 +630,10 @@ namespace QualeLia {
             }
 
             Entity       attackBoxEntity = Core.Scene.CreateEntity("AttackBox", position);
-            BoxCollider  attackBox       = attackBoxEntity.AddComponent(new BoxCollider(boxSize, boxSize ));
-            attackBox.IsTrigger = true;
-            Flags.SetFlagExclusive(ref attackBox.PhysicsLayer,  LayerMaskUtils.GetLayerMask(LayerMask.EnemyAtkBox));
-            Flags.SetFlagExclusive(ref attackBox.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
+            BoxCollider  attackBoxCollider = attackBoxEntity.AddComponent(new BoxCollider(boxSize, boxSize ));
+            attackBoxCollider.IsTrigger = true;
+            Flags.SetFlagExclusive(ref attackBoxCollider.PhysicsLayer,  LayerMaskUtils.GetLayerMask(LayerMask.EnemyAtkBox));
+            Flags.SetFlagExclusive(ref attackBoxCollider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
             AttackBox attackBoxComponent = attackBoxEntity.AddComponent(new AttackBox(Entity, Facing));
             int    dimension         = 96;
             attackBoxComponent.AttackEffectInfo = new AttackEffectInfo("Effect/hit_sparkle",dimension,dimension, Vector2.Zero);

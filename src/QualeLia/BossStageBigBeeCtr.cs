@@ -16,7 +16,7 @@ public class BossStageBigBeeCtr : BossStageController
 {
     private BigBeeCtr bigBeeCtr;
     private MechanicalTrigger triggerReborn;
-    private ActiveItem fadeBoss;
+    private ActiveItem fakeDeadBoss;
     protected override void OnInit()
     {
         bigBeeCtr = new BigBeeCtr();
@@ -42,10 +42,10 @@ public class BossStageBigBeeCtr : BossStageController
         triggerReborn.OnTriggerEvent += () =>
         {
             // boss 复活   boss位置  
-            CreateMadBoss(fadeBoss.Transform.Position + new Vector2(0, -16)); 
-            // fadeBoss must be set by OnDeadStart before this runs, which the disabled trigger
+            CreateMadBoss(fakeDeadBoss.Transform.Position + new Vector2(0, -16)); 
+            // fakeDeadBoss must be set by OnDeadStart before this runs, which the disabled trigger
             // ensures.
-            fadeBoss.Entity.Destroy();
+            fakeDeadBoss.Entity.Destroy();
 
             CatHeroLevel.CloseDoor();
         };
@@ -150,19 +150,19 @@ public class BossStageBigBeeCtr : BossStageController
 
     private void OnDeadStart()
     {
-        int xLeft = 32;
-        int yFloor = 48;
+        int colWidth = 32;
+        int colHeight = 48;
         List<Sprite> sprites = Sprite.SpritesFromAtlas(
             ContentUtils.LoadRoleTexture("big_bee_dead_on_floor"),
             96,
             96);
         var boss = bigBeeCtr.Boss.GenerateFakeDeadBoss(
             sprites,
-            xLeft,
-            yFloor
+            colWidth,
+            colHeight
         );
         // Kept so the reborn trigger can read its position and destroy it.
-        fadeBoss = boss;
+        fakeDeadBoss = boss;
         boss.OnTouchFloorEvent += () =>
         {
             triggerReborn.Enabled = true;
@@ -180,8 +180,8 @@ public class BossStageBigBeeCtr : BossStageController
 
     private void OnMadBossDeadStart()
     {
-        int xLeft = 32;
-        int yFloor = 48;
+        int colWidth = 32;
+        int colHeight = 48;
 
         List<Sprite> sprites = Sprite.SpritesFromAtlas(
         ContentUtils.LoadRoleTexture("big_bee_dead_on_floor"),
@@ -189,11 +189,11 @@ public class BossStageBigBeeCtr : BossStageController
             96);
         var boss = bigBeeCtr.Boss.GenerateFakeDeadBoss(
             sprites,
-            xLeft,
-            yFloor
+            colWidth,
+            colHeight
         );
         // Overwrites the first corpse reference, which was destroyed at rebirth.
-        fadeBoss = boss;
+        fakeDeadBoss = boss;
         boss.OnTouchFloorEvent += () =>
         {
             // 爆炸

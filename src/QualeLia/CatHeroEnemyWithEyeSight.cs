@@ -40,15 +40,15 @@ namespace QualeLia
 
             bool inSight = eyeSight.CheckIsInEyeSight(target);
             //背对着玩家就不算
-            bool notFaceToTarget = false;
-            // "notFaceToTarget" is true when the player is strictly ahead in the facing direction;
+            bool facingTarget = false;
+            // "facingTarget" is true when the player is strictly ahead in the facing direction;
             // only then does a sighting count.
             if (this.Facing == 1 && Physics.Collider.Bounds.Right <= targetBounds.Left)
-                notFaceToTarget = true;
+                facingTarget = true;
             if (this.Facing == -1 && Physics.Collider.Bounds.Left >= targetBounds.Right)
-                notFaceToTarget = true;
+                facingTarget = true;
 
-            if(notFaceToTarget)
+            if(facingTarget)
             {
                 if (inSight)
                     return true;
@@ -68,13 +68,13 @@ namespace QualeLia
         { 
             RectangleF bounds = physics.Collider.Bounds;
             Vector2 start = new Vector2(bounds.Center.X, bounds.Bottom);
-            RaycastHit[] stuff  = new RaycastHit[10];
+            RaycastHit[] hits  = new RaycastHit[10];
             // This casts 128 units downward from the bottom centre and returns the floored
             // distance to the first tilemap hit, or 0 when nothing is found.
-            int count = Nez.Physics.LinecastAll(start, start + new Vector2(0, 128), stuff);
+            int count = Nez.Physics.LinecastAll(start, start + new Vector2(0, 128), hits);
             if(count > 0)
             {
-                foreach (var hit in stuff)
+                foreach (var hit in hits)
                 {
                     // Unused slots in the 10-entry buffer have a null Collider and are skipped.
                     if(hit.Collider != null)

@@ -113,8 +113,7 @@ namespace QualeLia
             entity.AddComponent<Actor>(new Actor());
             entity.AddComponent<TiledMapMover>(GetTiledMapMover());
 
-            var slime = entity.AddComponent<Slime>(new Slime(id));
-            return slime;
+            return entity.AddComponent<Slime>(new Slime(id));
         }
 
         //发光金币
@@ -524,10 +523,10 @@ namespace QualeLia
             entity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f,
                 tmxObject.Y + tmxObject.Height / 2f);
             //未使用pool，没必要
-            T levelController = Activator.CreateInstance<T>();
-            entity.AddComponent<T>(levelController);
+            T roomController = Activator.CreateInstance<T>();
+            entity.AddComponent<T>(roomController);
 
-            return levelController;
+            return roomController;
         }
 
 
@@ -572,8 +571,8 @@ namespace QualeLia
                     // A Room needs an integer ID property. A missing key or a non-numeric value
                     // throws here.
                     int roomID = int.Parse(tmxObject.Properties["ID"]);
-                    RoomManager rommManager = RoomManager.Instance;
-                    rommManager.Add(new Room(roomID, rect));
+                    RoomManager roomManager = RoomManager.Instance;
+                    roomManager.Add(new Room(roomID, rect));
 
                     return true;
 
@@ -756,7 +755,7 @@ namespace QualeLia
                     var particleSpawner =
                         particleSpawnerEntity.AddComponent<ParticleSpawner>(new ParticleSpawner());
                     InitBaseSpawnerProperty(particleSpawner, tmxObject);
-                    InitParticeProperty(particleSpawner, tmxObject);
+                    InitParticleProperty(particleSpawner, tmxObject);
 
                     return true;
 
@@ -851,11 +850,11 @@ namespace QualeLia
                     hiddenAreaEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f,
                         tmxObject.Y + tmxObject.Height / 2f);
 
-                    float hiddenAreaWidth2 = tmxObject.Width;
-                    float hiddenAreaHeight2 = tmxObject.Height;
+                    float hiddenAreaWidth = tmxObject.Width;
+                    float hiddenAreaHeight = tmxObject.Height;
 
                     var hiddenAreaCollider =
-                        hiddenAreaEntity.AddComponent<BoxCollider>(new BoxCollider(hiddenAreaWidth2, hiddenAreaHeight2));
+                        hiddenAreaEntity.AddComponent<BoxCollider>(new BoxCollider(hiddenAreaWidth, hiddenAreaHeight));
                     hiddenAreaCollider.IsTrigger = true;
                     Flags.SetFlagExclusive(ref hiddenAreaCollider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.AtkTrigger));
 
@@ -881,18 +880,18 @@ namespace QualeLia
                     var levelTurner = levelTurnerEntity.AddComponent<LevelTurner>(new LevelTurner());
                     return true;
                 case "StrangeDoor":
-                    var strageDoorEntity = CreateEntity("StrangeDoor");
+                    var strangeDoorEntity = CreateEntity("StrangeDoor");
                 
-                    strageDoorEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f, tmxObject.Y + tmxObject.Height / 2f);
+                    strangeDoorEntity.Position = new Vector2(tmxObject.X + tmxObject.Width / 2f, tmxObject.Y + tmxObject.Height / 2f);
 
-                    float strangDoorWidth = tmxObject.Width;
-                    float strangDoorHeight = tmxObject.Height;
+                    float strangeDoorWidth = tmxObject.Width;
+                    float strangeDoorHeight = tmxObject.Height;
                     // This collider is not a trigger, and the Solid component makes the door block
                     // movement.
-                    var strangDoorCollider = strageDoorEntity.AddComponent<BoxCollider>(new BoxCollider(strangDoorWidth, strangDoorHeight));
+                    var strangeDoorCollider = strangeDoorEntity.AddComponent<BoxCollider>(new BoxCollider(strangeDoorWidth, strangeDoorHeight));
                     
-                    strageDoorEntity.AddComponent<Solid>(new Solid());
-                    strageDoorEntity.AddComponent<StrangeDoor>(new StrangeDoor());
+                    strangeDoorEntity.AddComponent<Solid>(new Solid());
+                    strangeDoorEntity.AddComponent<StrangeDoor>(new StrangeDoor());
 
                 
 
@@ -1412,11 +1411,11 @@ namespace QualeLia
 
             if (dict.ContainsKey("IsEnterSightAttack"))
             {
-                bool res;
+                bool isEnterSightAttack;
 
-                bool result = bool.TryParse(dict["IsEnterSightAttack"], out res);
+                bool result = bool.TryParse(dict["IsEnterSightAttack"], out isEnterSightAttack);
                 if (result)
-                    bomber.IsEnterSightAttack = res;
+                    bomber.IsEnterSightAttack = isEnterSightAttack;
             }
         }
 
@@ -1459,10 +1458,10 @@ namespace QualeLia
 
             if (dict.ContainsKey("Dir"))
             {
-                Direction dire;
-                bool result = Enum.TryParse<Direction>(dict["Dir"], true, out dire);
+                Direction direction;
+                bool result = Enum.TryParse<Direction>(dict["Dir"], true, out direction);
                 if (result)
-                    spawner.Direction = dire;
+                    spawner.Direction = direction;
             }
 
             if (dict.ContainsKey("IsHide"))
@@ -1474,7 +1473,7 @@ namespace QualeLia
             }
         }
 
-        public static void InitParticeProperty(ParticleSpawner spawn, TmxObject tmxObject)
+        public static void InitParticleProperty(ParticleSpawner spawn, TmxObject tmxObject)
         {
             if (tmxObject.Properties == null) return;
             var dict = tmxObject.Properties;
@@ -1633,10 +1632,10 @@ namespace QualeLia
         /// </summary>
         public static bool CheckGetBigCoin(int status, int level)
         {
-            int b = status >> (level - 1);
-            b &= 1;
+            int bit = status >> (level - 1);
+            bit &= 1;
 
-            if (b == 1) return true;
+            if (bit == 1) return true;
             else return false;
         }
 
@@ -1822,7 +1821,7 @@ namespace QualeLia
             collisionLayer.RemoveTile(tile.X, tile.Y);
 
 
-            EntityUtils.CreateSmallExplosion(new Vector2(x, y), -40);
+            EntityUtils.CreateSmallExplosion(new Vector2(x, y), (int)RenderLayer.Effect);
         }
 
         /// <summary>

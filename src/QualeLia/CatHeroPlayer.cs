@@ -27,7 +27,7 @@ namespace QualeLia
         private int previousFrame = -1;
         private string animation = null;
 
-        private bool lastWalAbove = false;
+        private bool lastWallAbove = false;
 
         private GBAControl gbaControl;
 
@@ -35,7 +35,7 @@ namespace QualeLia
         private SuperTimer tWallJumpGrace;
         private SuperTimer tLandingJumpGrace;
         const float wallJumpCoyoteTime = 0.2f;
-        const float landingJumpcoyoteTime = 0.1f;
+        const float landingJumpCoyoteTime = 0.1f;
         const float coyoteTime = 0.1f;
 
         private SuperTimer tVarJump;
@@ -100,7 +100,7 @@ namespace QualeLia
             List<Sprite> slide = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "slide"), 64, size);
             List<Sprite> dash_back = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "dash_back"), size, size);
             List<Sprite> atk = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk"), 64, size);
-            List<Sprite> thow = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "throw"), 64, size);
+            List<Sprite> throwing = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "throw"), 64, size);
             List<Sprite> wall_atk = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "wall_atk"), 56, size);
             List<Sprite> atk_down = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk_down"), 80, size);
             List<Sprite> atk_down_landing = Sprite.SpritesFromAtlas(Entity.Scene.Content.LoadTexture(path + "atk_down_landing"), 80, size);
@@ -121,7 +121,7 @@ namespace QualeLia
             animator.AddAnimation("Slide", slide.ToArray(), 10);
             animator.AddAnimation("DashBack", dash_back.ToArray(), 10);
             animator.AddAnimation("Attack", atk.ToArray(), 16);
-            animator.AddAnimation("Throw", thow.ToArray(), 12);
+            animator.AddAnimation("Throw", throwing.ToArray(), 12);
             animator.AddAnimation("ClipAttack", wall_atk.ToArray(), 16);
             animator.AddAnimation("AttackDown", atk_down.ToArray(), 10);
             animator.AddAnimation("AttackDownLanding", atk_down_landing.ToArray(), 10);
@@ -483,11 +483,11 @@ namespace QualeLia
             // body-height past the camera bounds on the side gravity pulls toward, so touching the
             // edge does not trigger it. Example: Height 14 and camera bottom 240 means Bottom must
             // exceed 254.
-            bool flag = Physics.GravityDir == 1 ? bounds.Bottom > cameraBound.Bottom + bounds.Height : bounds.Top < cameraBound.Top - bounds.Height;
+            bool isOutOfLevel = Physics.GravityDir == 1 ? bounds.Bottom > cameraBound.Bottom + bounds.Height : bounds.Top < cameraBound.Top - bounds.Height;
             // The out-of-level check runs only while not already hit, so one fall removes at most
             // one hp.
             if (isHited) return;
-            if (!flag) return;
+            if (!isOutOfLevel) return;
             hp--;
             // Here hp reaching 0 still takes the non-dead branch (isHited, OnPlayerOutOfLevel);
             // only a negative hp marks death and calls OnPlayerDead.
@@ -611,7 +611,7 @@ namespace QualeLia
                 // tLandingJumpGrace to jump on the frame of touchdown.
                 if (!isStartJumped && !isPressJumping)
                 {
-                    tLandingJumpGrace.Value = landingJumpcoyoteTime;
+                    tLandingJumpGrace.Value = landingJumpCoyoteTime;
                 }
             }
             else
@@ -696,9 +696,9 @@ namespace QualeLia
                 }
                 else
                 {
-                    float spd = runAccel;
+                    float accel = runAccel;
                     if (!isOnGround)
-                        spd *= runAccelAirMult;
+                        accel *= runAccelAirMult;
                     if (moveDir.X < 0)
                     {
                         if (isOnGround && Speed.Y > 0)
@@ -716,7 +716,7 @@ namespace QualeLia
                             SpeedX = -1 * clipFacing * wallJumpSpeed;
                         }
                         else
-                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, spd * Time.DeltaTime);
+                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, accel * Time.DeltaTime);
                     }
                     else if (moveDir.X > 0)
                     {
@@ -731,7 +731,7 @@ namespace QualeLia
                         if (playerAttr.IsWallJumping)
                             SpeedX = -1 * clipFacing * wallJumpSpeed;
                         else
-                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, spd * Time.DeltaTime);
+                            SpeedX = Nez.Mathf.Approach(Speed.X, moveDir.X * maxRun, accel * Time.DeltaTime);
                     }
                     else
                     {
@@ -928,7 +928,7 @@ namespace QualeLia
                     // attacks.
                     if (!(animator.CurrentFrame == previousFrame))
                     {
-                        if (animator.CurrentFrame == 1)
+                        if (animator.CurrentFrame == (int)AttackFrame.Do)
                         {
                             CreateNormalAtkBox(0.2f);
                         }
@@ -942,7 +942,7 @@ namespace QualeLia
                 {
                     if (!(animator.CurrentFrame == previousFrame))
                     {
-                        if (animator.CurrentFrame == 1)
+                        if (animator.CurrentFrame == (int)AttackFrame.Do)
                         {
                             CreateNormalAtkBox(0.4f);
                         }
@@ -1205,7 +1205,7 @@ namespace QualeLia
         {
             SetSlideCollider();
 
-            lastWalAbove = false;
+            lastWallAbove = false;
         }
 
         protected void CheckSlide()
@@ -1231,7 +1231,7 @@ namespace QualeLia
                     // the underside of a low ceiling (wall above last frame, none now). When the
                     // timer has run out, the slide is held until no wall is above, so the tall
                     // collider is never restored inside a ceiling.
-                    if (lastWalAbove && !isWallAbove)
+                    if (lastWallAbove && !isWallAbove)
                     {
                         shouldStopSlide = true;
                     }
@@ -1248,7 +1248,7 @@ namespace QualeLia
                     }
                 }
 
-                lastWalAbove = isWallAbove;
+                lastWallAbove = isWallAbove;
 
             }
         }
@@ -1701,18 +1701,18 @@ namespace QualeLia
         void OnBarrelFireStart()
         {
             barrel.StartFire();
-            Entity hitableEntity = Core.Scene.CreateEntity("barrel_player", barrel.Entity.Position + new Vector2(0, 0));
+            Entity barrelPlayerEntity = Core.Scene.CreateEntity("barrel_player", barrel.Entity.Position + new Vector2(0, 0));
             int colWidth = 16;
             int colHeight = 16;
-            var boxCollider = hitableEntity.AddComponent(new BoxCollider(-colWidth / 2, -colHeight / 2, colWidth, colHeight));
+            var boxCollider = barrelPlayerEntity.AddComponent(new BoxCollider(-colWidth / 2, -colHeight / 2, colWidth, colHeight));
             Flags.SetFlagExclusive(ref boxCollider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
             Flags.SetFlagExclusive(ref boxCollider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.InteractItem));
             boxCollider.ShouldColliderScaleAndRotateWithTransform = false;
 
-            var actor = hitableEntity.AddComponent(new Actor());
-            var tiledMapMover = hitableEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
+            var actor = barrelPlayerEntity.AddComponent(new Actor());
+            var tiledMapMover = barrelPlayerEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
 
-            barrelPlayer = hitableEntity.AddComponent(new BarrelPlayer(this, barrel, barrel.Angle));
+            barrelPlayer = barrelPlayerEntity.AddComponent(new BarrelPlayer(this, barrel, barrel.Angle));
             barrelPlayer.OnUpdateEvent += () =>
             {
                 // While flying, the hero follows the separate barrel_player entity, whose own
