@@ -55,10 +55,10 @@ namespace QualeLia
             // keys still load.
             if (infoDic.TryGetValue("MaxCompleteWorld", out var maxCompleteWorld)) data.MaxCompleteWorld = maxCompleteWorld;
             if (infoDic.TryGetValue("EnterGameTimes", out var enterGameTimes)) data.EnterGameTimes = enterGameTimes;
-            if (infoDic.TryGetValue("World01Status", out var word01Status)) data.World01Status = word01Status;
-            if (infoDic.TryGetValue("World02Status", out var word02Status)) data.World02Status = word02Status;
-            if (infoDic.TryGetValue("World03Status", out var word03Status)) data.World03Status = word03Status;
-            if (infoDic.TryGetValue("World04Status", out var word04Status)) data.World04Status = word04Status;
+            if (infoDic.TryGetValue("World01Status", out var world01Status)) data.World01Status = world01Status;
+            if (infoDic.TryGetValue("World02Status", out var world02Status)) data.World02Status = world02Status;
+            if (infoDic.TryGetValue("World03Status", out var world03Status)) data.World03Status = world03Status;
+            if (infoDic.TryGetValue("World04Status", out var world04Status)) data.World04Status = world04Status;
             if (infoDic.TryGetValue("EnemiesKilled", out var enemiesKilled)) data.EnemiesKilled = enemiesKilled;
             if (infoDic.TryGetValue("ArrowsSlashed", out var arrowsSlashed)) data.ArrowsSlashed = arrowsSlashed;
             return data;
