@@ -10,7 +10,7 @@ namespace QualeLia
     public class DataCenter
     {
         private static DataCenter instance;
-        private static string savePreix = "offline";
+        private static string savePrefix = "offline";
 
         private SaveGameData gameData;
         
@@ -18,9 +18,9 @@ namespace QualeLia
 
         private static string RootPath => Nez.Storage.GetStorageRoot();
         /// <summary>
-        /// Depends on savePreix, which stays "offline" until Load finds an initialized store SDK.
+        /// Depends on savePrefix, which stays "offline" until Load finds an initialized store SDK.
         /// </summary>
-        public static string SavePath => Path.Combine(RootPath, savePreix + ".sav");
+        public static string SavePath => Path.Combine(RootPath, savePrefix + ".sav");
 
         public SaveGameData SaveGameData => gameData;
 
@@ -94,7 +94,7 @@ namespace QualeLia
                 var id = Steamworks.SteamUser.GetSteamID().GetAccountID();
                 // The account ID replaces the "offline" prefix before SavePath is read below, so
                 // Load and any later Save use the account's file name.
-                savePreix = id.ToString();
+                savePrefix = id.ToString();
                 GalnoLio.Utils.Logger.Log("AccountId: " + id);
             }
             else
