@@ -399,33 +399,33 @@ public class LevelScene : GalnoLio.GameScene
 		if( enemies >= 10 ) CatHeroLevel.CheckAndUnlockAchievement( AchievementEnum.MonsterHunter );
 	}
 
-	TiledSpriteRenderer whileTiledSpriteRenderer;
+	TiledSpriteRenderer whiteTiledSpriteRenderer;
 	
 	/// <summary>
 	/// Builds a full-map white overlay behind the tiles, disabled until ShineWhite turns it on.
 	/// </summary>
 	protected void AddEffectSprite()
 	{
-		var blackEntity = CreateEntity("white",Vector2.Zero);
+		var whiteEntity = CreateEntity("white",Vector2.Zero);
 		var texture = Core.Content.LoadTexture( "Effect/white");
-		var sr= blackEntity.AddComponent(new TiledSpriteRenderer(texture));
+		var sr= whiteEntity.AddComponent(new TiledSpriteRenderer(texture));
 		sr.Origin = Vector2.Zero;
 		sr.Width = map.Width * map.TileWidth;
 		sr.Height = map.Height * map.TileHeight;
 		sr.RenderLayer=-11;
 		
-		this.whileTiledSpriteRenderer=sr;
+		this.whiteTiledSpriteRenderer=sr;
 		
 		// An unscaled timer is used, so the flash still ends while TimeScale is almost zero.
-		blackEntity.AddComponent(new SuperUnscaleTimer( OnWhiteEntityShowEnd ) );
-		whileTiledSpriteRenderer.Enabled = false;
+		whiteEntity.AddComponent(new SuperUnscaleTimer( OnWhiteEntityShowEnd ) );
+		whiteTiledSpriteRenderer.Enabled = false;
 	}
 	
 	public void ShineWhite( float time )
 	{
-		var stu = whileTiledSpriteRenderer.Entity.GetComponent<SuperUnscaleTimer>();
+		var stu = whiteTiledSpriteRenderer.Entity.GetComponent<SuperUnscaleTimer>();
 		stu.Value = time;
-		whileTiledSpriteRenderer.Enabled = true;
+		whiteTiledSpriteRenderer.Enabled = true;
 		
 		// TimeScale is set near zero instead of zero, so the game nearly freezes;
 		// OnWhiteEntityShowEnd resets it to 1.
@@ -433,7 +433,7 @@ public class LevelScene : GalnoLio.GameScene
 	}
 	
 	private void OnWhiteEntityShowEnd(){
-		whileTiledSpriteRenderer.Enabled = false;
+		whiteTiledSpriteRenderer.Enabled = false;
 		Time.TimeScale = 1f;
 	}
 	
