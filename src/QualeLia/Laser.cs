@@ -54,8 +54,8 @@ namespace QualeLia
             var entity = Core.Scene.CreateEntity("particle", new Vector2(centerX, bottom - tileSize / 2));
             particleAnimator = entity.AddComponent(new SpriteAnimator());
             particleAnimator.RenderLayer = -40;
-            var spirites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("laser_particle"), tileSize, width);
-            particleAnimator.AddAnimation("Idle", spirites.ToArray(), 10);
+            var sprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("laser_particle"), tileSize, width);
+            particleAnimator.AddAnimation("Idle", sprites.ToArray(), 10);
             particleAnimator.Play("Idle");
             particleAnimator.Enabled = false;
         }

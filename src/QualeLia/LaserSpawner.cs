@@ -46,12 +46,12 @@ namespace QualeLia
             var pos = Transform.Position + new Vector2(0, 0);
             var targetPos = Transform.Position + new Vector2(0, 16 * 16);
             var hit = Physics.Linecast(pos, targetPos, Physics.AllLayers);
-            var viewAngle = 96;
+            var sightWidth = 96;
             var distance = 0;
             if (hit.Collider != null)
                 distance = (int)hit.Distance;
             int length = 16;
-            eyeSight = new EyeSight(Transform.Position + new Vector2(0, -length / 2), viewAngle, distance + length / 2);
+            eyeSight = new EyeSight(Transform.Position + new Vector2(0, -length / 2), sightWidth, distance + length / 2);
             animator.Play("Idle");
             animator.FlipY = true;
         }
@@ -63,11 +63,11 @@ namespace QualeLia
             var length = 4;
             var tall = 16;
             var laserEntity = Core.Scene.CreateEntity("Laser", pos);
-            var collder = laserEntity.AddComponent(new BoxCollider(length, tall));
-            collder.ShouldColliderScaleAndRotateWithTransform = false;
+            var collider = laserEntity.AddComponent(new BoxCollider(length, tall));
+            collider.ShouldColliderScaleAndRotateWithTransform = false;
             // The beam sits on the InteractItem layer and only collides with the Hero.
-            Flags.SetFlagExclusive(ref collder.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.InteractItem));
-            Flags.SetFlagExclusive(ref collder.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
+            Flags.SetFlagExclusive(ref collider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.InteractItem));
+            Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.Hero));
 
             laserEntity.AddComponent(new Actor());
             laserEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
