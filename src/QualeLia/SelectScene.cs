@@ -203,8 +203,8 @@ public class SelectScene : MenuScene
 	private void SetUpInput()
 	{
 		gbaControl = new GBAControl();
-		var contorlSer = Core.GetGlobalManager<ControllerService>();
-		contorlSer.PushController( gbaControl );
+		var controlSer = Core.GetGlobalManager<ControllerService>();
+		controlSer.PushController( gbaControl );
 		
 	}
 	
@@ -216,9 +216,9 @@ public class SelectScene : MenuScene
 	{
 		if( gbaControl == null ) return;
 		
-		var contorlSer = Core.GetGlobalManager<ControllerService>();
-		if( gbaControl == contorlSer.Peek()){
-			contorlSer.PopController();
+		var controlSer = Core.GetGlobalManager<ControllerService>();
+		if( gbaControl == controlSer.Peek()){
+			controlSer.PopController();
 			gbaControl = null;
 		}
 	}

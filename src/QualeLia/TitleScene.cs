@@ -383,14 +383,14 @@ namespace QualeLia
             if (isEnteredSelectLevel) return;
             if (Nez.Console.DebugConsole.Instance.IsOpen) return;
 
-            ControllerService servcie = Core.GetGlobalManager<ControllerService>();
-            if (servcie.ControlCount <= 0) return;
+            ControllerService service = Core.GetGlobalManager<ControllerService>();
+            if (service.ControlCount <= 0) return;
 
             if (rankPopup.IsOpening) return;
 
             // This assumes the top controller is a GBAControl. Any other type makes the cast
             // produce null.
-            var control = servcie.Peek() as GBAControl;
+            var control = service.Peek() as GBAControl;
             bool isPausingPress = control.IsBtnPausePressed();
             if (isPausingPress)
             {
@@ -432,9 +432,9 @@ namespace QualeLia
 
             CheckShowTips();
 
-            ControllerService servcie = Core.GetGlobalManager<ControllerService>();
-            if (servcie.ControlCount <= 0) return;
-            GBAControl control = servcie.Peek() as GBAControl;
+            ControllerService service = Core.GetGlobalManager<ControllerService>();
+            if (service.ControlCount <= 0) return;
+            GBAControl control = service.Peek() as GBAControl;
 
 
             if (IsFirstEnter)
@@ -473,9 +473,9 @@ namespace QualeLia
 
         private void CheckShowRightSign()
         {
-            ControllerService servcie = Core.GetGlobalManager<ControllerService>();
-            if (servcie.ControlCount <= 0) return;
-            GBAControl control = servcie.Peek() as GBAControl;
+            ControllerService service = Core.GetGlobalManager<ControllerService>();
+            if (service.ControlCount <= 0) return;
+            GBAControl control = service.Peek() as GBAControl;
 
             Vector2 controlValue = control.DirectionValue;
             bool needToggleSign = false;

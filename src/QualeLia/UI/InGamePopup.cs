@@ -51,24 +51,24 @@ namespace QualeLia.UI
 
         protected virtual void InitControl()
         {
-            ControllerService serializable =
+            ControllerService service =
                 Core.GetGlobalManager<ControllerService>();
-            serializable.PushController(control);
+            service.PushController(control);
             control.ResetData();
             control.Register();
         }
 
         protected virtual void RemoveControl()
         {
-            ControllerService serializable =
+            ControllerService service =
                 Core.GetGlobalManager<ControllerService>();
             if (control != null)
             {
                 // The control is popped only if it is still on top, so a controller pushed later
                 // is not removed by mistake.
-                if (serializable.Peek() == control)
+                if (service.Peek() == control)
                 {
-                    serializable.PopController();
+                    service.PopController();
                 }
             }
         }
