@@ -17,7 +17,7 @@ namespace QualeLia
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -25,7 +25,7 @@ namespace QualeLia
             AddTilemap("story01.tmx");
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
             AddGhost();

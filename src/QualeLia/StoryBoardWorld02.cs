@@ -23,7 +23,7 @@ namespace QualeLia
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -31,7 +31,7 @@ namespace QualeLia
             AddTilemap("story02.tmx");
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
             AddCactus();

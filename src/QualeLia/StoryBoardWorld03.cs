@@ -36,7 +36,7 @@ namespace QualeLia
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -112,7 +112,7 @@ namespace QualeLia
             }
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
         }

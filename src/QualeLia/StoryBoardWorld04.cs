@@ -24,7 +24,7 @@ namespace QualeLia
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -59,7 +59,7 @@ namespace QualeLia
             }
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
         }
