@@ -70,8 +70,8 @@ namespace QualeLia
         {
             get
             {
-                var playerEntity = Core.Scene.FindEntity("ghost");
-                return playerEntity.GetComponent<SpriteAnimator>();
+                var ghostEntity = Core.Scene.FindEntity("ghost");
+                return ghostEntity.GetComponent<SpriteAnimator>();
             }
         }
 

@@ -52,24 +52,24 @@ namespace QualeLia
         {
             get
             {
-                var playerEntity = Core.Scene.FindEntity("BigCactus");
-                return playerEntity.GetComponent<SpriteAnimator>();
+                var bigCactusEntity = Core.Scene.FindEntity("BigCactus");
+                return bigCactusEntity.GetComponent<SpriteAnimator>();
             }
         }
         private SpriteAnimator Cactus01Animator
         {
             get
             {
-                var playerEntity = Core.Scene.FindEntity("cactus_01");
-                return playerEntity.GetComponent<SpriteAnimator>();
+                var cactusEntity = Core.Scene.FindEntity("cactus_01");
+                return cactusEntity.GetComponent<SpriteAnimator>();
             }
         }
         private SpriteAnimator Cactus02Animator
         {
             get
             {
-                var playerEntity = Core.Scene.FindEntity("cactus_02");
-                return playerEntity.GetComponent<SpriteAnimator>();
+                var cactusEntity = Core.Scene.FindEntity("cactus_02");
+                return cactusEntity.GetComponent<SpriteAnimator>();
             }
         }
 
