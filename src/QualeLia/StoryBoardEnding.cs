@@ -234,16 +234,16 @@ namespace QualeLia
                 // 缓慢推走
                 var tween = Core.Scene.Camera.Transform.TweenPositionTo(obj.GetCenter(), 12f);
                 // A linear ease keeps the 12-second pan at a steady speed, from 26 s to 38 s,
-                // which ends just as seqSeeRusult starts.
+                // which ends just as seqSeeResult starts.
                 tween.SetEaseType(Nez.Tweens.EaseType.Linear);
                 tween.Start();
             };
             track.AddSequence(seqBurn);
 
-            var seqSeeRusult = new EmptySequence(38f, 39f);
+            var seqSeeResult = new EmptySequence(38f, 39f);
             // OnStoryEnd runs when this sequence ends, at 39 s, after the pan has finished.
-            seqSeeRusult.OnEndEvent += OnStoryEnd;
-            track.AddSequence(seqSeeRusult);
+            seqSeeResult.OnEndEvent += OnStoryEnd;
+            track.AddSequence(seqSeeResult);
         }
 
         /// <summary>

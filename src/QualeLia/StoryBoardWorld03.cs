@@ -127,8 +127,8 @@ namespace QualeLia
             var playerAnimator = player.GetComponent<SpriteAnimator>();
 
             // Throws here if the map has no "HoneyComb" object.
-            var honenyComb = Core.Scene.FindEntity("HoneyComb");
-            var combAnimator = honenyComb.GetComponent<SpriteAnimator>();
+            var honeyComb = Core.Scene.FindEntity("HoneyComb");
+            var combAnimator = honeyComb.GetComponent<SpriteAnimator>();
 
             var seqEmpty1 = new EmptySequence(1, 2);
             seqEmpty1.OnStartEvent += () =>
