@@ -252,11 +252,11 @@ namespace QualeLia
         /// </summary>
         private void ThrowFish()
         {
-            Entity sword = Core.Scene.CreateEntity("Fish", goblinAnimator.Transform.Position + new Vector2(0, 0));
-            sword.AddComponent(new Actor());
-            sword.AddComponent(CatHeroLevel.GetTiledMapMover());
+            Entity fish = Core.Scene.CreateEntity("Fish", goblinAnimator.Transform.Position + new Vector2(0, 0));
+            fish.AddComponent(new Actor());
+            fish.AddComponent(CatHeroLevel.GetTiledMapMover());
 
-            var collider = sword.AddComponent(new BoxCollider(8, 8));
+            var collider = fish.AddComponent(new BoxCollider(8, 8));
             // Collider size is kept fixed while the fish rotates, so the spin does not change its
             // hit box.
             collider.ShouldColliderScaleAndRotateWithTransform = false;
@@ -265,20 +265,20 @@ namespace QualeLia
             // interact with the characters.
             Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.None));
 
-            var animator = sword.AddComponent(new SpriteAnimator());
+            var animator = fish.AddComponent(new SpriteAnimator());
 
             List<Sprite> idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadHomeTexture("home_fish"), 8, 8);
             animator.AddAnimation("Idle", idleSprites.ToArray(), 10);
             animator.RenderLayer = -30;
             animator.Play("Idle");
-            sword.AddComponent(new RotateObject(10f));
+            fish.AddComponent(new RotateObject(10f));
 
             // ActiveItem is given an offset of 0, -3, a small upward push.
-            var script = sword.AddComponent(new ActiveItem(new Vector2(0, -3)));
+            var script = fish.AddComponent(new ActiveItem(new Vector2(0, -3)));
             script.OnTouchFloorEvent += () =>
             {
-                sword.RemoveComponent<RotateObject>();
-                sword.Transform.Rotation = 0f;
+                fish.RemoveComponent<RotateObject>();
+                fish.Transform.Rotation = 0f;
             };
         }
 

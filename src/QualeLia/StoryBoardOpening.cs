@@ -201,30 +201,30 @@ namespace QualeLia
         /// </summary>
         private void GenerateFish()
         {
-            Entity sword = Core.Scene.CreateEntity("Fish", playerAnimator.Transform.Position + new Vector2(0, 0));
-            sword.AddComponent(new Actor());
-            sword.AddComponent(CatHeroLevel.GetTiledMapMover());
+            Entity fish = Core.Scene.CreateEntity("Fish", playerAnimator.Transform.Position + new Vector2(0, 0));
+            fish.AddComponent(new Actor());
+            fish.AddComponent(CatHeroLevel.GetTiledMapMover());
 
-            var collider = sword.AddComponent(new BoxCollider(8, 8));
+            var collider = fish.AddComponent(new BoxCollider(8, 8));
             collider.ShouldColliderScaleAndRotateWithTransform = false;
             // The fish sits on the UnInteractItem layer and collides with no layers, so neither
             // character picks it up or is blocked by it.
             Flags.SetFlagExclusive(ref collider.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.UnInteractItem));
             Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.None));
 
-            var animator = sword.AddComponent(new SpriteAnimator());
+            var animator = fish.AddComponent(new SpriteAnimator());
 
             List<Sprite> idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadHomeTexture("home_fish"), 8, 8);
             animator.AddAnimation("Idle", idleSprites.ToArray(), 10);
             animator.RenderLayer = -30;
             animator.Play("Idle");
-            sword.AddComponent(new RotateObject(10f));
+            fish.AddComponent(new RotateObject(10f));
 
-            var script = sword.AddComponent(new ActiveItem(new Vector2(0, -3)));
+            var script = fish.AddComponent(new ActiveItem(new Vector2(0, -3)));
             script.OnTouchFloorEvent += () =>
             {
-                sword.RemoveComponent<RotateObject>();
-                sword.Transform.Rotation = 0f;
+                fish.RemoveComponent<RotateObject>();
+                fish.Transform.Rotation = 0f;
             };
         }
 
