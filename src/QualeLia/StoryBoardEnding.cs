@@ -321,17 +321,16 @@ namespace QualeLia
                 switch (tmxObject.Name)
                 {
                     case "StoryGoblin":
-                        // Despite its name, startY1 is used as the 32 by 32 frame size for every
-                        // goblin atlas.
-                        int startY1 = 32;
+                        // Every goblin atlas is cut into 32 by 32 frames.
+                        int frameSize = 32;
                         Entity goblinAnimatorEntity = Core.Scene.CreateEntity("StoryGoblin", tmxObject.GetCenter());
 
-                        List<Sprite> characterSpritesFishing = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fishing"), startY1, startY1);
-                        List<Sprite> characterSpritesFall = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fall"), startY1, startY1);
-                        List<Sprite> characterSpritesIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_idle_nosword"), startY1, startY1);
-                        List<Sprite> characterSpritesHoldIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_idle"), startY1, startY1);
-                        List<Sprite> characterSpritesHoldRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_run"), startY1, startY1);
-                        List<Sprite> characterSpritesRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_run_nosword"), startY1, startY1);
+                        List<Sprite> characterSpritesFishing = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fishing"), frameSize, frameSize);
+                        List<Sprite> characterSpritesFall = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fall"), frameSize, frameSize);
+                        List<Sprite> characterSpritesIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_idle_nosword"), frameSize, frameSize);
+                        List<Sprite> characterSpritesHoldIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_idle"), frameSize, frameSize);
+                        List<Sprite> characterSpritesHoldRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_run"), frameSize, frameSize);
+                        List<Sprite> characterSpritesRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_run_nosword"), frameSize, frameSize);
 
                         goblinAnimator = goblinAnimatorEntity.AddComponent(new SpriteAnimator());
                         goblinAnimator.AddAnimation("Fishing", characterSpritesFishing.ToArray(), 10);
