@@ -19,8 +19,8 @@ namespace QualeLia
       mechanicalTrigger.OnTriggerEvent += () =>
       {
         // Looked up when the trigger fires, because the cactus is hidden until then.
-        var tmxObject = EntityUtils.FindHiddenEnemyById<Cactus>(1);
-        tmxObject.Appear();
+        var cactus = EntityUtils.FindHiddenEnemyById<Cactus>(1);
+        cactus.Appear();
       };
     }
 

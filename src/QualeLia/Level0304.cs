@@ -39,8 +39,8 @@ namespace QualeLia
     /// </summary>
     protected override void OnCheckpointHited()
     {
-      var mechanicalTrigger4 = Trigger.FindAll<MechanicalTrigger>(5);
-      mechanicalTrigger4.OnTriggerEvent += () => { StepDisappearArea.Find(4)?.StartDisappear(-1); };
+      var mechanicalTrigger5 = Trigger.FindAll<MechanicalTrigger>(5);
+      mechanicalTrigger5.OnTriggerEvent += () => { StepDisappearArea.Find(4)?.StartDisappear(-1); };
     }
 
     private void CreateBigCactus()
