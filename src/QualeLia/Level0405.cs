@@ -67,10 +67,10 @@ namespace QualeLia
     {
       var level = (Core.Scene as GameScene)?.Level;
       var tmxObject = level.FindTmxObject("BossSpawner", "BigCactus");
-      var create = bigCactusCtr.CreateBigCactus(tmxObject, true);
-      bigCactusCtr.SetBoss(create);
+      var bigCactus = bigCactusCtr.CreateBigCactus(tmxObject, true);
+      bigCactusCtr.SetBoss(bigCactus);
 
-      InitBigCactus(create);
+      InitBigCactus(bigCactus);
     }
 
     private void InitBigCactus(BossBigCactus bigCactus)
@@ -125,10 +125,10 @@ namespace QualeLia
     {
       var level = (Core.Scene as GameScene)?.Level;
       var tmxObject = level.FindTmxObject("BossSpawner", "BigBee");
-      var create = bigBeeCtr.CreateNormalBigBee(tmxObject, true);
-      bigBeeCtr.SetBoss(create);
+      var bigBee = bigBeeCtr.CreateNormalBigBee(tmxObject, true);
+      bigBeeCtr.SetBoss(bigBee);
 
-      InitBigBee(create, tmxObject);
+      InitBigBee(bigBee, tmxObject);
     }
 
     private void InitBigBee(BossBigBee bossBigBee, TmxObject tmxObject)

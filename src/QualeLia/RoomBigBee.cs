@@ -39,9 +39,9 @@ namespace QualeLia
       var level = (Core.Scene as GameScene)?.Level;
       var tmxObject = level.FindTmxObject("BossSpawner", "BigBee");
       // Created with false here, unlike the level version, which passes true.
-      var create = bigBeeCtr.CreateNormalBigBee(tmxObject, false);
-      bigBeeCtr.SetBoss(create);
-      InitBoss(create);
+      var bigBee = bigBeeCtr.CreateNormalBigBee(tmxObject, false);
+      bigBeeCtr.SetBoss(bigBee);
+      InitBoss(bigBee);
     }
 
     private void InitBoss(BossBigBee boss)

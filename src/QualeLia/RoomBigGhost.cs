@@ -187,9 +187,9 @@ namespace QualeLia
             EntityUtils.CreateAppearEntity(position, () =>
             {
                 var l = (CatHeroLevel)((GameScene)Core.Scene).Level;
-                var entity = l.CreateGoblin<TinyGoblin>(id, position);
-                entity.IsSnapToFloor = true;
-                entity.OnDeadStartEvent += OnOneEnemyDead;
+                var goblin = l.CreateGoblin<TinyGoblin>(id, position);
+                goblin.IsSnapToFloor = true;
+                goblin.OnDeadStartEvent += OnOneEnemyDead;
             });
         }
         
