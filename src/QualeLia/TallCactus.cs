@@ -86,13 +86,12 @@ namespace QualeLia
         private void UpdateHeight(float height)
         {
                 float headHeight = 16;
-                // The names are swapped: xPos holds the ground Y at the pillar's bottom and yPos
-                // holds X.
-                var xPos = (int)(Transform.Position.Y + cactusHeight / 2);
-                var yPos = (int)Transform.Position.X;
-                headSpriteRenderer.Transform.Position = new Vector2(yPos, xPos) 
+                // bottomY is the ground Y at the pillar's bottom.
+                var bottomY = (int)(Transform.Position.Y + cactusHeight / 2);
+                var x = (int)Transform.Position.X;
+                headSpriteRenderer.Transform.Position = new Vector2(x, bottomY) 
                         + new Vector2(0, - height + headHeight / 2);
-                bodyTiledRenderer.Transform.Position = new Vector2(yPos, xPos)
+                bodyTiledRenderer.Transform.Position = new Vector2(x, bottomY)
                         + new Vector2(0, - height + headHeight / 2 + headHeight);
                 bodyTiledRenderer.Height = (int)(height - headHeight);
 
