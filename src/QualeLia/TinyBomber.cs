@@ -15,12 +15,12 @@ namespace QualeLia{
             int w = 32;
             int h = 24;
             var idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomber_idle"), w, h);
-            var kockSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomber_knock"), w, h);
+            var knockSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomber_knock"), w, h);
             var atkSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomber_atk"), w, h);
             var deadSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomber_dead"), w, h);
 
             animator.AddAnimation("Idle", idleSprites.ToArray(), 10);
-            animator.AddAnimation("Knock", kockSprites.ToArray(), 10);
+            animator.AddAnimation("Knock", knockSprites.ToArray(), 10);
             animator.AddAnimation("Attack", atkSprites.ToArray(), 10);
             animator.AddAnimation("Dead", deadSprites.ToArray(), 10);
         }
