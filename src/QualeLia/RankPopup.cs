@@ -232,7 +232,7 @@ namespace QualeLia
 
             int listCount = leaderBoardDataList.Count;
             var pageWidth = 160 * 2;
-            var inituY = 12;
+            var initY = 12;
             var itemHeight = 13;
 
             //计算起始和结束下标
@@ -258,7 +258,7 @@ namespace QualeLia
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, inituY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + rank * itemHeight);
                     rankList.Add(item);
                 }
             }
@@ -274,7 +274,7 @@ namespace QualeLia
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, inituY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + rank * itemHeight);
                     rankList.Add(item);
                 }
             }
