@@ -253,12 +253,12 @@ namespace QualeLia
                     var isPlayer = sdkService.LeaderBoard.IsPlayer(nodeData);
                     // Row slot 1 to 10 within the page, for example rank 20 gives 10 and rank 13
                     // gives 3.
-                    var rank = i % 10 == 0 ? 10 : i % 10;
+                    var row = i % 10 == 0 ? 10 : i % 10;
 
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + row * itemHeight);
                     rankList.Add(item);
                 }
             }
@@ -269,12 +269,12 @@ namespace QualeLia
                     var nodeData = leaderBoardDataList[i - 1];
                     // Without the SDK, the entry at rank 5 is highlighted as the player.
                     var isPlayer = i == 5;
-                    var rank = i % 10 == 0 ? 10 : i % 10;
+                    var row = i % 10 == 0 ? 10 : i % 10;
 
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + row * itemHeight);
                     rankList.Add(item);
                 }
             }
