@@ -121,8 +121,7 @@ namespace QualeLia
                 var checkPos = new Vector2(0, factor * i);
                 var step1 = physics.CheckTileMapUpDown(checkPos);
                 var step2 = physics.CheckSolid(checkPos);
-                var flag = step1 || step2;
-                if (flag)
+                if (step1 || step2)
                 {
                     return i;
                 }

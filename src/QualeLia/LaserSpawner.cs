@@ -113,9 +113,7 @@ namespace QualeLia
             var pos = player.Physics.Collider.Bounds.Center;
             laser.ToggleLaser(true);
             // Spawner X greater than player X means the player is on the left.
-            var value = Transform.Position.X - pos.X;
-            var currentFromLeft = value > 0;
-            isEnterFromLeft = currentFromLeft;
+            isEnterFromLeft = Transform.Position.X - pos.X > 0;
         }
 
         private void OnInsideEyeSightUpdate()

@@ -90,8 +90,7 @@ public class LevelScene : GalnoLio.GameScene
 	private void AddProcessor()
 	{
 		this.AddPostProcessor( new ShockWavePostProcessor(0, null));
-		var postProcessor=new CinematicLetterboxPostProcessor(0);
-		this.AddPostProcessor(postProcessor);
+		this.AddPostProcessor(new CinematicLetterboxPostProcessor(0));
 	}
 
 	private void AddTileMap()

@@ -24,8 +24,7 @@ namespace QualeLia
 
         public override Entity SpawnEntity()
         {
-            var entity = CreateSinParticle();
-            return entity;
+            return CreateSinParticle();
         }
 
         private Entity CreateSinParticle()

@@ -169,8 +169,7 @@ namespace QualeLia
             if (rank == 101)
                 return 0;
             // Ranks 1 to 10 are page 0, 11 to 20 page 1, and so on.
-            var currentPage = (rank - 1) / 10;
-            return currentPage;
+            return (rank - 1) / 10;
         }
 
         private void Move(int dir)

@@ -71,9 +71,7 @@ public class SelectScene : MenuScene
 	{	
 		var lockTexture = ContentUtils.LoadUITexture( string.Format("card_world_{0:D2}_lock", index ));
 		var unlockTexture = ContentUtils.LoadUITexture( string.Format("card_world_{0:D2}_unlock", index ));
-		var sc = new SelectCard( index, lockTexture, unlockTexture, OnCommit );
-		
-		return sc;
+		return new SelectCard( index, lockTexture, unlockTexture, OnCommit );
 	}
 	
 	bool isCommiting = false;

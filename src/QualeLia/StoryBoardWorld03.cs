@@ -28,8 +28,7 @@ namespace QualeLia
         {
             get
             {
-                var bees = Core.Scene.FindEntitiesWithTag(TAG_BEE);
-                return bees;
+                return Core.Scene.FindEntitiesWithTag(TAG_BEE);
             }
         }
 
