@@ -179,12 +179,12 @@ namespace QualeLia
         {
             // 攻击玩家
             if (data != null && data.Entity != null) {
-                var thing = data.Entity.GetComponent<Player>();
+                var player = data.Entity.GetComponent<Player>();
 
                 if (!HurtEnable) return;
                 
-                if (thing != null && thing.CouldBeHited) {
-                    thing.HitedByEnemy(this);
+                if (player != null && player.CouldBeHited) {
+                    player.HitedByEnemy(this);
                     return;
                 }
             }
@@ -284,12 +284,12 @@ namespace QualeLia
             float dirOffx = Facing == -1 ? playerRect.Right + 8 : playerRect.Left - 8;
             airAttackPos = new Vector2(dirOffx, playerRect.Top) + new Vector2(0, -32);
             // The goblin reappears above the player once its vanish effect has played.
-            var entity = EntityUtils.CreateEffect(_ => {
+            var effectAnimator = EntityUtils.CreateEffect(_ => {
                 StartAirAppear();
             }, ContentUtils.LoadRoleTexture("shadow_goblin_disappear"), 
                 32, 32, Transform.Position, 10);
             // 初始朝向即玩家，反转取消
-            entity.FlipX = !(Facing == 1);
+            effectAnimator.FlipX = !(Facing == 1);
         }
     }
 }
