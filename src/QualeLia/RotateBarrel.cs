@@ -129,8 +129,8 @@ namespace QualeLia
         {
             // The spin snaps to eighths of a turn. With during=3 and elapseTime=1.0, percent is
             // 0.333 and index is 2, giving originAngle + 90.
-            float angle = elapseTime % during;
-            float percent = angle / during;
+            float turnTime = elapseTime % during;
+            float percent = turnTime / during;
             int index = (int)(percent * 8);
 			Angle = 45 * (index) + originAngle;
             Transform.RotationDegrees = Angle;

@@ -71,8 +71,8 @@ namespace QualeLia
                 {
                     // Time into the fade-out window. With LifeSpan 2 and FadeOutTime 0.5, elapsed
                     // 1.75 gives 0.25, so percent is 0.5 and the value is 127.
-                    float elapsedTime = this.elapsedTime - (LifeSpan - FadeOutTime);
-                    float percent = elapsedTime / FadeOutTime;
+                    float fadeOutElapsed = this.elapsedTime - (LifeSpan - FadeOutTime);
+                    float percent = fadeOutElapsed / FadeOutTime;
                     int val = (int)Mathf.Lerp(255, 0, percent);
                     animator.Color = new Color(val, val, val, val);
                 }
