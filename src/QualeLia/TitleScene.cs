@@ -319,8 +319,8 @@ namespace QualeLia
             // The door object's name must be a plain integer world number, or int.Parse throws.
             int world = int.Parse(name);
 
-            Entity checkPoint = Core.Scene.CreateEntity(name, pos);
-            BoxCollider trigger = checkPoint.AddComponent(new BoxCollider(48, 112));
+            Entity doorEntity = Core.Scene.CreateEntity(name, pos);
+            BoxCollider trigger = doorEntity.AddComponent(new BoxCollider(48, 112));
 
             trigger.IsTrigger = true;
             Flags.SetFlagExclusive(ref trigger.PhysicsLayer, LayerMaskUtils.GetLayerMask(LayerMask.InteractItem));
@@ -335,7 +335,7 @@ namespace QualeLia
             MapDoor door = new MapDoor(world, world <= maxCompleteWorld, status);
             door.OnStartLevelEvent += OnStartEnterLevel;
             door.OnExitLevelEvent += OnExitLevelSelect;
-            checkPoint.AddComponent(door);
+            doorEntity.AddComponent(door);
         }
 
         private int GetWorldStatus(int world)
@@ -585,8 +585,8 @@ namespace QualeLia
             //切换到玩家脚下
             string file = "Role/player_in_door";
             // The effect is placed 3 px below the player's centre so it lines up with the feet.
-            Vector2 posDelta = GameScene.Player.Transform.Position + new Vector2(0, 3);
-            Entity effectEntity = Core.Scene.CreateEntity("effect", posDelta);
+            Vector2 effectPos = GameScene.Player.Transform.Position + new Vector2(0, 3);
+            Entity effectEntity = Core.Scene.CreateEntity("effect", effectPos);
             Texture2D texture = Core.Scene.Content.LoadTexture(file, false);
             int size = 32;
             List<Sprite> spriteList = Sprite.SpritesFromAtlas(texture, size, size, 0, int.MaxValue);
@@ -613,8 +613,8 @@ namespace QualeLia
 
             //切换到玩家脚下
             string file = "Role/player_in_door";
-            Vector2 posDelta = GameScene.Player.Transform.Position + new Vector2(0, 3);
-            Entity effectEntity = Core.Scene.CreateEntity("effect", posDelta);
+            Vector2 effectPos = GameScene.Player.Transform.Position + new Vector2(0, 3);
+            Entity effectEntity = Core.Scene.CreateEntity("effect", effectPos);
             Texture2D texture = Core.Scene.Content.LoadTexture(file, false);
             int size = 32;
             List<Sprite> spriteList = Sprite.SpritesFromAtlas(texture, size, size, 0, int.MaxValue);
