@@ -51,17 +51,17 @@ namespace QualeLia
             var container = canvas.Stage.AddElement(new Container());
             container.SetDebug(true);
             var timeFont = Content.LoadBitmapFont("Content/Font/time.fnt");
-            var img = canvas.Stage.AddElement(new Table());
+            var table = canvas.Stage.AddElement(new Table());
             timeLb = new Label("00:00:00", timeFont);
-            img.Add(timeLb);
-            img.SetWidth(64);
-            img.SetHeight(16);
-            img.Center();
+            table.Add(timeLb);
+            table.SetWidth(64);
+            table.SetHeight(16);
+            table.Center();
 
             // The position is set after Center, so the label ends up in the top-left corner.
-            img.SetPosition(0, 0);
-            timeTab = img;
-            gameUIList.Add(img);
+            table.SetPosition(0, 0);
+            timeTab = table;
+            gameUIList.Add(table);
 
         }
 
