@@ -98,11 +98,11 @@ namespace QualeLia
         private void AddStars()
         {
             var offset = new Vector2(0, -24);
-            var label = Core.Scene.CreateEntity("star_bg", Transform.Position + offset);
-            var image = label.AddComponent(new SpriteRenderer(ContentUtils.LoadHomeTexture("select_door_star_bg")));
+            var starBgEntity = Core.Scene.CreateEntity("star_bg", Transform.Position + offset);
+            var image = starBgEntity.AddComponent(new SpriteRenderer(ContentUtils.LoadHomeTexture("select_door_star_bg")));
             image.RenderLayer = -25;
             starbgSpriteRenderer = image;
-            var starPos = label.Transform.Position;
+            var starPos = starBgEntity.Transform.Position;
             // Checks bits 6 down to 1 and adds one star sprite per set bit.
             for (int i = 6; i > 0; i--)
             {
@@ -118,8 +118,8 @@ namespace QualeLia
         private void AddStar(int level, Vector2 origin)
         {
             var offset = GetOffsetFromLevel(level);
-            var label = Core.Scene.CreateEntity("star", origin + offset);
-            var image = label.AddComponent(new SpriteRenderer(ContentUtils.LoadHomeTexture("select_door_star")));
+            var starEntity = Core.Scene.CreateEntity("star", origin + offset);
+            var image = starEntity.AddComponent(new SpriteRenderer(ContentUtils.LoadHomeTexture("select_door_star")));
             image.RenderLayer = -28;
         }
 
@@ -218,8 +218,8 @@ namespace QualeLia
         private void AddInDoorTip()
         {
             var tex = ContentUtils.LoadUITexture("tip_get_in_door");
-            var label = Core.Scene.CreateEntity("tip", Transform.Position + new Vector2(0, -48));
-            tipInSpriteRenderer = label.AddComponent(new SpriteRenderer(tex));
+            var tipEntity = Core.Scene.CreateEntity("tip", Transform.Position + new Vector2(0, -48));
+            tipInSpriteRenderer = tipEntity.AddComponent(new SpriteRenderer(tex));
             tipInSpriteRenderer.RenderLayer = -20;
             tipInSpriteRenderer.Enabled = false;
         }
@@ -227,9 +227,9 @@ namespace QualeLia
         private void AddLeftRightTip()
         {
             var tex = ContentUtils.LoadUITexture("tip_select_level");
-            var label = Core.Scene.CreateEntity("tip", Transform.Position + new Vector2(-32, -24));
-            label.Transform.SetScale(Vector2.One * 0.8f);
-            tipLeftRightSpriteRenderer = label.AddComponent(new SpriteRenderer(tex));
+            var tipEntity = Core.Scene.CreateEntity("tip", Transform.Position + new Vector2(-32, -24));
+            tipEntity.Transform.SetScale(Vector2.One * 0.8f);
+            tipLeftRightSpriteRenderer = tipEntity.AddComponent(new SpriteRenderer(tex));
             tipLeftRightSpriteRenderer.RenderLayer = -20;
             tipLeftRightSpriteRenderer.Enabled = false;
         }
