@@ -78,7 +78,7 @@ public class Door : CatHeroItem, IEnterable {
         spriteAnimator.RenderLayer = -50;
 
         var posOffset = new Vector2(0, -8);
-        EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("enter_door_effect"), 32, 32, Transform.Position + posOffset, -40, 10);
+        EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("enter_door_effect"), 32, 32, Transform.Position + posOffset, (int)RenderLayer.Effect, 10);
         // The scene is told the level is done only after this animation finishes, and only in a
         // GameScene.
         spriteAnimator.OnAnimationCompletedEvent += (x) => {

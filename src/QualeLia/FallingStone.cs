@@ -90,7 +90,7 @@ public class FallingStone : CatHeroItem, IUpdatable, IHurtable {
 
         Entity.Destroy();
         // The explosion uses Transform.Position read right after Destroy was called.
-        EntityUtils.CreateBigExplosion(Transform.Position, -40);
+        EntityUtils.CreateBigExplosion(Transform.Position, (int)RenderLayer.Effect);
         SoundUtils.PlaySfx("block_explode");
     }
 

@@ -78,7 +78,7 @@ namespace QualeLia
 
         protected override void GenerateExplosionEffect()
         {
-            EntityUtils.CreateBigExplosion(Transform.Position, -40);
+            EntityUtils.CreateBigExplosion(Transform.Position, (int)RenderLayer.Effect);
         }
 
         protected override void UpdateLogic()
@@ -121,7 +121,7 @@ namespace QualeLia
                     }
                 }
                 Entity.Destroy();
-                EntityUtils.CreateSmallExplosion(Transform.Position, -40);
+                EntityUtils.CreateSmallExplosion(Transform.Position, (int)RenderLayer.Effect);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace QualeLia
             int tileSize = 16;
             var idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("king_cactus_spike"), tileSize, tileSize);
             animator.AddAnimation("Idle", idleSprites.ToArray(), 16);
-            animator.RenderLayer = -30;
+            animator.RenderLayer = (int)RenderLayer.Bullet;
         }
 
         /// <summary>

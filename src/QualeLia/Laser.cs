@@ -53,7 +53,7 @@ namespace QualeLia
             // until the laser is switched on.
             var entity = Core.Scene.CreateEntity("particle", new Vector2(centerX, bottom - tileSize / 2));
             particleAnimator = entity.AddComponent(new SpriteAnimator());
-            particleAnimator.RenderLayer = -40;
+            particleAnimator.RenderLayer = (int)RenderLayer.Effect;
             var sprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("laser_particle"), tileSize, width);
             particleAnimator.AddAnimation("Idle", sprites.ToArray(), 10);
             particleAnimator.Play("Idle");

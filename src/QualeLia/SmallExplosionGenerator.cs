@@ -16,7 +16,7 @@ namespace QualeLia
 
         public int Width = 16;
         public int Height = 16;
-        public int ZOrder = -40;
+        public int ZOrder = (int)RenderLayer.Effect;
         
         public float ExplodeSpeed = 2;
         private float totalTimeCounter;

@@ -126,7 +126,7 @@ namespace QualeLia
             {
                 // The bubble is placed 16 pixels above the goblin's origin so it shows over its
                 // head.
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("shock_bubble"), 16, 16, goblinAnimator.Transform.Position + new Vector2(0, -16), -40, 10f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("shock_bubble"), 16, 16, goblinAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 10f);
                 SoundUtils.PlaySfx("big_coin_pickup", true);
             };
             track.AddSequence(seqShowHappyBubble);
@@ -157,7 +157,7 @@ namespace QualeLia
             };
             moveToSeq3.OnEndEvent += () =>
             {
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), -40, 2f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 2f);
                 playerAnimator.Play("Idle");
                 SoundUtils.PlaySfx("cat_appear", true);
             };
@@ -190,7 +190,7 @@ namespace QualeLia
             var seqReactHold = new EmptySequence(16f, 17f);
             seqReactHold.OnStartEvent += () =>
             {
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), -40, 2f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 2f);
                 SoundUtils.PlaySfx("cat_appear", true);
             };
             track.AddSequence(seqReactHold);
