@@ -13,29 +13,29 @@ namespace QualeLia
         readonly float during;
         float timeCounter;
 
-        bool isRuning;
+        bool isRunning;
 
         public DuringBombThrower(float during) 
         {
             this.during = during;
 
             timeCounter = 0;
-            isRuning = false;
+            isRunning = false;
         }
 
         public void Start()
         {
-            isRuning = true;
+            isRunning = true;
         }
 
         public void Stop()
         {
-            isRuning = false;
+            isRunning = false;
         }
 
         public void Update()
         {
-            if (!isRuning)
+            if (!isRunning)
                 return;
 
             timeCounter += Time.DeltaTime;

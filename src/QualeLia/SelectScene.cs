@@ -40,7 +40,7 @@ public class SelectScene : MenuScene
 	
 	protected override void OnInit()
 	{
-		isCommiting = false;
+		isCommitting = false;
 		selectCards = new List<SelectCard>();
 	}
 
@@ -74,16 +74,16 @@ public class SelectScene : MenuScene
 		return new SelectCard( index, lockTexture, unlockTexture, OnCommit );
 	}
 	
-	bool isCommiting = false;
+	bool isCommitting = false;
 	/// <summary>
-	/// isCommiting lets only the first commit through; later A presses and card callbacks are
+	/// isCommitting lets only the first commit through; later A presses and card callbacks are
 	/// ignored.
 	/// </summary>
 	private void OnCommit( int index )
 	{
-		if (isCommiting) return;
+		if (isCommitting) return;
 		
-		isCommiting = true;
+		isCommitting = true;
 		SoundUtils.PlaySfx( "ui_confirm" );
 		
 		// Input is removed first so the selection cannot change while the other cards are
