@@ -53,9 +53,9 @@ namespace QualeLia
             // until the laser is switched on.
             var entity = Core.Scene.CreateEntity("particle", new Vector2(centerX, bottom - tileSize / 2));
             particleAnimator = entity.AddComponent(new SpriteAnimator());
-            particleAnimator.RenderLayer = -40;
-            var spirites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("laser_particle"), tileSize, width);
-            particleAnimator.AddAnimation("Idle", spirites.ToArray(), 10);
+            particleAnimator.RenderLayer = (int)RenderLayer.Effect;
+            var sprites = Sprite.SpritesFromAtlas(ContentUtils.LoadItemTexture("laser_particle"), tileSize, width);
+            particleAnimator.AddAnimation("Idle", sprites.ToArray(), 10);
             particleAnimator.Play("Idle");
             particleAnimator.Enabled = false;
         }
@@ -121,8 +121,7 @@ namespace QualeLia
                 var checkPos = new Vector2(0, factor * i);
                 var step1 = physics.CheckTileMapUpDown(checkPos);
                 var step2 = physics.CheckSolid(checkPos);
-                var flag = step1 || step2;
-                if (flag)
+                if (step1 || step2)
                 {
                     return i;
                 }

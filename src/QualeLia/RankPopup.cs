@@ -169,8 +169,7 @@ namespace QualeLia
             if (rank == 101)
                 return 0;
             // Ranks 1 to 10 are page 0, 11 to 20 page 1, and so on.
-            var currentPage = (rank - 1) / 10;
-            return currentPage;
+            return (rank - 1) / 10;
         }
 
         private void Move(int dir)
@@ -232,7 +231,7 @@ namespace QualeLia
 
             int listCount = leaderBoardDataList.Count;
             var pageWidth = 160 * 2;
-            var inituY = 12;
+            var initY = 12;
             var itemHeight = 13;
 
             //计算起始和结束下标
@@ -253,12 +252,12 @@ namespace QualeLia
                     var isPlayer = sdkService.LeaderBoard.IsPlayer(nodeData);
                     // Row slot 1 to 10 within the page, for example rank 20 gives 10 and rank 13
                     // gives 3.
-                    var rank = i % 10 == 0 ? 10 : i % 10;
+                    var row = i % 10 == 0 ? 10 : i % 10;
 
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, inituY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + row * itemHeight);
                     rankList.Add(item);
                 }
             }
@@ -269,12 +268,12 @@ namespace QualeLia
                     var nodeData = leaderBoardDataList[i - 1];
                     // Without the SDK, the entry at rank 5 is highlighted as the player.
                     var isPlayer = i == 5;
-                    var rank = i % 10 == 0 ? 10 : i % 10;
+                    var row = i % 10 == 0 ? 10 : i % 10;
 
                     var time = nodeData.Score;
 
                     var item = CreateRankItem(i, time, isPlayer);
-                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, inituY + rank * itemHeight);
+                    item.SetPosition(pageWidth / 2 - item.GetWidth() / 2f, initY + row * itemHeight);
                     rankList.Add(item);
                 }
             }

@@ -40,7 +40,7 @@ public class SelectScene : MenuScene
 	
 	protected override void OnInit()
 	{
-		isCommiting = false;
+		isCommitting = false;
 		selectCards = new List<SelectCard>();
 	}
 
@@ -71,21 +71,19 @@ public class SelectScene : MenuScene
 	{	
 		var lockTexture = ContentUtils.LoadUITexture( string.Format("card_world_{0:D2}_lock", index ));
 		var unlockTexture = ContentUtils.LoadUITexture( string.Format("card_world_{0:D2}_unlock", index ));
-		var sc = new SelectCard( index, lockTexture, unlockTexture, OnCommit );
-		
-		return sc;
+		return new SelectCard( index, lockTexture, unlockTexture, OnCommit );
 	}
 	
-	bool isCommiting = false;
+	bool isCommitting = false;
 	/// <summary>
-	/// isCommiting lets only the first commit through; later A presses and card callbacks are
+	/// isCommitting lets only the first commit through; later A presses and card callbacks are
 	/// ignored.
 	/// </summary>
 	private void OnCommit( int index )
 	{
-		if (isCommiting) return;
+		if (isCommitting) return;
 		
-		isCommiting = true;
+		isCommitting = true;
 		SoundUtils.PlaySfx( "ui_confirm" );
 		
 		// Input is removed first so the selection cannot change while the other cards are
@@ -203,8 +201,8 @@ public class SelectScene : MenuScene
 	private void SetUpInput()
 	{
 		gbaControl = new GBAControl();
-		var contorlSer = Core.GetGlobalManager<ControllerService>();
-		contorlSer.PushController( gbaControl );
+		var controlSer = Core.GetGlobalManager<ControllerService>();
+		controlSer.PushController( gbaControl );
 		
 	}
 	
@@ -216,9 +214,9 @@ public class SelectScene : MenuScene
 	{
 		if( gbaControl == null ) return;
 		
-		var contorlSer = Core.GetGlobalManager<ControllerService>();
-		if( gbaControl == contorlSer.Peek()){
-			contorlSer.PopController();
+		var controlSer = Core.GetGlobalManager<ControllerService>();
+		if( gbaControl == controlSer.Peek()){
+			controlSer.PopController();
 			gbaControl = null;
 		}
 	}

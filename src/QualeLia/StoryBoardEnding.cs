@@ -126,7 +126,7 @@ namespace QualeLia
             {
                 // The bubble is placed 16 pixels above the goblin's origin so it shows over its
                 // head.
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("shock_bubble"), 16, 16, goblinAnimator.Transform.Position + new Vector2(0, -16), -40, 10f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("shock_bubble"), 16, 16, goblinAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 10f);
                 SoundUtils.PlaySfx("big_coin_pickup", true);
             };
             track.AddSequence(seqShowHappyBubble);
@@ -157,7 +157,7 @@ namespace QualeLia
             };
             moveToSeq3.OnEndEvent += () =>
             {
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), -40, 2f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 2f);
                 playerAnimator.Play("Idle");
                 SoundUtils.PlaySfx("cat_appear", true);
             };
@@ -190,7 +190,7 @@ namespace QualeLia
             var seqReactHold = new EmptySequence(16f, 17f);
             seqReactHold.OnStartEvent += () =>
             {
-                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), -40, 2f);
+                EntityUtils.CreateAnim(ContentUtils.LoadEffectTexture("happy_bubble"), 16, 16, playerAnimator.Transform.Position + new Vector2(0, -16), (int)RenderLayer.Effect, 2f);
                 SoundUtils.PlaySfx("cat_appear", true);
             };
             track.AddSequence(seqReactHold);
@@ -234,16 +234,16 @@ namespace QualeLia
                 // 缓慢推走
                 var tween = Core.Scene.Camera.Transform.TweenPositionTo(obj.GetCenter(), 12f);
                 // A linear ease keeps the 12-second pan at a steady speed, from 26 s to 38 s,
-                // which ends just as seqSeeRusult starts.
+                // which ends just as seqSeeResult starts.
                 tween.SetEaseType(Nez.Tweens.EaseType.Linear);
                 tween.Start();
             };
             track.AddSequence(seqBurn);
 
-            var seqSeeRusult = new EmptySequence(38f, 39f);
+            var seqSeeResult = new EmptySequence(38f, 39f);
             // OnStoryEnd runs when this sequence ends, at 39 s, after the pan has finished.
-            seqSeeRusult.OnEndEvent += OnStoryEnd;
-            track.AddSequence(seqSeeRusult);
+            seqSeeResult.OnEndEvent += OnStoryEnd;
+            track.AddSequence(seqSeeResult);
         }
 
         /// <summary>
@@ -252,11 +252,11 @@ namespace QualeLia
         /// </summary>
         private void ThrowFish()
         {
-            Entity sword = Core.Scene.CreateEntity("Fish", goblinAnimator.Transform.Position + new Vector2(0, 0));
-            sword.AddComponent(new Actor());
-            sword.AddComponent(CatHeroLevel.GetTiledMapMover());
+            Entity fish = Core.Scene.CreateEntity("Fish", goblinAnimator.Transform.Position + new Vector2(0, 0));
+            fish.AddComponent(new Actor());
+            fish.AddComponent(CatHeroLevel.GetTiledMapMover());
 
-            var collider = sword.AddComponent(new BoxCollider(8, 8));
+            var collider = fish.AddComponent(new BoxCollider(8, 8));
             // Collider size is kept fixed while the fish rotates, so the spin does not change its
             // hit box.
             collider.ShouldColliderScaleAndRotateWithTransform = false;
@@ -265,20 +265,20 @@ namespace QualeLia
             // interact with the characters.
             Flags.SetFlagExclusive(ref collider.CollidesWithLayers, LayerMaskUtils.GetLayerMask(LayerMask.None));
 
-            var animator = sword.AddComponent(new SpriteAnimator());
+            var animator = fish.AddComponent(new SpriteAnimator());
 
             List<Sprite> idleSprites = Sprite.SpritesFromAtlas(ContentUtils.LoadHomeTexture("home_fish"), 8, 8);
             animator.AddAnimation("Idle", idleSprites.ToArray(), 10);
             animator.RenderLayer = -30;
             animator.Play("Idle");
-            sword.AddComponent(new RotateObject(10f));
+            fish.AddComponent(new RotateObject(10f));
 
             // ActiveItem is given an offset of 0, -3, a small upward push.
-            var script = sword.AddComponent(new ActiveItem(new Vector2(0, -3)));
+            var script = fish.AddComponent(new ActiveItem(new Vector2(0, -3)));
             script.OnTouchFloorEvent += () =>
             {
-                sword.RemoveComponent<RotateObject>();
-                sword.Transform.Rotation = 0f;
+                fish.RemoveComponent<RotateObject>();
+                fish.Transform.Rotation = 0f;
             };
         }
 
@@ -321,17 +321,16 @@ namespace QualeLia
                 switch (tmxObject.Name)
                 {
                     case "StoryGoblin":
-                        // Despite its name, startY1 is used as the 32 by 32 frame size for every
-                        // goblin atlas.
-                        int startY1 = 32;
+                        // Every goblin atlas is cut into 32 by 32 frames.
+                        int frameSize = 32;
                         Entity goblinAnimatorEntity = Core.Scene.CreateEntity("StoryGoblin", tmxObject.GetCenter());
 
-                        List<Sprite> characterSpritesFishing = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fishing"), startY1, startY1);
-                        List<Sprite> characterSpritesFall = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fall"), startY1, startY1);
-                        List<Sprite> characterSpritesIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_idle_nosword"), startY1, startY1);
-                        List<Sprite> characterSpritesHoldIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_idle"), startY1, startY1);
-                        List<Sprite> characterSpritesHoldRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_run"), startY1, startY1);
-                        List<Sprite> characterSpritesRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_run_nosword"), startY1, startY1);
+                        List<Sprite> characterSpritesFishing = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fishing"), frameSize, frameSize);
+                        List<Sprite> characterSpritesFall = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_fall"), frameSize, frameSize);
+                        List<Sprite> characterSpritesIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_idle_nosword"), frameSize, frameSize);
+                        List<Sprite> characterSpritesHoldIdle = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_idle"), frameSize, frameSize);
+                        List<Sprite> characterSpritesHoldRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_hold_run"), frameSize, frameSize);
+                        List<Sprite> characterSpritesRun = Sprite.SpritesFromAtlas(ContentUtils.LoadRoleTexture("goblin_run_nosword"), frameSize, frameSize);
 
                         goblinAnimator = goblinAnimatorEntity.AddComponent(new SpriteAnimator());
                         goblinAnimator.AddAnimation("Fishing", characterSpritesFishing.ToArray(), 10);

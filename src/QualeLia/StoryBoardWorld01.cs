@@ -17,7 +17,7 @@ namespace QualeLia
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -25,7 +25,7 @@ namespace QualeLia
             AddTilemap("story01.tmx");
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
             AddGhost();
@@ -70,8 +70,8 @@ namespace QualeLia
         {
             get
             {
-                var playerEntity = Core.Scene.FindEntity("ghost");
-                return playerEntity.GetComponent<SpriteAnimator>();
+                var ghostEntity = Core.Scene.FindEntity("ghost");
+                return ghostEntity.GetComponent<SpriteAnimator>();
             }
         }
 

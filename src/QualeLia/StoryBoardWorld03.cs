@@ -28,15 +28,14 @@ namespace QualeLia
         {
             get
             {
-                var bees = Core.Scene.FindEntitiesWithTag(TAG_BEE);
-                return bees;
+                return Core.Scene.FindEntitiesWithTag(TAG_BEE);
             }
         }
 
         public override void SetupScene()
         {
             AddBackground();
-            AddCharactor();
+            AddCharacter();
         }
 
         private void AddBackground()
@@ -112,7 +111,7 @@ namespace QualeLia
             }
         }
 
-        private void AddCharactor()
+        private void AddCharacter()
         {
             AddPlayer();
         }
@@ -127,8 +126,8 @@ namespace QualeLia
             var playerAnimator = player.GetComponent<SpriteAnimator>();
 
             // Throws here if the map has no "HoneyComb" object.
-            var honenyComb = Core.Scene.FindEntity("HoneyComb");
-            var combAnimator = honenyComb.GetComponent<SpriteAnimator>();
+            var honeyComb = Core.Scene.FindEntity("HoneyComb");
+            var combAnimator = honeyComb.GetComponent<SpriteAnimator>();
 
             var seqEmpty1 = new EmptySequence(1, 2);
             seqEmpty1.OnStartEvent += () =>
