@@ -298,9 +298,9 @@ namespace GalnoLio {
                             var real = Collider.Bounds;
                             real.Offset(add);
                             var edge = sign < 0 ? Edge.Left : Edge.Right;
-                            var list = tiledMapMover.GetCollisionTiles(real, edge);
+                            var tiles = tiledMapMover.GetCollisionTiles(real, edge);
                             if (isPlayer) {
-                                foreach (var tile in list) {
+                                foreach (var tile in tiles) {
                                     if (tile==null) 
                                         continue;
                                     
@@ -320,7 +320,7 @@ namespace GalnoLio {
                                 }
                             }
                             
-                            collideData.Tiles = list;
+                            collideData.Tiles = tiles;
                             collideData.Offset = add.ToPoint();
                             onCollide?.Invoke(collideData);
                             #endregion
@@ -365,19 +365,19 @@ namespace GalnoLio {
                         
                         if (tileMapUpDown || solid || outside || actor) {
                             if (actor) {
-                                var list2 = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                                var actors = hitBox.FindActor(new Vector2(0.0f, (float)sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
-                                    Entity = list2[0].Entity
+                                    Entity = actors[0].Entity
                                 };
                                 onCollide?.Invoke(collideData);
                             }
                             else if (outside) {
                                 // The platform hit is reported with ObjectType.Actor.
-                                var list2 = hitBox.FindJumpThru(new Vector2(0.0f, (float)sign));
+                                var jumpThrus = hitBox.FindJumpThru(new Vector2(0.0f, (float)sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
-                                    Entity = list2[0].Entity
+                                    Entity = jumpThrus[0].Entity
                                 };
                                 
                                 onCollide?.Invoke(collideData);
@@ -401,19 +401,19 @@ namespace GalnoLio {
                     if (Enabled && (tileMapUpDown || solid || actor)) {
                         if (solid) {
                             var add = new Vector2(0.0f, (float)sign);
-                            var list2 = hitBox.FindSolid(add);
-                            var solid2 = list2[0].Entity.GetComponent<Solid>();
+                            var solids = hitBox.FindSolid(add);
+                            var hitSolid = solids[0].Entity.GetComponent<Solid>();
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Soild,
-                                Entity = list2[0].Entity
+                                Entity = solids[0].Entity
                             };
                             // When the solid overlaps by 6 px or less, Offset carries a side nudge
                             // toward the nearer edge, e.g. 4 px of overlap to the right gives (4,
                             // sign), so the caller can slide past the corner.
                             var dx = Collider.Bounds;
                             dx.Offset(new Vector2(0, sign));
-                            var intersect = RectangleF.Intersect(dx, solid2.Collider.Bounds);
-                            var direct = dx.Left < solid2.Collider.Bounds.Left ? -1 : 1;
+                            var intersect = RectangleF.Intersect(dx, hitSolid.Collider.Bounds);
+                            var direct = dx.Left < hitSolid.Collider.Bounds.Left ? -1 : 1;
                             int tempConst = 6;
                             if (intersect.Width <= tempConst) {
                                 collideData.Offset = new Point(direct * (int)intersect.Width, sign);
@@ -424,15 +424,15 @@ namespace GalnoLio {
                             var add = new Vector2(0.0f, (float)sign);
                             var real = Collider.Bounds;
                             real.Offset(add);
-                            var list2 = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
+                            var rects = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
                             var rectangle = tiledMapMover.CheckCollision(real, sign < 0 ? Edge.Top : Edge.Bottom);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Tile
                             };
                             // Tile corner nudge only when exactly one tile rect is hit and it
                             // overlaps by 4 px or less; leftward nudges add one more pixel.
-                            if (list2.Count == 1) {
-                                var rec = list2[0];
+                            if (rects.Count == 1) {
+                                var rec = rects[0];
                                 var direct = real.Left < rec.Left ? -1 : 1;
                                 int tempConst = 4;
                                 if (rectangle.Width <= tempConst) {
@@ -442,9 +442,9 @@ namespace GalnoLio {
                             }
                             var hasBreak = false;
                             var edge = sign < 0 ? Edge.Top : Edge.Bottom;
-                            var list = tiledMapMover.GetCollisionTiles(real, edge);
+                            var tiles = tiledMapMover.GetCollisionTiles(real, edge);
                             if (isPlayer) {
-                                foreach (var tile in list) {
+                                foreach (var tile in tiles) {
                                     if (tile == null)
                                         continue;
 
@@ -463,7 +463,7 @@ namespace GalnoLio {
                             }
 
                             if (hasBreak) 
-                                collideData.Tiles = list;
+                                collideData.Tiles = tiles;
                             
                             onCollide?.Invoke(collideData);
                             
@@ -473,10 +473,10 @@ namespace GalnoLio {
                                 return true;
                             }
                         } else if (actor) {
-                            var list2 = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                            var actors = hitBox.FindActor(new Vector2(0.0f, (float)sign));
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Actor,
-                                Entity = list2[0].Entity
+                                Entity = actors[0].Entity
                             };
                             onCollide?.Invoke(collideData);
                             return true;
