@@ -311,8 +311,8 @@ namespace GalnoLio {
                                         && tile.TilesetTile.Properties.ContainsKey("break_platform")) {
                                         // Boolean.Parse throws if the property holds anything
                                         // other than true or false.
-                                        var temp = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
-                                        if (temp) {
+                                        var isBreakable = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
+                                        if (isBreakable) {
                                             breakPlatform = true;
                                             break;
                                         }
@@ -410,12 +410,12 @@ namespace GalnoLio {
                             // When the solid overlaps by 6 px or less, Offset carries a side nudge
                             // toward the nearer edge, e.g. 4 px of overlap to the right gives (4,
                             // sign), so the caller can slide past the corner.
-                            var dx = Collider.Bounds;
-                            dx.Offset(new Vector2(0, sign));
-                            var intersect = RectangleF.Intersect(dx, hitSolid.Collider.Bounds);
-                            var direct = dx.Left < hitSolid.Collider.Bounds.Left ? -1 : 1;
-                            int tempConst = 6;
-                            if (intersect.Width <= tempConst) {
+                            var movedBounds = Collider.Bounds;
+                            movedBounds.Offset(new Vector2(0, sign));
+                            var intersect = RectangleF.Intersect(movedBounds, hitSolid.Collider.Bounds);
+                            var direct = movedBounds.Left < hitSolid.Collider.Bounds.Left ? -1 : 1;
+                            int maxOverlap = 6;
+                            if (intersect.Width <= maxOverlap) {
                                 collideData.Offset = new Point(direct * (int)intersect.Width, sign);
                             }
                             onCollide?.Invoke(collideData);
@@ -434,10 +434,10 @@ namespace GalnoLio {
                             if (rects.Count == 1) {
                                 var rec = rects[0];
                                 var direct = real.Left < rec.Left ? -1 : 1;
-                                int tempConst = 4;
-                                if (rectangle.Width <= tempConst) {
-                                    var tempConst2 = direct == 1 ? (int) rectangle.Width : (((int) rectangle.Width) + 1);
-                                    collideData.Offset = new Point(direct * tempConst2, sign);
+                                int maxOverlap = 4;
+                                if (rectangle.Width <= maxOverlap) {
+                                    var nudge = direct == 1 ? (int) rectangle.Width : (((int) rectangle.Width) + 1);
+                                    collideData.Offset = new Point(direct * nudge, sign);
                                 }
                             }
                             var hasBreak = false;
@@ -453,8 +453,8 @@ namespace GalnoLio {
                                     
                                     if (tile.TilesetTile.Properties != null 
                                         && tile.TilesetTile.Properties.ContainsKey("break_platform")) {
-                                        var temp = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
-                                        if (temp) {  
+                                        var isBreakable = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
+                                        if (isBreakable) {  
                                             hasBreak = true;
                                             break;
                                         }
