@@ -260,13 +260,13 @@ namespace GalnoLio {
                 // A disabled actor skips all checks and moves through everything.
                 if (Enabled ) {
                     bool tileMapLeftRight = CheckTileMapLeftRight(new Vector2((float)sign, 0.0f));
-                    bool soild = hitBox.CheckSolid(new Vector2((float)sign, 0.0f));
-                    bool actorIs = hitBox.CheckActor(new Vector2((float)sign, 0.0f));
+                    bool solid = hitBox.CheckSolid(new Vector2((float)sign, 0.0f));
+                    bool actor = hitBox.CheckActor(new Vector2((float)sign, 0.0f));
                     
-                    if (tileMapLeftRight || soild || actorIs) {
+                    if (tileMapLeftRight || solid || actor) {
                         bool isPlayerFoundActor = false;
                         bool breakPlatform = false;
-                        if (soild) {
+                        if (solid) {
                             var add = new Vector2((float)sign, 0.0f);
                             var solids = hitBox.FindSolid(add);
                             var collideData = new CollideData() {
@@ -276,7 +276,7 @@ namespace GalnoLio {
                             };
                             onCollide?.Invoke(collideData);
                         }
-                        else if (actorIs) {
+                        else if (actor) {
                             var add = new Vector2((float)sign, 0.0f);
                             var actors = hitBox.FindActor(add);
                             var collideData = new CollideData() {
