@@ -255,7 +255,7 @@ namespace GalnoLio {
         public bool MoveExactX(int amount, Action<CollideData> onCollide = null) {
             int move = amount;
             int sign = Math.Sign(amount);
-            bool isPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
+            bool isBarrelPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
             while (move != 0) {
                 // A disabled actor skips all checks and moves through everything.
                 if (Enabled ) {
@@ -299,7 +299,7 @@ namespace GalnoLio {
                             real.Offset(add);
                             var edge = sign < 0 ? Edge.Left : Edge.Right;
                             var tiles = tiledMapMover.GetCollisionTiles(real, edge);
-                            if (isPlayer) {
+                            if (isBarrelPlayer) {
                                 foreach (var tile in tiles) {
                                     if (tile==null) 
                                         continue;
@@ -351,8 +351,8 @@ namespace GalnoLio {
         public bool MoveExactY(int amount, Action<CollideData> onCollide = null) {
             int move = amount;
             int sign = Math.Sign(amount);
-            bool isPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
-            if (isPlayer) {
+            bool isBarrelPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
+            if (isBarrelPlayer) {
                 Debug.Log("Is Barrel Player");
             }
             if (Math.Sign(move) == GravityDir) {
@@ -443,7 +443,7 @@ namespace GalnoLio {
                             var hasBreak = false;
                             var edge = sign < 0 ? Edge.Top : Edge.Bottom;
                             var tiles = tiledMapMover.GetCollisionTiles(real, edge);
-                            if (isPlayer) {
+                            if (isBarrelPlayer) {
                                 foreach (var tile in tiles) {
                                     if (tile == null)
                                         continue;
