@@ -26,8 +26,8 @@ namespace GalnoLio
             int millSeconds = ((int)(((timeInMs % 1000) / 100F) * 60F)) / 10;
             int totalSeconds = timeInMs / 1000;
             int minutes = totalSeconds / 60;
-            int xSeconds = totalSeconds % 60;
-            return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, xSeconds, millSeconds);
+            int seconds = totalSeconds % 60;
+            return string.Format("{0:D2}:{1:D2}:{2:D2}", minutes, seconds, millSeconds);
         }
 
         public static bool IsChinese
