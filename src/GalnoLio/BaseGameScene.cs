@@ -305,7 +305,7 @@ namespace GalnoLio
 
             // On such monitors the fullscreen size is forced to 16:9 by width, e.g. 1920 wide
             // gives 1080 high.
-            if (ExtraUtils.Is19Percent10Monitor)
+            if (ExtraUtils.IsNarrowMonitor)
             {
                 int width = info.Width;
                 int height = Mathf.FloorToInt((info.Width / 16f) * 9f);

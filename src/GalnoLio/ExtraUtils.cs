@@ -72,7 +72,7 @@ namespace GalnoLio
         /// <summary>
         /// 19.9的低宽显示器
         /// </summary>
-        public static bool Is19Percent10Monitor
+        public static bool IsNarrowMonitor
         {
             get
             {
