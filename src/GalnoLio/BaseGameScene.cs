@@ -209,9 +209,9 @@ namespace GalnoLio
             SceneTransitionInfo outInfo = new SceneTransitionInfo(0.4f, Nez.Tweens.EaseType.Linear);
             outInfo.SceneTransitionType = SceneTransitionType.FadeOut;
             var outTransitionAsset = GetTransitionAsset(outInfo);
-            SceneTransitionInfo tsitionInfo = new SceneTransitionInfo("Effect/circle_mask", 1f, Nez.Tweens.EaseType.Linear);
-            tsitionInfo.SceneTransitionType = SceneTransitionType.Circle;
-            var inTransitionAsset = GetTransitionAsset(tsitionInfo) as CircleMaskAsset;
+            SceneTransitionInfo inInfo = new SceneTransitionInfo("Effect/circle_mask", 1f, Nez.Tweens.EaseType.Linear);
+            inInfo.SceneTransitionType = SceneTransitionType.Circle;
+            var inTransitionAsset = GetTransitionAsset(inInfo) as CircleMaskAsset;
             inTransitionAsset.IsOut = false;
             var levelInOutTransition = new LevelInOutTransition(() => scene, outTransitionAsset, inTransitionAsset);
             levelInOutTransition.OnLevelInStartEvent += () =>
