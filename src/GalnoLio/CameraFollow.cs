@@ -139,20 +139,20 @@ namespace GalnoLio
         {
 
             var current = Camera.Zoom;
-            float time = 0f;
+            float step = 0f;
             if (TargetZoom - current > 0)
             {
-                time = Mathf.Clamp(TargetZoom - current, 0, 0.02f);
+                step = Mathf.Clamp(TargetZoom - current, 0, 0.02f);
             }
             else
             {
-                time = Mathf.Clamp(TargetZoom - current, -0.02f, 0);
+                step = Mathf.Clamp(TargetZoom - current, -0.02f, 0);
             }
             // Each call recentres the camera on the target before the zoom step, and before
             // Update's deadzone step runs.
             FocusTarget();
-            if (time <= 0) Camera.ZoomOut(Math.Abs(time));
-            else Camera.ZoomIn(time);
+            if (step <= 0) Camera.ZoomOut(Math.Abs(step));
+            else Camera.ZoomIn(step);
             ClampCameraBounds();
         }
         
