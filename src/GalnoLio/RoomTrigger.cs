@@ -146,8 +146,8 @@ public class RoomTrigger : Trigger
     /// </summary>
     private static TriggerDir CalTriggerDir(Rectangle triggerBound,Rectangle roomBound)
     {
-        bool result = roomBound.Contains(triggerBound);
-        if (result)
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
+        if (triggerInsideRoom)
         {
             return TriggerDir.Left;
         }
@@ -174,10 +174,10 @@ public class RoomTrigger : Trigger
     private Vector2 CalCameraPosition(TriggerDir dir, Rectangle roomBound,Rectangle triggerBound,
         Rectangle camBound)
     {
-        bool result = roomBound.Contains(triggerBound);
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
         float x = camBound.Center.X;
         int y = camBound.Center.Y;
-        if (result)
+        if (triggerInsideRoom)
         {
             switch (dir)
             {
@@ -229,10 +229,10 @@ public class RoomTrigger : Trigger
     private static Vector2 ClampBound(Vector2 position,Rectangle camBound,Rectangle roomBound)
     {
         var roomRect = roomBound;
-        Vector2 temp = new Vector2(camBound.Width, camBound.Height) * 0.5f;
-        var p1 = new Vector2(roomRect.Left + temp.X, roomRect.Top + temp.Y);
-        var p2 = new Vector2(roomRect.Right - temp.X, roomRect.Bottom - temp.Y);
-        return Vector2.Clamp(position, p1, p2);
+        Vector2 halfCam = new Vector2(camBound.Width, camBound.Height) * 0.5f;
+        var topLeft = new Vector2(roomRect.Left + halfCam.X, roomRect.Top + halfCam.Y);
+        var bottomRight = new Vector2(roomRect.Right - halfCam.X, roomRect.Bottom - halfCam.Y);
+        return Vector2.Clamp(position, topLeft, bottomRight);
     }
         
     /// <summary>
@@ -241,10 +241,10 @@ public class RoomTrigger : Trigger
     /// </summary>
     private void UpdatePlayerPosition(TriggerDir dir, Rectangle roomBound,Rectangle triggerBound)
     {
-        bool result = roomBound.Contains(triggerBound);
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
         Player player = GameScene.Player;
         BoxCollider boxCollider = player.Entity.GetComponent<BoxCollider>();
-        if (result)
+        if (triggerInsideRoom)
         {
             switch (dir)
             {
