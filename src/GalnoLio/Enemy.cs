@@ -18,7 +18,7 @@ namespace GalnoLio {
         public int MoveDirX;
 
         public int MoveDirY;
-        protected ShiningComp ShiningCompComp=null;
+        protected ShiningComp shiningComp=null;
         protected ColliderTriggerHelper triggerHelper;
 
         protected SuperTimer cooldownTimer;
@@ -67,7 +67,7 @@ namespace GalnoLio {
             animator.OnAnimationCompletedEvent += OnAnimEnd;
             Entity.AddComponent(animator);
             animator.RenderLayer = -30;
-            ShiningCompComp = Entity.AddComponent(new ShiningComp(Color.Red));
+            shiningComp = Entity.AddComponent(new ShiningComp(Color.Red));
             cooldownTimer = Entity.AddComponent(new SuperTimer(OnCoolDown));
             OnInit();
             
@@ -173,7 +173,7 @@ namespace GalnoLio {
         }
 
         protected void ShineRed(float during = 0.1f) {
-            ShiningCompComp.Start(during);
+            shiningComp.Start(during);
         }
 
         public bool HurtEnable { get; set; }

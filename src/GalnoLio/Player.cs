@@ -9,7 +9,7 @@ namespace GalnoLio
     public abstract class Player : BaseActor,IHitabled
     {
         public bool CouldBeHited => couldBeHited;
-        protected ShiningComp ShiningCompComp;
+        protected ShiningComp shiningComp;
         protected SuperTimer hurtTimer;
 
         protected bool isPauseAnimator;
@@ -43,7 +43,7 @@ namespace GalnoLio
         {
             // The colour passed to ShiningComp has all channels set to zero, including alpha.
             Color originalColor = new Color(0,0,0,0);
-            ShiningCompComp = Entity.AddComponent<ShiningComp>(new ShiningComp(originalColor));
+            shiningComp = Entity.AddComponent<ShiningComp>(new ShiningComp(originalColor));
             // When the hurt timer finishes, OnCoolDown clears isHited.
             hurtTimer = Entity.AddComponent(new SuperTimer(OnCoolDown));
             OnInit();
@@ -85,7 +85,7 @@ namespace GalnoLio
 
         protected void ShineRed(float during)
         {
-            ShiningCompComp.Start(during);
+            shiningComp.Start(during);
         }
 
         public virtual void PauseAnimator()
