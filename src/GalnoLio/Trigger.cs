@@ -43,7 +43,7 @@ public abstract class Trigger : Component, ITriggerListener
     /// <summary>
     /// Returns only the first T in the scene whose ID matches, or null when none does.
     /// </summary>
-    public static T FindAll<T>(int id) where T : Trigger
+    public static T FindById<T>(int id) where T : Trigger
     {
         var result = Core.Scene.FindComponentsOfType<T>();
         foreach (var t in result)

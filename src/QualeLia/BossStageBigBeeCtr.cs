@@ -30,7 +30,7 @@ public class BossStageBigBeeCtr : BossStageController
 
     private void InitTriggers()
     {
-        MechanicalTrigger triggerStartSequence = Trigger.FindAll<MechanicalTrigger>(1);
+        MechanicalTrigger triggerStartSequence = Trigger.FindById<MechanicalTrigger>(1);
         triggerStartSequence.OnTriggerEvent += () =>
         {
             bigBeeCtr.Boss.Appear();
@@ -38,7 +38,7 @@ public class BossStageBigBeeCtr : BossStageController
 
         // Stays disabled until the normal boss's corpse touches the floor, so the reborn trigger
         // cannot fire before the first death.
-        triggerReborn = Trigger.FindAll<MechanicalTrigger>(2);
+        triggerReborn = Trigger.FindById<MechanicalTrigger>(2);
         triggerReborn.OnTriggerEvent += () =>
         {
             // boss 复活   boss位置  

@@ -39,7 +39,7 @@ namespace QualeLia
         void InitTrigger()
         {
             // Trigger id 1 and BlockDisappearArea id 1 must exist in the level map.
-            MechanicalTrigger trigger = Trigger.FindAll<MechanicalTrigger>(1);
+            MechanicalTrigger trigger = Trigger.FindById<MechanicalTrigger>(1);
             trigger.OnTriggerEvent += () =>
             {
                 var seq = Sequence.Create();

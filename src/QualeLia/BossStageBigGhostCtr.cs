@@ -25,7 +25,7 @@ namespace QualeLia
             // Set true only when the first-appearance trigger fires, so boss01 starts after the
             // intro appearance only.
             isFirstAppear = false;
-            MechanicalTrigger trigger = Trigger.FindAll<MechanicalTrigger>(1);
+            MechanicalTrigger trigger = Trigger.FindById<MechanicalTrigger>(1);
             trigger.OnTriggerEvent += OnBossFirstAppear;
         }
         protected override void OnBigCoinHited()

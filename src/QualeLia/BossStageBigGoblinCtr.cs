@@ -33,7 +33,7 @@ namespace QualeLia
         void InitTriggers()
         {
             // Requires trigger id 1 in the level map.
-            MechanicalTrigger trigger = Trigger.FindAll<MechanicalTrigger>(1);
+            MechanicalTrigger trigger = Trigger.FindById<MechanicalTrigger>(1);
             trigger.OnTriggerEvent += () =>
             {
                 bigGoblinCtr.Boss.StartIntro();

@@ -14,7 +14,7 @@ namespace QualeLia
 
     protected override void OnAdd()
     {
-      var mechanicalTrigger = Trigger.FindAll<MechanicalTrigger>(1);
+      var mechanicalTrigger = Trigger.FindById<MechanicalTrigger>(1);
       mechanicalTrigger.OnTriggerEvent += () =>
       {
         // A missing anim object is skipped.

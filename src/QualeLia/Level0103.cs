@@ -16,7 +16,7 @@ namespace QualeLia
 
     protected override void OnAdd()
     {
-      var mechanicalTrigger = Trigger.FindAll<MechanicalTrigger>(2);
+      var mechanicalTrigger = Trigger.FindById<MechanicalTrigger>(2);
       mechanicalTrigger.OnTriggerEvent += () =>
       {
         AnimObject.Find(1)?.Entity.Destroy();

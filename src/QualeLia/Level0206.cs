@@ -15,7 +15,7 @@ namespace QualeLia
 
     protected override void OnAdd()
     {
-      var mechanicalTrigger = Trigger.FindAll<MechanicalTrigger>(1);
+      var mechanicalTrigger = Trigger.FindById<MechanicalTrigger>(1);
       mechanicalTrigger.OnTriggerEvent += () =>
       {
         // Looked up when the trigger fires, because the cactus is hidden until then.

@@ -17,7 +17,7 @@ namespace QualeLia
     protected override void OnAdd()
     {
       // Subscription is skipped when no trigger is found.
-      var trigger = Trigger.FindAll<MechanicalTrigger>(1);
+      var trigger = Trigger.FindById<MechanicalTrigger>(1);
       if (trigger != null)
       {
         trigger.OnTriggerEvent += () =>

@@ -23,13 +23,13 @@ namespace QualeLia
       // Built when the level is added so trigger 4 can show it later.
       CreateBigCactus();
 
-      var mechanicalTrigger1 = Trigger.FindAll<MechanicalTrigger>(1);
+      var mechanicalTrigger1 = Trigger.FindById<MechanicalTrigger>(1);
       mechanicalTrigger1.OnTriggerEvent += () => { StepDisappearArea.Find(1)?.StartDisappear(1); };
-      var mechanicalTrigger2 = Trigger.FindAll<MechanicalTrigger>(2);
+      var mechanicalTrigger2 = Trigger.FindById<MechanicalTrigger>(2);
       mechanicalTrigger2.OnTriggerEvent += () => { StepDisappearArea.Find(2)?.StartDisappear(1); };
-      var mechanicalTrigger3 = Trigger.FindAll<MechanicalTrigger>(3);
+      var mechanicalTrigger3 = Trigger.FindById<MechanicalTrigger>(3);
       mechanicalTrigger3.OnTriggerEvent += () => { StepDisappearArea.Find(3)?.StartDisappear(1); };
-      var mechanicalTrigger4 = Trigger.FindAll<MechanicalTrigger>(4);
+      var mechanicalTrigger4 = Trigger.FindById<MechanicalTrigger>(4);
       mechanicalTrigger4.OnTriggerEvent += BigCactusAppear;
     }
 
@@ -39,7 +39,7 @@ namespace QualeLia
     /// </summary>
     protected override void OnCheckpointHited()
     {
-      var mechanicalTrigger4 = Trigger.FindAll<MechanicalTrigger>(5);
+      var mechanicalTrigger4 = Trigger.FindById<MechanicalTrigger>(5);
       mechanicalTrigger4.OnTriggerEvent += () => { StepDisappearArea.Find(4)?.StartDisappear(-1); };
     }
 

@@ -24,7 +24,7 @@ namespace QualeLia
     protected override void OnAdd()
     {
       // Mechanical trigger 1 starts the intro; CreateBoss runs as its callback.
-      var mechanicalTrigger = Trigger.FindAll<MechanicalTrigger>(1);
+      var mechanicalTrigger = Trigger.FindById<MechanicalTrigger>(1);
 
       //触发boss初次登场
       mechanicalTrigger.OnTriggerEvent += OnBossFirstAppear;

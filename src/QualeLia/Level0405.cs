@@ -35,7 +35,7 @@ namespace QualeLia
 
     private void InitTriggers()
     {
-      var mechanicalTrigger = Trigger.FindAll<MechanicalTrigger>(1);
+      var mechanicalTrigger = Trigger.FindById<MechanicalTrigger>(1);
       // One trigger makes both bosses appear at once.
       mechanicalTrigger.OnTriggerEvent += () => 
       {

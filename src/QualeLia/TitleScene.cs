@@ -144,7 +144,7 @@ namespace QualeLia
         private void InitTriggers()
         {
             //先将镜头对准标题
-            RoomTrigger trigger = Trigger.FindAll<RoomTrigger>(1);
+            RoomTrigger trigger = Trigger.FindById<RoomTrigger>(1);
             if (trigger != null)
             {
                 trigger.OnTriggerStartEvent += new Action(FadeInTitle);
@@ -152,7 +152,7 @@ namespace QualeLia
                 trigger.PausingTime = 2;
             }
 
-            RoomTrigger trigger2 = Trigger.FindAll<RoomTrigger>(2);
+            RoomTrigger trigger2 = Trigger.FindById<RoomTrigger>(2);
             if (trigger2 != null)
             {
                 trigger2.OnTriggerStartEvent += new Action(FadeInTitle);
@@ -704,14 +704,14 @@ namespace QualeLia
             // entering the rooms neither replays the fade nor holds the camera.
             if (isTitleFadeIn)
             {
-                RoomTrigger trigger = Trigger.FindAll<RoomTrigger>(1);
+                RoomTrigger trigger = Trigger.FindById<RoomTrigger>(1);
                 if (trigger != null)
                 {
                     trigger.OnTriggerStartEvent -= new Action(FadeInTitle);
                     trigger.PausingTime = 0;
                 }
 
-                RoomTrigger trigger2 = Trigger.FindAll<RoomTrigger>(2);
+                RoomTrigger trigger2 = Trigger.FindById<RoomTrigger>(2);
                 if (trigger2 != null)
                 {
                     trigger2.OnTriggerStartEvent -= new Action(FadeInTitle);

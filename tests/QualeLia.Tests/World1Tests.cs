@@ -259,7 +259,7 @@ namespace QualeLia.Tests
         public void In0103TriggerTwoTakesTheAnimObjectGoblinsThreeAndFourOpenBlockTwoAndTheHiddenAreaBreaks()
         {
             Enter("01_03");
-            var trigger = Trigger.FindAll<MechanicalTrigger>(2);
+            var trigger = Trigger.FindById<MechanicalTrigger>(2);
             trigger.OnTriggerEnter(Cat.Physics.Collider, trigger.Entity.GetComponent<Collider>());
             TestGame.Step();
             Assert.Null(AnimObject.Find(1));

@@ -18,7 +18,7 @@ namespace QualeLia.Tests
         static T One<T>() where T : class => Core.Scene.FindComponentOfType<T>();
         static LevelScene Level(string map) => TestGame.EnterLevel("Content/Level/" + map);
         static bool Solid(int x, int y) => ((LevelScene)Core.Scene).Level.Map.GetLayer<TmxLayer>("Collision").GetTile(x, y) != null;
-        static MechanicalTrigger Trigger(int id) => GalnoLio.Trigger.FindAll<MechanicalTrigger>(id);
+        static MechanicalTrigger Trigger(int id) => GalnoLio.Trigger.FindById<MechanicalTrigger>(id);
 
         static void WalkTo(float x) => Assert.True(TestGame.WalkTo(x));
 
