@@ -10,7 +10,7 @@ namespace GalnoLio.Seq
 
         protected ActionStatus actionStatus;
 
-        public ActionStatus CurrentStatues {
+        public ActionStatus CurrentStatus {
             get => actionStatus;
             set => actionStatus = value;
         }

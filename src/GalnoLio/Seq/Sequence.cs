@@ -38,7 +38,7 @@ namespace GalnoLio.Seq
         /// </summary>
         public void Update() {
             var action = actions[index];
-            var status = action.CurrentStatues;
+            var status = action.CurrentStatus;
             if (status == ActionStatus.None)
                 action.OnStart();
 
@@ -69,7 +69,7 @@ namespace GalnoLio.Seq
 
         void ResetActionsStatus() {
             foreach (var action in actions) {
-                action.CurrentStatues = ActionStatus.None;
+                action.CurrentStatus = ActionStatus.None;
             }
         }
 
