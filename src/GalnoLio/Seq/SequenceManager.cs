@@ -10,7 +10,7 @@ namespace GalnoLio.Seq
     public class SequenceManager : GlobalManager
     {
         private List<Sequence> sequences;
-        private List<Sequence> tempSeqs = new List<Sequence>();
+        private List<Sequence> tempRemoveSequences = new List<Sequence>();
         private List<Sequence> tempAddSequences = new List<Sequence>();
 
         public SequenceManager() {
@@ -31,7 +31,7 @@ namespace GalnoLio.Seq
         /// </summary>
         public void Stop(Sequence sequence) {
             if (sequences.Contains(sequence)) {
-                tempSeqs.Add(sequence);
+                tempRemoveSequences.Add(sequence);
             }
         }
 
@@ -44,10 +44,10 @@ namespace GalnoLio.Seq
 
             // Additions are applied before removals, so a Play and a Stop of an already running
             // sequence in one frame leave it added twice and removed once.
-            if (tempSeqs.Count > 0) {
-                foreach (var seq in tempSeqs) sequences.Remove(seq);
+            if (tempRemoveSequences.Count > 0) {
+                foreach (var seq in tempRemoveSequences) sequences.Remove(seq);
 
-                tempSeqs.Clear();
+                tempRemoveSequences.Clear();
             }
 
             foreach (var seq in sequences) seq.Update();
