@@ -23,7 +23,7 @@ namespace GalnoLio
         // 返回所有站在平台上的Actor组件列表
         public List<Actor> FindRiders()
         {
-            List<Actor> entites = new List<Actor>();
+            List<Actor> entities = new List<Actor>();
 
             List<Actor> targets = Entity.Scene.FindComponentsOfType<Actor>();
             foreach (var component in targets)
@@ -31,11 +31,11 @@ namespace GalnoLio
                 // An actor decides for itself whether it rides; the platform only asks each one.
                 if(component.IsRiding(this))
                 {
-                    entites.Add(component);
+                    entities.Add(component);
                 }
             }
 
-            return entites;
+            return entities;
         }
 
         public override void OnAddedToEntity()

@@ -46,13 +46,13 @@ namespace GalnoLio
 
         public override void Update()
         {
-            float elaspedTime = Time.TimeSinceSceneLoad - originTime;
+            float elapsedTime = Time.TimeSinceSceneLoad - originTime;
 
             enemy.SpeedX = Dir * Width / during;
             enemy.SpeedY += gravity * Time.DeltaTime;
 
             // Finished once `during` has passed; OnMoveEndEvent fires when the behavior exits.
-            if (elaspedTime >= during)
+            if (elapsedTime >= during)
             {
                 currentState = State.Finished;
                 

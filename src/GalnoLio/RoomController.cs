@@ -26,11 +26,11 @@ namespace GalnoLio
         {
             // Searches every RoomController in the current scene; the first one whose entity
             // origin lies inside the bound wins, so overlapping rooms resolve by scene order.
-            var contollers = Core.Scene.FindComponentsOfType<RoomController>();
-            if (contollers == null) return null;
-            if (contollers.Count <= 0) return null;
+            var controllers = Core.Scene.FindComponentsOfType<RoomController>();
+            if (controllers == null) return null;
+            if (controllers.Count <= 0) return null;
 
-            foreach (var controller in contollers)
+            foreach (var controller in controllers)
             {
                 if (bound.Contains(controller.Transform.Position))
                 {

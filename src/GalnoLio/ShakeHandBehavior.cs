@@ -14,7 +14,7 @@ namespace GalnoLio
     {
 
         private int fallingTimes;
-        private float elaspedTime;
+        private float elapsedTime;
         private bool isShakeHandEnd;
 
         public int FallingTimes
@@ -38,7 +38,7 @@ namespace GalnoLio
             Reset();
             SoundUtils.PlaySfx("boss_pre_atk", true);
 
-            elaspedTime = 0;
+            elapsedTime = 0;
             fallingCounter = 0;
             isShakeHandEnd = false;
 
@@ -52,18 +52,18 @@ namespace GalnoLio
         {
             // Time keeps adding up before the shake ends, so the first stone falls as soon as the
             // shake ends if 0.5 s have already passed.
-            elaspedTime += Nez.Time.DeltaTime;
+            elapsedTime += Nez.Time.DeltaTime;
 
             if (isShakeHandEnd) // 摇完手才能触发石头
             {
-                if (elaspedTime >= during)
+                if (elapsedTime >= during)
                 {
                     if (fallingCounter < FallingTimes)
                     {
                         if (OnFallingStoneEvent != null)
                             OnFallingStoneEvent();
 
-                        elaspedTime = 0;
+                        elapsedTime = 0;
                         fallingCounter++;
                         
                         currentState = State.Running;

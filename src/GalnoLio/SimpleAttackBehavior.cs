@@ -12,7 +12,7 @@ namespace GalnoLio
 
         public event Action OnAttackStartEvent;
 
-        private float elaspedTime;
+        private float elapsedTime;
         private readonly float during;
 
         public SimpleAttackBehavior(Enemy enemy, float during) : base(enemy)
@@ -23,7 +23,7 @@ namespace GalnoLio
         public override void OnEnter()
         {
             Reset();
-            elaspedTime = 0;
+            elapsedTime = 0;
 
             SoundUtils.PlaySfx("boss_pre_atk", true);
 
@@ -37,8 +37,8 @@ namespace GalnoLio
         /// </summary>
         public override void Update()
         {
-            elaspedTime += Nez.Time.DeltaTime;
-            if (elaspedTime >= during)
+            elapsedTime += Nez.Time.DeltaTime;
+            if (elapsedTime >= during)
             {
                 currentState = State.Finished;
             }

@@ -49,8 +49,8 @@ namespace GalnoLio
             // e.g. 0.3 per frame moves one pixel on the second frame, at 0.6 rounded.
             remainder += amount;
             var move = Vector2.Round(remainder);
-            var amountRount = move.ToPoint();
-            MoveExact(amountRount);
+            var roundedAmount = move.ToPoint();
+            MoveExact(roundedAmount);
         }
 
         public void MoveTo(Vector2 pos)

@@ -15,7 +15,7 @@ namespace GalnoLio.Timeline
             set;
         }
 
-        private float elaspedTime;
+        private float elapsedTime;
         private int lastFrame;
 
         public Timeline(int fps) {
@@ -37,7 +37,7 @@ namespace GalnoLio.Timeline
         }
 
         public void OnPlay() {
-            elaspedTime = 0;
+            elapsedTime = 0;
         }
 
         public void OnUpdate(int frame) {
@@ -53,16 +53,16 @@ namespace GalnoLio.Timeline
         /// final one is delivered.
         /// </summary>
         public void Update(float delta) {
-            elaspedTime += delta;
+            elapsedTime += delta;
 
             var frameTime = 1f / FPS;
-            var elaspedFrame = (int)(elaspedTime / frameTime);
-            if (lastFrame != elaspedFrame) {
-                OnUpdate(elaspedFrame);
+            var elapsedFrame = (int)(elapsedTime / frameTime);
+            if (lastFrame != elapsedFrame) {
+                OnUpdate(elapsedFrame);
 
             }
 
-            lastFrame = elaspedFrame;
+            lastFrame = elapsedFrame;
         }
 
         public void OnEnd() { }
