@@ -33,16 +33,16 @@ namespace GalnoLio
 
             bool isInEdge = false;
             // A zero MoveDirX falls back to Facing, so the edge check always has a direction.
-            int baseIterator = enemy.MoveDirX;
-            if (baseIterator == 0)
-                baseIterator = offSetX;
+            int moveDirX = enemy.MoveDirX;
+            if (moveDirX == 0)
+                moveDirX = offSetX;
 
             // 判断是否右边界，已经朝着右边界的方向巡逻
-            if (baseIterator == 1)
+            if (moveDirX == 1)
             {
                 isInEdge = collBounds.Right >= roomBound.Right;
             }
-            else if (baseIterator == -1)
+            else if (moveDirX == -1)
             {
                 isInEdge = collBounds.Left <= roomBound.Left;
             }
@@ -74,7 +74,7 @@ namespace GalnoLio
             }
 
             // 以原来的方式移动
-            enemy.MoveDirX = baseIterator;
+            enemy.MoveDirX = moveDirX;
             enemy.Facing = offSetX;
             currentState = State.Running;
         }

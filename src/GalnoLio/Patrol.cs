@@ -46,7 +46,7 @@ namespace GalnoLio
 
             bool isInEdge = false;
 
-            int baseIterator = offSetX;
+            int moveDirX = offSetX;
 
             bool isTouchActor = false;
 
@@ -119,10 +119,10 @@ namespace GalnoLio
             }
 
             if (isInEdge)
-                baseIterator *= -1;
+                moveDirX *= -1;
 
-            enemy.MoveDirX = baseIterator;
-            enemy.Facing = baseIterator;
+            enemy.MoveDirX = moveDirX;
+            enemy.Facing = moveDirX;
         }
 
         public override void OnExit()
