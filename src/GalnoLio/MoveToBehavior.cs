@@ -33,9 +33,9 @@ namespace GalnoLio
             Vector2 position = enemy.Transform.Position;
             // Finishes within 1 unit. At MoveSpeed 10 the enemy may overshoot and go back and
             // forth, because SpeedX/Y are set directly and do not scale with the frame time.
-            bool result = Vector2.DistanceSquared(position, TargetPos) <= 1;
+            bool isAtTarget = Vector2.DistanceSquared(position, TargetPos) <= 1;
 
-            if (!result)
+            if (!isAtTarget)
             {
 
                 normalSpeed = TargetPos - enemy.Transform.Position;

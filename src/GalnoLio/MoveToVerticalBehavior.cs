@@ -32,9 +32,9 @@ namespace GalnoLio
         public override void Update()
         {
             Vector2 position = enemy.Transform.Position;
-            bool result = Vector2.DistanceSquared(position, targetPos) <= 1;
+            bool isAtTarget = Vector2.DistanceSquared(position, targetPos) <= 1;
             bool isOnGround = enemy.Physics.GroundCheck();
-            if (!result)
+            if (!isAtTarget)
             {
                 // 先检测地面再移动
                 if (isOnGround)
