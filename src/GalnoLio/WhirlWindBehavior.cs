@@ -66,9 +66,9 @@ public class WhirlWindBehavior : Behavior
             // edge.
             int halfWidth = 48 / 2;
             float x = enemy.Facing == 1 ? bounds.Left + halfWidth : bounds.Right - halfWidth;
-            Vector2 call = new Vector2(x, bounds.Center.Y);
+            Vector2 effectPos = new Vector2(x, bounds.Center.Y);
 
-            var entity = EntityUtils.CreateEffect(ContentUtils.LoadRoleTexture("big_goblin_whirlwind_effect"), 48, 96, call,
+            var entity = EntityUtils.CreateEffect(ContentUtils.LoadRoleTexture("big_goblin_whirlwind_effect"), 48, 96, effectPos,
                 16);
 
             var animator = entity.GetComponent<Nez.Sprites.SpriteAnimator>();
