@@ -82,8 +82,8 @@ namespace GalnoLio
                 // When the player is a CatHeroPlayer, only its own controller can pause; with no
                 // such player any top controller can.
                 if (player?.Control.Equals(control) == false) return;
-                var insertPressed = control.IsBtnPausePressed();
-                if (insertPressed)
+                var pausePressed = control.IsBtnPausePressed();
+                if (pausePressed)
                 {
                     // 开启暂停菜单
                     StartPausing();
