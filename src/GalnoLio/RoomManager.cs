@@ -29,10 +29,10 @@ namespace GalnoLio
                         {
                             var level = title.Level;
                             var obj = level.FindTmxObject("Spawner");
-                            var center = new RectangleF( obj.X, obj.Y,obj.Width,obj.Height);
+                            var spawnerBounds = new RectangleF( obj.X, obj.Y,obj.Width,obj.Height);
                             foreach (var room in rooms)
                             {
-                                if (room.Bound.Contains((Rectangle)center))
+                                if (room.Bound.Contains((Rectangle)spawnerBounds))
                                 {
                                     currentRoom = room;
                                     break;
@@ -51,10 +51,10 @@ namespace GalnoLio
                             }
                             // The spawn point becomes the rectangle's top-left, so the room must
                             // hold a spawner-sized box reaching right and down from it.
-                            var pos = new Nez.RectangleF(center.X, center.Y, obj.Width,obj.Height);
+                            var spawnerBounds = new Nez.RectangleF(center.X, center.Y, obj.Width,obj.Height);
                             foreach (var room in rooms)
                             {
-                                if (room.Bound.Contains((Rectangle)pos))
+                                if (room.Bound.Contains((Rectangle)spawnerBounds))
                                 {
                                     currentRoom = room;
                                     break;
