@@ -50,9 +50,9 @@ public class SinMoveAlongBehavior : Behavior
         // height 10 the Y offset swings between -10 and +10.
         float y = height * Mathf.Sin(elapseTime) + originPos.Y;
         float x = p.X + (enemy.Facing * speedX * Time.DeltaTime);
-        Vector2 newP = new Vector2(x, y) - p;
-        enemy.SpeedX = newP.X;
-        enemy.SpeedY = newP.Y;
+        Vector2 delta = new Vector2(x, y) - p;
+        enemy.SpeedX = delta.X;
+        enemy.SpeedY = delta.Y;
         // The next frame's delta is taken from this computed path, not from the enemy's real
         // position. Because of that, a collision that stops the enemy does not shift the wave.
         bufferPos = new Vector2(x, y);
