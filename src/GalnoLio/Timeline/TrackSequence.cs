@@ -78,9 +78,9 @@ namespace GalnoLio.Timeline
         /// CurrentFrame is relative to the sequence start, 0 at Start and DuringFrame at End.
         /// </summary>
         public void Update(int frame) {
-            var clampFrame = frame - StartFrame;
-            currentFrame = clampFrame;
-            OnUpdate(clampFrame);
+            var relativeFrame = frame - StartFrame;
+            currentFrame = relativeFrame;
+            OnUpdate(relativeFrame);
         }
 
         protected abstract void OnStart();
