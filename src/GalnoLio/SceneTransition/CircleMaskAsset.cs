@@ -69,8 +69,8 @@ namespace GalnoLio.SceneTransition
         }
 
         // The level is found only in a GameScene or TitleScene. Any other scene leaves it null.
-        TmxObject go = level.FindTmxObject(name, null);
-        Vector2 screenPoint = go.GetCenter();
+        TmxObject spawnerObject = level.FindTmxObject(name, null);
+        Vector2 screenPoint = spawnerObject.GetCenter();
         LevelScene gameScene = Core.Scene as LevelScene;
         if (gameScene != null)
         {
