@@ -259,15 +259,15 @@ namespace GalnoLio {
             while (move != 0) {
                 // A disabled actor skips all checks and moves through everything.
                 if (Enabled ) {
-                    bool tileMapLeftRight = CheckTileMapLeftRight(new Vector2((float)sign, 0.0f));
-                    bool solid = hitBox.CheckSolid(new Vector2((float)sign, 0.0f));
-                    bool actor = hitBox.CheckActor(new Vector2((float)sign, 0.0f));
+                    bool tileMapLeftRight = CheckTileMapLeftRight(new Vector2(sign, 0.0f));
+                    bool solid = hitBox.CheckSolid(new Vector2(sign, 0.0f));
+                    bool actor = hitBox.CheckActor(new Vector2(sign, 0.0f));
                     
                     if (tileMapLeftRight || solid || actor) {
                         bool isPlayerFoundActor = false;
                         bool breakPlatform = false;
                         if (solid) {
-                            var add = new Vector2((float)sign, 0.0f);
+                            var add = new Vector2(sign, 0.0f);
                             var solids = hitBox.FindSolid(add);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Soild,
@@ -277,7 +277,7 @@ namespace GalnoLio {
                             onCollide?.Invoke(collideData);
                         }
                         else if (actor) {
-                            var add = new Vector2((float)sign, 0.0f);
+                            var add = new Vector2(sign, 0.0f);
                             var actors = hitBox.FindActor(add);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Actor,
@@ -291,7 +291,7 @@ namespace GalnoLio {
                         }
                         else if (tileMapLeftRight) {
                             #region TileMapLeftRight
-                            var add = new Vector2((float)sign, 0.0f);
+                            var add = new Vector2(sign, 0.0f);
                             var collideData = new CollideData {
                                 ObjectType = ObjectType.Tile
                             };
@@ -337,7 +337,7 @@ namespace GalnoLio {
                     }
                 }
 
-                Entity.Position += new Vector2((float)sign, 0.0f);
+                Entity.Position += new Vector2(sign, 0.0f);
                 move -= sign;
             }
 
@@ -358,14 +358,14 @@ namespace GalnoLio {
             if (Math.Sign(move) == GravityDir) {
                 while (move != 0) {
                     if (Enabled) {
-                        bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, (float)sign));
-                        bool solid = hitBox.CheckSolid(new Vector2(0.0f, (float)sign));
-                        bool actor = hitBox.CheckActor(new Vector2(0.0f, (float)sign));
-                        bool outside = CheckOutside(new Vector2(0.0f, (float)sign));
+                        bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, sign));
+                        bool solid = hitBox.CheckSolid(new Vector2(0.0f, sign));
+                        bool actor = hitBox.CheckActor(new Vector2(0.0f, sign));
+                        bool outside = CheckOutside(new Vector2(0.0f, sign));
                         
                         if (tileMapUpDown || solid || outside || actor) {
                             if (actor) {
-                                var actors = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                                var actors = hitBox.FindActor(new Vector2(0.0f, sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
                                     Entity = actors[0].Entity
@@ -374,7 +374,7 @@ namespace GalnoLio {
                             }
                             else if (outside) {
                                 // The platform hit is reported with ObjectType.Actor.
-                                var jumpThrus = hitBox.FindJumpThru(new Vector2(0.0f, (float)sign));
+                                var jumpThrus = hitBox.FindJumpThru(new Vector2(0.0f, sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
                                     Entity = jumpThrus[0].Entity
@@ -390,17 +390,17 @@ namespace GalnoLio {
                         }
                     }
 
-                    Entity.Position += new Vector2(0.0f, (float)sign);
+                    Entity.Position += new Vector2(0.0f, sign);
                     move -= sign;
                 }
             } else {
                 while (move != 0) {
-                    bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, (float)sign));
-                    bool solid = hitBox.CheckSolid(new Vector2(0.0f, (float)sign));
-                    bool actor = hitBox.CheckActor(new Vector2(0.0f, (float)sign));
+                    bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, sign));
+                    bool solid = hitBox.CheckSolid(new Vector2(0.0f, sign));
+                    bool actor = hitBox.CheckActor(new Vector2(0.0f, sign));
                     if (Enabled && (tileMapUpDown || solid || actor)) {
                         if (solid) {
-                            var add = new Vector2(0.0f, (float)sign);
+                            var add = new Vector2(0.0f, sign);
                             var solids = hitBox.FindSolid(add);
                             var hitSolid = solids[0].Entity.GetComponent<Solid>();
                             var collideData = new CollideData() {
@@ -421,7 +421,7 @@ namespace GalnoLio {
                             onCollide?.Invoke(collideData);
                             return true;
                         } if (tileMapUpDown) {
-                            var add = new Vector2(0.0f, (float)sign);
+                            var add = new Vector2(0.0f, sign);
                             var real = Collider.Bounds;
                             real.Offset(add);
                             var rects = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
@@ -473,7 +473,7 @@ namespace GalnoLio {
                                 return true;
                             }
                         } else if (actor) {
-                            var actors = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                            var actors = hitBox.FindActor(new Vector2(0.0f, sign));
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Actor,
                                 Entity = actors[0].Entity
@@ -483,7 +483,7 @@ namespace GalnoLio {
                         }
                     }
 
-                    Entity.Position += new Vector2(0.0f, (float)sign);
+                    Entity.Position += new Vector2(0.0f, sign);
                     move -= sign;
                 }
             }

@@ -43,7 +43,7 @@ namespace GalnoLio
             enemy.MoveDirX = Math.Sign(targetPosX - posX);
             enemy.MoveDirY = Math.Sign(targetPosY - posY);
             // Facing becomes 0 when the X positions are equal.
-            enemy.Facing = (int)Math.Sign(targetPosX - posX);
+            enemy.Facing = Math.Sign(targetPosX - posX);
         }
 
         

@@ -30,7 +30,7 @@ namespace GalnoLio
                 else if (DebugConsole.Instance.IsOpen) return Vector2.Zero;
                 // Each axis is -1, 0 or 1 and the vector is not normalized. Holding right and down
                 // gives (1, 1), which has a length of about 1.41.
-                return new Vector2((float)xAxisInput.Value, (float)yAxisInput.Value);
+                return new Vector2(xAxisInput.Value, yAxisInput.Value);
             }
         }
         ControlMode controlMode = ControlMode.None;

@@ -107,8 +107,8 @@ namespace GalnoLio.SceneTransition
           Vector2 cameraPosition = _camera.WorldToScreenPoint(screenPoint);
 
           var baseScene = Core.Scene as BaseGameScene;
-          float scaleHeight = (float)Screen.PreferredBackBufferHeight / (float)baseScene.DesignHeight;
-          float scaleWidth = (float)Screen.PreferredBackBufferWidth / (float)baseScene.DesignWidth;
+          float scaleHeight = (float)Screen.PreferredBackBufferHeight / baseScene.DesignHeight;
+          float scaleWidth = (float)Screen.PreferredBackBufferWidth / baseScene.DesignWidth;
           screenPoint.Y = cameraPosition.Y * scaleHeight;
           screenPoint.X = cameraPosition.X * scaleWidth;
           _maskPosition = screenPoint;

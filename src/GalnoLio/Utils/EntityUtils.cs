@@ -78,7 +78,7 @@ namespace GalnoLio.Utils
             // frame, so a texture smaller than one cell leaves no sprite to index.
             var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             // ClampForever plays once and holds the last frame, which is what fires the completion
             // event that destroys the entity.
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
@@ -101,7 +101,7 @@ namespace GalnoLio.Utils
             var texture2D = Core.Scene.Content.LoadTexture(texUrl);
             var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
             spriteAnimator.RenderLayer = -40;
             spriteAnimator.OnAnimationCompletedEvent += s => entity.Destroy();
@@ -114,7 +114,7 @@ namespace GalnoLio.Utils
             var t = texture2D;
             var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
             spriteAnimator.RenderLayer = -40;
             spriteAnimator.OnAnimationCompletedEvent += animName =>
@@ -145,7 +145,7 @@ namespace GalnoLio.Utils
             var t = texture2D;
             var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
             spriteAnimator.RenderLayer = zorder;
             spriteAnimator.OnAnimationCompletedEvent += s => entity.Destroy();
@@ -202,7 +202,7 @@ namespace GalnoLio.Utils
             var sprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomb_explosion"), 32, 32);
             var explosion = Core.Scene.CreateEntity("explosion", position);
             var spriteAnimator = explosion.AddComponent(new SpriteAnimator());
-            spriteAnimator.AddAnimation("Idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("Idle", sprites.ToArray(), fps);
             spriteAnimator.OnAnimationCompletedEvent += s =>
             {
                 explosion.Destroy();
