@@ -192,8 +192,7 @@ namespace GalnoLio {
                 }
             }
             if ((int)real.X != 0) {
-                var tmp = CheckTileMapLeftRight(real) || hitBox.CheckSolid(real) || hitBox.CheckActor(real) || CheckOutside(real);
-                b |= tmp;
+                b |= CheckTileMapLeftRight(real) || hitBox.CheckSolid(real) || hitBox.CheckActor(real) || CheckOutside(real);
             }
             return b;
         }

@@ -184,8 +184,7 @@ namespace GalnoLio {
 
         protected static List<Sprite> LoadSprites(string path, int cellWidth, int cellHeight) {
             var texture2D = Core.Scene.Content.LoadTexture(path);
-            var list = Sprite.SpritesFromAtlas(texture2D, cellWidth,cellHeight);
-            return list;
+            return Sprite.SpritesFromAtlas(texture2D, cellWidth,cellHeight);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace GalnoLio
         {
             get
             {
-                var player = Core.Scene.FindComponentOfType<Player>();
-                return player;
+                return Core.Scene.FindComponentOfType<Player>();
             }
         }
 

@@ -118,8 +118,7 @@ namespace GalnoLio
             Debug.ErrorIf(cameraBoxes.Count < 2, "box can't less than 2");
             var index = 0;
             if (cameraBoxes[index].ID == CurrentRoom.ID) index = 1;
-            var target = cameraBoxes[index];
-            return target;
+            return cameraBoxes[index];
         }
 
         public void Next(int roomId)

@@ -31,8 +31,7 @@ namespace GalnoLio.Seq
             ElapseTime += Time.DeltaTime;
             float t = ElapseTime / during;
 
-            var tempV = Vector2.Lerp(origin, target, t);
-            entity.Position = tempV;
+            entity.Position = Vector2.Lerp(origin, target, t);
 
             if (t >= 1) {
                 actionStatus = ActionStatus.Success;

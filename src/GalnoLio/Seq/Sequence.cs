@@ -23,8 +23,7 @@ namespace GalnoLio.Seq
         }
 
         public static Sequence Create() {
-            var seq = new Sequence();
-            return seq;
+            return new Sequence();
         }
 
         public Sequence Add(Action action) {

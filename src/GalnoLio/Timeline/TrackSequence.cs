@@ -43,8 +43,7 @@ namespace GalnoLio.Timeline
         /// </summary>
         public float Percent {
             get {
-                var percent = (CurrentFrame * 1f) / DuringFrame;
-                return percent;
+                return (CurrentFrame * 1f) / DuringFrame;
             }
         } 
         

@@ -111,8 +111,7 @@ namespace GalnoLio.Utils
         public static Entity CreateEffect(Texture2D texture2D, int cellWidth, int cellHeight, Vector2 pos, int fps = 16)
         {
             var entity = Core.Scene.CreateEntity("effect", pos);
-            var t = texture2D;
-            var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
+            var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
             spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
@@ -142,8 +141,7 @@ namespace GalnoLio.Utils
         public static Entity CreateAnim(Texture2D texture2D, int cellWidth, int cellHeight, Vector2 pos, int zorder, float fps = 10)
         {
             var entity = Core.Scene.CreateEntity("anim", pos);
-            var t = texture2D;
-            var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
+            var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
             spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
@@ -157,8 +155,7 @@ namespace GalnoLio.Utils
             var entity = Core.Scene.CreateEntity("fly_effect", position);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprite));
             spriteAnimator.RenderLayer = -40;
-            var flyingObject = entity.AddComponent(new FlyingRotateObject(facing));
-            return flyingObject;
+            return entity.AddComponent(new FlyingRotateObject(facing));
         }
 
         public static FlyingObject CreateFlyingBall(Texture2D texture2D, Vector2 originPos, Vector2 targetPos)
@@ -166,8 +163,7 @@ namespace GalnoLio.Utils
             var entity = Core.Scene.CreateEntity("fly_object", originPos);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(new Sprite(texture2D)));
             spriteAnimator.RenderLayer = -40;
-            var flyingObject = entity.AddComponent(new FlyingObject(targetPos));
-            return flyingObject;
+            return entity.AddComponent(new FlyingObject(targetPos));
         }
 
         public static void CreateFlyingParticle(Texture2D texture, Vector2 position, int facing, int num, ActivePartData partData)
@@ -241,8 +237,7 @@ namespace GalnoLio.Utils
             fallingStoneEntity.AddComponent(new BoxCollider(16, 16));
             fallingStoneEntity.AddComponent(new Actor());
             fallingStoneEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
-            var fallingStone = fallingStoneEntity.AddComponent(new FallingStone());
-            return fallingStone;
+            return fallingStoneEntity.AddComponent(new FallingStone());
         }
 
         /// <summary>
@@ -251,7 +246,7 @@ namespace GalnoLio.Utils
         /// </summary>
         public static void CreateAppearEntity(Vector2 position, Action callback)
         {
-            var effect = CreateEffect((s) =>
+            CreateEffect((s) =>
             {
                 CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear"), 32, 32, position, -40, 16);
                 callback();
