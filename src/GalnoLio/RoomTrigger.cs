@@ -80,8 +80,7 @@ public class RoomTrigger : Trigger
             y = roomBound.Bottom - camBound.Height / 2.0f;
         }
 
-        Vector2 pos = new Vector2(x, y);
-        cam.Position = pos;
+        cam.Position = new Vector2(x, y);
             
             
         cameraFollow.StartFollow();
@@ -249,47 +248,39 @@ public class RoomTrigger : Trigger
             switch (dir)
             {
                 case TriggerDir.Right:
-                    Vector2 p = new Vector2(triggerBound.Right + boxCollider.Bounds.Width / 2.0f,
+                    player.Transform.Position = new Vector2(triggerBound.Right + boxCollider.Bounds.Width / 2.0f,
                         player.Transform.Position.Y);
-                    player.Transform.Position = p;
                     break;
                 case TriggerDir.Left:
-                    Vector2 p1 = new Vector2(triggerBound.Left - boxCollider.Bounds.Width / 2.0f,
+                    player.Transform.Position = new Vector2(triggerBound.Left - boxCollider.Bounds.Width / 2.0f,
                         player.Transform.Position.Y);
-                    player.Transform.Position = p1;
                     break;
                 case TriggerDir.Up:
-                    Vector2 p2 = new Vector2(player.Transform.Position.X,
+                    player.Transform.Position = new Vector2(player.Transform.Position.X,
                         triggerBound.Bottom + boxCollider.Height / 2.0f);
-                    player.Transform.Position = p2;
                     break;
                 case TriggerDir.Down:
-                    Vector2 p3 = new Vector2(player.Transform.Position.X,
+                    player.Transform.Position = new Vector2(player.Transform.Position.X,
                         triggerBound.Top - boxCollider.Height / 2.0f);
-                    player.Transform.Position = p3;
                     break;
             }
         }else
         {
             if (dir == TriggerDir.Right)
             {
-                Vector2 p = new Vector2(roomBound.Left + boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
-                player.Transform.Position = p;
+                player.Transform.Position = new Vector2(roomBound.Left + boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
             }
             else if (dir == TriggerDir.Left)
             {
-                Vector2 p1 = new Vector2(roomBound.Right - boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
-                player.Transform.Position = p1;
+                player.Transform.Position = new Vector2(roomBound.Right - boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
             }
             else if (dir == TriggerDir.Down)
             {
-                Vector2 p2 = new Vector2(player.Transform.Position.X, roomBound.Bottom - boxCollider.Height / 2.0f);
-                player.Transform.Position = p2;
+                player.Transform.Position = new Vector2(player.Transform.Position.X, roomBound.Bottom - boxCollider.Height / 2.0f);
             }
             else if (dir == TriggerDir.Up)
             {
-                Vector2 p3 = new Vector2(player.Transform.Position.X, roomBound.Top + boxCollider.Height / 2.0f);
-                player.Transform.Position = p3;
+                player.Transform.Position = new Vector2(player.Transform.Position.X, roomBound.Top + boxCollider.Height / 2.0f);
             }
         }
     }
