@@ -82,7 +82,7 @@ namespace GalnoLio.Utils
             // ClampForever plays once and holds the last frame, which is what fires the completion
             // event that destroys the entity.
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += (animName) =>
             {
                 callback(animName);
@@ -103,7 +103,7 @@ namespace GalnoLio.Utils
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
             spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += s => entity.Destroy();
             return entity;
         }
@@ -115,7 +115,7 @@ namespace GalnoLio.Utils
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
             spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += animName =>
             {
                 entity.Destroy();
@@ -154,7 +154,7 @@ namespace GalnoLio.Utils
         {
             var entity = Core.Scene.CreateEntity("fly_effect", position);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprite));
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             return entity.AddComponent(new FlyingRotateObject(facing));
         }
 
@@ -162,7 +162,7 @@ namespace GalnoLio.Utils
         {
             var entity = Core.Scene.CreateEntity("fly_object", originPos);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(new Sprite(texture2D)));
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             return entity.AddComponent(new FlyingObject(targetPos));
         }
 
@@ -175,14 +175,14 @@ namespace GalnoLio.Utils
             }
         }
         
-        public static Entity CreateSmallExplosion(Vector2 pos, int zOrder = -40)
+        public static Entity CreateSmallExplosion(Vector2 pos, int zOrder = (int)RenderLayer.Effect)
         {
             var fileName = "small_explosion";
             var texture2D = ContentUtils.LoadEffectTexture(fileName);
             return CreateAnim(texture2D, 16, 16, pos, zOrder);
         }
 
-        public static Entity CreateBigExplosion(Vector2 pos, int zOrder = -40)
+        public static Entity CreateBigExplosion(Vector2 pos, int zOrder = (int)RenderLayer.Effect)
         {
             var fileName = "big_explosion";
             var texture2D = ContentUtils.LoadEffectTexture(fileName);
@@ -206,7 +206,7 @@ namespace GalnoLio.Utils
             // The completion handler is attached before Play so the entity is destroyed after one
             // pass.
             spriteAnimator.Play("Idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
 
             var wholeWidth = 32;
             // A 32 by 32 box centred on the entity; the hit box is the 12 by 16 strip at its
@@ -248,7 +248,7 @@ namespace GalnoLio.Utils
         {
             CreateEffect((s) =>
             {
-                CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear"), 32, 32, position, -40, 16);
+                CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear"), 32, 32, position, (int)RenderLayer.Effect, 16);
                 callback();
             }, ContentUtils.LoadEffectTexture("enemy_show_appear"), 32, 32, position, 8);
         }
@@ -270,7 +270,7 @@ namespace GalnoLio.Utils
                     CreateEffect(s =>
                     {
                         CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear_tiny"), 32, cellHeight,
-                            pos, -40);
+                            pos, (int)RenderLayer.Effect);
                         callback();
                     }, ContentUtils.LoadEffectTexture("enemy_show_appear_tiny"), 32, cellHeight, pos, 8);
                 }
@@ -279,7 +279,7 @@ namespace GalnoLio.Utils
                     CreateEffect(s =>
                     {
                         CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear_tiny"), 32, cellHeight,
-                            pos, -40);
+                            pos, (int)RenderLayer.Effect);
                     }, ContentUtils.LoadEffectTexture("enemy_show_appear_tiny"), 32, cellHeight, pos, 8);
                 }
             }
