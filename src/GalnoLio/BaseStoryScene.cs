@@ -65,11 +65,11 @@ namespace GalnoLio
 
         public void StartSkip()
         {
-            isSkiping = true;
+            isSkipping = true;
             OnSkip();
         }
 
-        private bool isSkiping = false;
+        private bool isSkipping = false;
 
         GBAControl gbaControl;
 
@@ -84,9 +84,9 @@ namespace GalnoLio
             // the cutscene.
             base.Update();
             // 更新剧情
-            if (CouldSkip && !isSkiping)
+            if (CouldSkip && !isSkipping)
             {
-                // A or B skips once; isSkiping then stops the timeline for good and blocks another
+                // A or B skips once; isSkipping then stops the timeline for good and blocks another
                 // skip.
                 if (gbaControl.IsBtnAJustPressed() || gbaControl.IsBtnBJustPressed())
                 {
@@ -95,7 +95,7 @@ namespace GalnoLio
                 }
             }
 
-            if (!isSkiping)
+            if (!isSkipping)
             {
                 float dt = Time.DeltaTime;
                 timeline.Update(dt);

@@ -52,8 +52,8 @@ namespace GalnoLio {
         /// The generic type narrows the search; an id with no match gives null.
         /// </summary>
         public static T FindById<T>(int id) where T : Enemy {
-            var enemys = Core.Scene.FindComponentsOfType<T>();
-            var enemy = enemys.Find(x => x.ID == id);
+            var enemies = Core.Scene.FindComponentsOfType<T>();
+            var enemy = enemies.Find(x => x.ID == id);
             if(enemy != null)
                 return enemy;
             return null;
