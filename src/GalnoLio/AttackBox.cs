@@ -62,10 +62,10 @@ namespace GalnoLio {
             }
 
             if (this.AttackEffectInfo == null) return;
-            Collider collider = target.GetComponent<Collider>();
+            Collider targetCollider = target.GetComponent<Collider>();
             // The effect is placed at the center of the overlap of the two bounds, so it shows
             // where the boxes actually meet.
-            RectangleF overlap = RectangleF.Overlap(Collider.Bounds, collider.Bounds);
+            RectangleF overlap = RectangleF.Overlap(Collider.Bounds, targetCollider.Bounds);
             
             Entity effect = EntityUtils.CreateEffect(this.AttackEffectInfo.Url, this.AttackEffectInfo.Width, this.AttackEffectInfo.Height, 
                 overlap.Center+this.AttackEffectInfo.Offset, 16);
