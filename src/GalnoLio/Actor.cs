@@ -192,8 +192,7 @@ namespace GalnoLio {
                 }
             }
             if ((int)real.X != 0) {
-                var tmp = CheckTileMapLeftRight(real) || hitBox.CheckSolid(real) || hitBox.CheckActor(real) || CheckOutside(real);
-                b |= tmp;
+                b |= CheckTileMapLeftRight(real) || hitBox.CheckSolid(real) || hitBox.CheckActor(real) || CheckOutside(real);
             }
             return b;
         }
@@ -255,19 +254,19 @@ namespace GalnoLio {
         public bool MoveExactX(int amount, Action<CollideData> onCollide = null) {
             int move = amount;
             int sign = Math.Sign(amount);
-            bool isPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
+            bool isBarrelPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
             while (move != 0) {
                 // A disabled actor skips all checks and moves through everything.
                 if (Enabled ) {
-                    bool tileMapLeftRight = CheckTileMapLeftRight(new Vector2((float)sign, 0.0f));
-                    bool soild = hitBox.CheckSolid(new Vector2((float)sign, 0.0f));
-                    bool actorIs = hitBox.CheckActor(new Vector2((float)sign, 0.0f));
+                    bool tileMapLeftRight = CheckTileMapLeftRight(new Vector2(sign, 0.0f));
+                    bool solid = hitBox.CheckSolid(new Vector2(sign, 0.0f));
+                    bool actor = hitBox.CheckActor(new Vector2(sign, 0.0f));
                     
-                    if (tileMapLeftRight || soild || actorIs) {
+                    if (tileMapLeftRight || solid || actor) {
                         bool isPlayerFoundActor = false;
                         bool breakPlatform = false;
-                        if (soild) {
-                            var add = new Vector2((float)sign, 0.0f);
+                        if (solid) {
+                            var add = new Vector2(sign, 0.0f);
                             var solids = hitBox.FindSolid(add);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Soild,
@@ -276,8 +275,8 @@ namespace GalnoLio {
                             };
                             onCollide?.Invoke(collideData);
                         }
-                        else if (actorIs) {
-                            var add = new Vector2((float)sign, 0.0f);
+                        else if (actor) {
+                            var add = new Vector2(sign, 0.0f);
                             var actors = hitBox.FindActor(add);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Actor,
@@ -291,16 +290,16 @@ namespace GalnoLio {
                         }
                         else if (tileMapLeftRight) {
                             #region TileMapLeftRight
-                            var add = new Vector2((float)sign, 0.0f);
+                            var add = new Vector2(sign, 0.0f);
                             var collideData = new CollideData {
                                 ObjectType = ObjectType.Tile
                             };
                             var real = Collider.Bounds;
                             real.Offset(add);
                             var edge = sign < 0 ? Edge.Left : Edge.Right;
-                            var list = tiledMapMover.GetCollisionTiles(real, edge);
-                            if (isPlayer) {
-                                foreach (var tile in list) {
+                            var tiles = tiledMapMover.GetCollisionTiles(real, edge);
+                            if (isBarrelPlayer) {
+                                foreach (var tile in tiles) {
                                     if (tile==null) 
                                         continue;
                                     
@@ -311,8 +310,8 @@ namespace GalnoLio {
                                         && tile.TilesetTile.Properties.ContainsKey("break_platform")) {
                                         // Boolean.Parse throws if the property holds anything
                                         // other than true or false.
-                                        var temp = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
-                                        if (temp) {
+                                        var isBreakable = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
+                                        if (isBreakable) {
                                             breakPlatform = true;
                                             break;
                                         }
@@ -320,7 +319,7 @@ namespace GalnoLio {
                                 }
                             }
                             
-                            collideData.Tiles = list;
+                            collideData.Tiles = tiles;
                             collideData.Offset = add.ToPoint();
                             onCollide?.Invoke(collideData);
                             #endregion
@@ -337,7 +336,7 @@ namespace GalnoLio {
                     }
                 }
 
-                Entity.Position += new Vector2((float)sign, 0.0f);
+                Entity.Position += new Vector2(sign, 0.0f);
                 move -= sign;
             }
 
@@ -351,33 +350,33 @@ namespace GalnoLio {
         public bool MoveExactY(int amount, Action<CollideData> onCollide = null) {
             int move = amount;
             int sign = Math.Sign(amount);
-            bool isPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
-            if (isPlayer) {
+            bool isBarrelPlayer = Entity.GetComponent<QualeLia.BarrelPlayer>()!=null;
+            if (isBarrelPlayer) {
                 Debug.Log("Is Barrel Player");
             }
             if (Math.Sign(move) == GravityDir) {
                 while (move != 0) {
                     if (Enabled) {
-                        bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, (float)sign));
-                        bool solid = hitBox.CheckSolid(new Vector2(0.0f, (float)sign));
-                        bool actor = hitBox.CheckActor(new Vector2(0.0f, (float)sign));
-                        bool outside = CheckOutside(new Vector2(0.0f, (float)sign));
+                        bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, sign));
+                        bool solid = hitBox.CheckSolid(new Vector2(0.0f, sign));
+                        bool actor = hitBox.CheckActor(new Vector2(0.0f, sign));
+                        bool outside = CheckOutside(new Vector2(0.0f, sign));
                         
                         if (tileMapUpDown || solid || outside || actor) {
                             if (actor) {
-                                var list2 = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                                var actors = hitBox.FindActor(new Vector2(0.0f, sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
-                                    Entity = list2[0].Entity
+                                    Entity = actors[0].Entity
                                 };
                                 onCollide?.Invoke(collideData);
                             }
                             else if (outside) {
                                 // The platform hit is reported with ObjectType.Actor.
-                                var list2 = hitBox.FindJumpThru(new Vector2(0.0f, (float)sign));
+                                var jumpThrus = hitBox.FindJumpThru(new Vector2(0.0f, sign));
                                 var collideData = new CollideData() {
                                     ObjectType = ObjectType.Actor,
-                                    Entity = list2[0].Entity
+                                    Entity = jumpThrus[0].Entity
                                 };
                                 
                                 onCollide?.Invoke(collideData);
@@ -390,61 +389,61 @@ namespace GalnoLio {
                         }
                     }
 
-                    Entity.Position += new Vector2(0.0f, (float)sign);
+                    Entity.Position += new Vector2(0.0f, sign);
                     move -= sign;
                 }
             } else {
                 while (move != 0) {
-                    bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, (float)sign));
-                    bool solid = hitBox.CheckSolid(new Vector2(0.0f, (float)sign));
-                    bool actor = hitBox.CheckActor(new Vector2(0.0f, (float)sign));
+                    bool tileMapUpDown = CheckTileMapUpDown(new Vector2(0.0f, sign));
+                    bool solid = hitBox.CheckSolid(new Vector2(0.0f, sign));
+                    bool actor = hitBox.CheckActor(new Vector2(0.0f, sign));
                     if (Enabled && (tileMapUpDown || solid || actor)) {
                         if (solid) {
-                            var add = new Vector2(0.0f, (float)sign);
-                            var list2 = hitBox.FindSolid(add);
-                            var solid2 = list2[0].Entity.GetComponent<Solid>();
+                            var add = new Vector2(0.0f, sign);
+                            var solids = hitBox.FindSolid(add);
+                            var hitSolid = solids[0].Entity.GetComponent<Solid>();
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Soild,
-                                Entity = list2[0].Entity
+                                Entity = solids[0].Entity
                             };
                             // When the solid overlaps by 6 px or less, Offset carries a side nudge
                             // toward the nearer edge, e.g. 4 px of overlap to the right gives (4,
                             // sign), so the caller can slide past the corner.
-                            var dx = Collider.Bounds;
-                            dx.Offset(new Vector2(0, sign));
-                            var intersect = RectangleF.Intersect(dx, solid2.Collider.Bounds);
-                            var direct = dx.Left < solid2.Collider.Bounds.Left ? -1 : 1;
-                            int tempConst = 6;
-                            if (intersect.Width <= tempConst) {
+                            var movedBounds = Collider.Bounds;
+                            movedBounds.Offset(new Vector2(0, sign));
+                            var intersect = RectangleF.Intersect(movedBounds, hitSolid.Collider.Bounds);
+                            var direct = movedBounds.Left < hitSolid.Collider.Bounds.Left ? -1 : 1;
+                            int maxOverlap = 6;
+                            if (intersect.Width <= maxOverlap) {
                                 collideData.Offset = new Point(direct * (int)intersect.Width, sign);
                             }
                             onCollide?.Invoke(collideData);
                             return true;
                         } if (tileMapUpDown) {
-                            var add = new Vector2(0.0f, (float)sign);
+                            var add = new Vector2(0.0f, sign);
                             var real = Collider.Bounds;
                             real.Offset(add);
-                            var list2 = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
+                            var rects = tiledMapMover.GetCollisionRectList(real, sign < 0 ? Edge.Top : Edge.Bottom);
                             var rectangle = tiledMapMover.CheckCollision(real, sign < 0 ? Edge.Top : Edge.Bottom);
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Tile
                             };
                             // Tile corner nudge only when exactly one tile rect is hit and it
                             // overlaps by 4 px or less; leftward nudges add one more pixel.
-                            if (list2.Count == 1) {
-                                var rec = list2[0];
+                            if (rects.Count == 1) {
+                                var rec = rects[0];
                                 var direct = real.Left < rec.Left ? -1 : 1;
-                                int tempConst = 4;
-                                if (rectangle.Width <= tempConst) {
-                                    var tempConst2 = direct == 1 ? (int) rectangle.Width : (((int) rectangle.Width) + 1);
-                                    collideData.Offset = new Point(direct * tempConst2, sign);
+                                int maxOverlap = 4;
+                                if (rectangle.Width <= maxOverlap) {
+                                    var nudge = direct == 1 ? (int) rectangle.Width : (((int) rectangle.Width) + 1);
+                                    collideData.Offset = new Point(direct * nudge, sign);
                                 }
                             }
                             var hasBreak = false;
                             var edge = sign < 0 ? Edge.Top : Edge.Bottom;
-                            var list = tiledMapMover.GetCollisionTiles(real, edge);
-                            if (isPlayer) {
-                                foreach (var tile in list) {
+                            var tiles = tiledMapMover.GetCollisionTiles(real, edge);
+                            if (isBarrelPlayer) {
+                                foreach (var tile in tiles) {
                                     if (tile == null)
                                         continue;
 
@@ -453,8 +452,8 @@ namespace GalnoLio {
                                     
                                     if (tile.TilesetTile.Properties != null 
                                         && tile.TilesetTile.Properties.ContainsKey("break_platform")) {
-                                        var temp = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
-                                        if (temp) {  
+                                        var isBreakable = Boolean.Parse(tile.TilesetTile.Properties["break_platform"]);
+                                        if (isBreakable) {  
                                             hasBreak = true;
                                             break;
                                         }
@@ -463,7 +462,7 @@ namespace GalnoLio {
                             }
 
                             if (hasBreak) 
-                                collideData.Tiles = list;
+                                collideData.Tiles = tiles;
                             
                             onCollide?.Invoke(collideData);
                             
@@ -473,17 +472,17 @@ namespace GalnoLio {
                                 return true;
                             }
                         } else if (actor) {
-                            var list2 = hitBox.FindActor(new Vector2(0.0f, (float)sign));
+                            var actors = hitBox.FindActor(new Vector2(0.0f, sign));
                             var collideData = new CollideData() {
                                 ObjectType = ObjectType.Actor,
-                                Entity = list2[0].Entity
+                                Entity = actors[0].Entity
                             };
                             onCollide?.Invoke(collideData);
                             return true;
                         }
                     }
 
-                    Entity.Position += new Vector2(0.0f, (float)sign);
+                    Entity.Position += new Vector2(0.0f, sign);
                     move -= sign;
                 }
             }

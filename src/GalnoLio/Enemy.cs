@@ -18,7 +18,7 @@ namespace GalnoLio {
         public int MoveDirX;
 
         public int MoveDirY;
-        protected ShiningComp ShiningCompComp=null;
+        protected ShiningComp shiningComp=null;
         protected ColliderTriggerHelper triggerHelper;
 
         protected SuperTimer cooldownTimer;
@@ -52,8 +52,8 @@ namespace GalnoLio {
         /// The generic type narrows the search; an id with no match gives null.
         /// </summary>
         public static T FindById<T>(int id) where T : Enemy {
-            var enemys = Core.Scene.FindComponentsOfType<T>();
-            var enemy = enemys.Find(x => x.ID == id);
+            var enemies = Core.Scene.FindComponentsOfType<T>();
+            var enemy = enemies.Find(x => x.ID == id);
             if(enemy != null)
                 return enemy;
             return null;
@@ -67,7 +67,7 @@ namespace GalnoLio {
             animator.OnAnimationCompletedEvent += OnAnimEnd;
             Entity.AddComponent(animator);
             animator.RenderLayer = -30;
-            ShiningCompComp = Entity.AddComponent(new ShiningComp(Color.Red));
+            shiningComp = Entity.AddComponent(new ShiningComp(Color.Red));
             cooldownTimer = Entity.AddComponent(new SuperTimer(OnCoolDown));
             OnInit();
             
@@ -173,7 +173,7 @@ namespace GalnoLio {
         }
 
         protected void ShineRed(float during = 0.1f) {
-            ShiningCompComp.Start(during);
+            shiningComp.Start(during);
         }
 
         public bool HurtEnable { get; set; }
@@ -184,8 +184,7 @@ namespace GalnoLio {
 
         protected static List<Sprite> LoadSprites(string path, int cellWidth, int cellHeight) {
             var texture2D = Core.Scene.Content.LoadTexture(path);
-            var list = Sprite.SpritesFromAtlas(texture2D, cellWidth,cellHeight);
-            return list;
+            return Sprite.SpritesFromAtlas(texture2D, cellWidth,cellHeight);
         }
     }
 }

@@ -80,8 +80,7 @@ public class RoomTrigger : Trigger
             y = roomBound.Bottom - camBound.Height / 2.0f;
         }
 
-        Vector2 pos = new Vector2(x, y);
-        cam.Position = pos;
+        cam.Position = new Vector2(x, y);
             
             
         cameraFollow.StartFollow();
@@ -146,8 +145,8 @@ public class RoomTrigger : Trigger
     /// </summary>
     private static TriggerDir CalTriggerDir(Rectangle triggerBound,Rectangle roomBound)
     {
-        bool result = roomBound.Contains(triggerBound);
-        if (result)
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
+        if (triggerInsideRoom)
         {
             return TriggerDir.Left;
         }
@@ -174,10 +173,10 @@ public class RoomTrigger : Trigger
     private Vector2 CalCameraPosition(TriggerDir dir, Rectangle roomBound,Rectangle triggerBound,
         Rectangle camBound)
     {
-        bool result = roomBound.Contains(triggerBound);
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
         float x = camBound.Center.X;
         int y = camBound.Center.Y;
-        if (result)
+        if (triggerInsideRoom)
         {
             switch (dir)
             {
@@ -229,10 +228,10 @@ public class RoomTrigger : Trigger
     private static Vector2 ClampBound(Vector2 position,Rectangle camBound,Rectangle roomBound)
     {
         var roomRect = roomBound;
-        Vector2 temp = new Vector2(camBound.Width, camBound.Height) * 0.5f;
-        var p1 = new Vector2(roomRect.Left + temp.X, roomRect.Top + temp.Y);
-        var p2 = new Vector2(roomRect.Right - temp.X, roomRect.Bottom - temp.Y);
-        return Vector2.Clamp(position, p1, p2);
+        Vector2 halfCam = new Vector2(camBound.Width, camBound.Height) * 0.5f;
+        var topLeft = new Vector2(roomRect.Left + halfCam.X, roomRect.Top + halfCam.Y);
+        var bottomRight = new Vector2(roomRect.Right - halfCam.X, roomRect.Bottom - halfCam.Y);
+        return Vector2.Clamp(position, topLeft, bottomRight);
     }
         
     /// <summary>
@@ -241,55 +240,47 @@ public class RoomTrigger : Trigger
     /// </summary>
     private void UpdatePlayerPosition(TriggerDir dir, Rectangle roomBound,Rectangle triggerBound)
     {
-        bool result = roomBound.Contains(triggerBound);
+        bool triggerInsideRoom = roomBound.Contains(triggerBound);
         Player player = GameScene.Player;
         BoxCollider boxCollider = player.Entity.GetComponent<BoxCollider>();
-        if (result)
+        if (triggerInsideRoom)
         {
             switch (dir)
             {
                 case TriggerDir.Right:
-                    Vector2 p = new Vector2(triggerBound.Right + boxCollider.Bounds.Width / 2.0f,
+                    player.Transform.Position = new Vector2(triggerBound.Right + boxCollider.Bounds.Width / 2.0f,
                         player.Transform.Position.Y);
-                    player.Transform.Position = p;
                     break;
                 case TriggerDir.Left:
-                    Vector2 p1 = new Vector2(triggerBound.Left - boxCollider.Bounds.Width / 2.0f,
+                    player.Transform.Position = new Vector2(triggerBound.Left - boxCollider.Bounds.Width / 2.0f,
                         player.Transform.Position.Y);
-                    player.Transform.Position = p1;
                     break;
                 case TriggerDir.Up:
-                    Vector2 p2 = new Vector2(player.Transform.Position.X,
+                    player.Transform.Position = new Vector2(player.Transform.Position.X,
                         triggerBound.Bottom + boxCollider.Height / 2.0f);
-                    player.Transform.Position = p2;
                     break;
                 case TriggerDir.Down:
-                    Vector2 p3 = new Vector2(player.Transform.Position.X,
+                    player.Transform.Position = new Vector2(player.Transform.Position.X,
                         triggerBound.Top - boxCollider.Height / 2.0f);
-                    player.Transform.Position = p3;
                     break;
             }
         }else
         {
             if (dir == TriggerDir.Right)
             {
-                Vector2 p = new Vector2(roomBound.Left + boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
-                player.Transform.Position = p;
+                player.Transform.Position = new Vector2(roomBound.Left + boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
             }
             else if (dir == TriggerDir.Left)
             {
-                Vector2 p1 = new Vector2(roomBound.Right - boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
-                player.Transform.Position = p1;
+                player.Transform.Position = new Vector2(roomBound.Right - boxCollider.Bounds.Width / 2.0f, player.Transform.Position.Y);
             }
             else if (dir == TriggerDir.Down)
             {
-                Vector2 p2 = new Vector2(player.Transform.Position.X, roomBound.Bottom - boxCollider.Height / 2.0f);
-                player.Transform.Position = p2;
+                player.Transform.Position = new Vector2(player.Transform.Position.X, roomBound.Bottom - boxCollider.Height / 2.0f);
             }
             else if (dir == TriggerDir.Up)
             {
-                Vector2 p3 = new Vector2(player.Transform.Position.X, roomBound.Top + boxCollider.Height / 2.0f);
-                player.Transform.Position = p3;
+                player.Transform.Position = new Vector2(player.Transform.Position.X, roomBound.Top + boxCollider.Height / 2.0f);
             }
         }
     }

@@ -23,8 +23,7 @@ namespace GalnoLio.Seq
         }
 
         public static Sequence Create() {
-            var seq = new Sequence();
-            return seq;
+            return new Sequence();
         }
 
         public Sequence Add(Action action) {
@@ -38,7 +37,7 @@ namespace GalnoLio.Seq
         /// </summary>
         public void Update() {
             var action = actions[index];
-            var status = action.CurrentStatues;
+            var status = action.CurrentStatus;
             if (status == ActionStatus.None)
                 action.OnStart();
 
@@ -69,7 +68,7 @@ namespace GalnoLio.Seq
 
         void ResetActionsStatus() {
             foreach (var action in actions) {
-                action.CurrentStatues = ActionStatus.None;
+                action.CurrentStatus = ActionStatus.None;
             }
         }
 

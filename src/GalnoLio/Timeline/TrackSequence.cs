@@ -43,8 +43,7 @@ namespace GalnoLio.Timeline
         /// </summary>
         public float Percent {
             get {
-                var percent = (CurrentFrame * 1f) / DuringFrame;
-                return percent;
+                return (CurrentFrame * 1f) / DuringFrame;
             }
         } 
         
@@ -78,9 +77,9 @@ namespace GalnoLio.Timeline
         /// CurrentFrame is relative to the sequence start, 0 at Start and DuringFrame at End.
         /// </summary>
         public void Update(int frame) {
-            var clampFrame = frame - StartFrame;
-            currentFrame = clampFrame;
-            OnUpdate(clampFrame);
+            var relativeFrame = frame - StartFrame;
+            currentFrame = relativeFrame;
+            OnUpdate(relativeFrame);
         }
 
         protected abstract void OnStart();

@@ -78,11 +78,11 @@ namespace GalnoLio.Utils
             // frame, so a texture smaller than one cell leaves no sprite to index.
             var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             // ClampForever plays once and holds the last frame, which is what fires the completion
             // event that destroys the entity.
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += (animName) =>
             {
                 callback(animName);
@@ -101,9 +101,9 @@ namespace GalnoLio.Utils
             var texture2D = Core.Scene.Content.LoadTexture(texUrl);
             var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += s => entity.Destroy();
             return entity;
         }
@@ -111,12 +111,11 @@ namespace GalnoLio.Utils
         public static Entity CreateEffect(Texture2D texture2D, int cellWidth, int cellHeight, Vector2 pos, int fps = 16)
         {
             var entity = Core.Scene.CreateEntity("effect", pos);
-            var t = texture2D;
-            var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
+            var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
             spriteAnimator.OnAnimationCompletedEvent += animName =>
             {
                 entity.Destroy();
@@ -142,10 +141,9 @@ namespace GalnoLio.Utils
         public static Entity CreateAnim(Texture2D texture2D, int cellWidth, int cellHeight, Vector2 pos, int zorder, float fps = 10)
         {
             var entity = Core.Scene.CreateEntity("anim", pos);
-            var t = texture2D;
-            var sprites = Sprite.SpritesFromAtlas(t, cellWidth, cellHeight);
+            var sprites = Sprite.SpritesFromAtlas(texture2D, cellWidth, cellHeight);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprites[0]));
-            spriteAnimator.AddAnimation("idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("idle", sprites.ToArray(), fps);
             spriteAnimator.Play("idle", SpriteAnimator.LoopMode.ClampForever);
             spriteAnimator.RenderLayer = zorder;
             spriteAnimator.OnAnimationCompletedEvent += s => entity.Destroy();
@@ -156,18 +154,16 @@ namespace GalnoLio.Utils
         {
             var entity = Core.Scene.CreateEntity("fly_effect", position);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(sprite));
-            spriteAnimator.RenderLayer = -40;
-            var flyingObject = entity.AddComponent(new FlyingRotateObject(facing));
-            return flyingObject;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
+            return entity.AddComponent(new FlyingRotateObject(facing));
         }
 
         public static FlyingObject CreateFlyingBall(Texture2D texture2D, Vector2 originPos, Vector2 targetPos)
         {
             var entity = Core.Scene.CreateEntity("fly_object", originPos);
             var spriteAnimator = entity.AddComponent(new SpriteAnimator(new Sprite(texture2D)));
-            spriteAnimator.RenderLayer = -40;
-            var flyingObject = entity.AddComponent(new FlyingObject(targetPos));
-            return flyingObject;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
+            return entity.AddComponent(new FlyingObject(targetPos));
         }
 
         public static void CreateFlyingParticle(Texture2D texture, Vector2 position, int facing, int num, ActivePartData partData)
@@ -179,14 +175,14 @@ namespace GalnoLio.Utils
             }
         }
         
-        public static Entity CreateSmallExplosion(Vector2 pos, int zOrder = -40)
+        public static Entity CreateSmallExplosion(Vector2 pos, int zOrder = (int)RenderLayer.Effect)
         {
             var fileName = "small_explosion";
             var texture2D = ContentUtils.LoadEffectTexture(fileName);
             return CreateAnim(texture2D, 16, 16, pos, zOrder);
         }
 
-        public static Entity CreateBigExplosion(Vector2 pos, int zOrder = -40)
+        public static Entity CreateBigExplosion(Vector2 pos, int zOrder = (int)RenderLayer.Effect)
         {
             var fileName = "big_explosion";
             var texture2D = ContentUtils.LoadEffectTexture(fileName);
@@ -202,7 +198,7 @@ namespace GalnoLio.Utils
             var sprites = Sprite.SpritesFromAtlas(ContentUtils.LoadTexture("Role/bomb_explosion"), 32, 32);
             var explosion = Core.Scene.CreateEntity("explosion", position);
             var spriteAnimator = explosion.AddComponent(new SpriteAnimator());
-            spriteAnimator.AddAnimation("Idle", sprites.ToArray(), (float)fps);
+            spriteAnimator.AddAnimation("Idle", sprites.ToArray(), fps);
             spriteAnimator.OnAnimationCompletedEvent += s =>
             {
                 explosion.Destroy();
@@ -210,7 +206,7 @@ namespace GalnoLio.Utils
             // The completion handler is attached before Play so the entity is destroyed after one
             // pass.
             spriteAnimator.Play("Idle", SpriteAnimator.LoopMode.ClampForever);
-            spriteAnimator.RenderLayer = -40;
+            spriteAnimator.RenderLayer = (int)RenderLayer.Effect;
 
             var wholeWidth = 32;
             // A 32 by 32 box centred on the entity; the hit box is the 12 by 16 strip at its
@@ -241,8 +237,7 @@ namespace GalnoLio.Utils
             fallingStoneEntity.AddComponent(new BoxCollider(16, 16));
             fallingStoneEntity.AddComponent(new Actor());
             fallingStoneEntity.AddComponent(CatHeroLevel.GetTiledMapMover());
-            var fallingStone = fallingStoneEntity.AddComponent(new FallingStone());
-            return fallingStone;
+            return fallingStoneEntity.AddComponent(new FallingStone());
         }
 
         /// <summary>
@@ -251,9 +246,9 @@ namespace GalnoLio.Utils
         /// </summary>
         public static void CreateAppearEntity(Vector2 position, Action callback)
         {
-            var effect = CreateEffect((s) =>
+            CreateEffect((s) =>
             {
-                CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear"), 32, 32, position, -40, 16);
+                CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear"), 32, 32, position, (int)RenderLayer.Effect, 16);
                 callback();
             }, ContentUtils.LoadEffectTexture("enemy_show_appear"), 32, 32, position, 8);
         }
@@ -275,7 +270,7 @@ namespace GalnoLio.Utils
                     CreateEffect(s =>
                     {
                         CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear_tiny"), 32, cellHeight,
-                            pos, -40);
+                            pos, (int)RenderLayer.Effect);
                         callback();
                     }, ContentUtils.LoadEffectTexture("enemy_show_appear_tiny"), 32, cellHeight, pos, 8);
                 }
@@ -284,7 +279,7 @@ namespace GalnoLio.Utils
                     CreateEffect(s =>
                     {
                         CreateAnim(ContentUtils.LoadEffectTexture("enemy_show_disappear_tiny"), 32, cellHeight,
-                            pos, -40);
+                            pos, (int)RenderLayer.Effect);
                     }, ContentUtils.LoadEffectTexture("enemy_show_appear_tiny"), 32, cellHeight, pos, 8);
                 }
             }
